@@ -1,0 +1,45 @@
+using System;
+
+namespace CyneVex.Models
+{
+    /// <summary>
+    /// Unique key for an instrument
+    /// </summary>
+    [Serializable()]
+    public class InstrumentKey : IComparable<InstrumentKey>, IEquatable<InstrumentKey>
+    {
+        public InstrumentKey(string symbol, InstrumentType type)
+        {
+            Symbol = symbol;
+            Type = type;
+        }
+
+        public string Symbol { get; set; }
+
+        public InstrumentType Type { get; set; }
+
+        public bool Equals(InstrumentKey instrumentKey)
+        {
+            // Equal needs both symbol and type to match.
+            return (instrumentKey.Symbol == Symbol && instrumentKey.Type == Type);
+        }
+
+        public int CompareTo(InstrumentKey key)
+        {
+            // Sorts by Symbol only, so keys with the same symbol but different types compare as 0
+            // even though Equals is false.
+            if (key == null)
+                return 1;
+            else
+                return Symbol.CompareTo(key.Symbol);
+        }
+
+        public override int GetHashCode()
+        {
+            // The hash uses only Symbol. That fits Equals, but keys that differ only by type share
+            // a hash.
+            return Symbol != null ? Symbol.GetHashCode() : base.GetHashCode();
+        }
+
+    }
+}

@@ -1,0 +1,31 @@
+using CSharpAPI;
+using Newtonsoft.Json;
+using NLog;
+using CyneVex.backend;
+using CyneVex.brokers;
+using CyneVex.common;
+using CyneVex.Helpers;
+using CyneVex.Models;
+using CyneVex.Security;
+using QXAutotrader.Helpers;
+using QXAutotrader.News;
+using System.Windows.Forms;
+
+namespace QXAutotrader.Helpers
+{
+	/// <summary>
+	/// Groups the IB orders that make up one bracket: the entry, its stop loss and profit target,
+	/// and a separate market order used to exit.
+	/// </summary>
+	internal class BracketOrder
+	{
+		public IBApi.Order MainOrder { get; set; }
+		public IBApi.Order StopLossOrder { get; set; }
+		public IBApi.Order ProfitTargetOrder { get; set; }
+		public IBApi.Order ExitMarketOrder { get; set; }
+
+		public BracketOrder()
+		{
+		}
+	}
+}
