@@ -11,7 +11,9 @@ namespace CyneVex.Models
     {
         Stock = 0,
         Future = 1,
-        Forex = 2
+        Forex = 2,
+        STK = Stock,
+        Default = Stock
     }
 
     [Serializable]
