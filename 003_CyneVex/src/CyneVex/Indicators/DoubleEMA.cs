@@ -29,8 +29,8 @@ namespace CyneVex.Indicators
 
         public Boolean IsComplete
         {
-            // Completion follows the second stage, which fills about Lookback samples after the
-            // first one does.
+            // Completion follows the second stage, which is fed only complete first-stage values,
+            // so it fills Lookback - 1 samples after the first one does.
             get { return (this.emaSmoothed.IsComplete); }
         }
 
@@ -42,7 +42,7 @@ namespace CyneVex.Indicators
         public float Run(float indicator)
         {
             this.currentValue = emaN.Run(indicator);
-            float emaSmoothed = this.emaSmoothed.Run(this.currentValue);
+            float emaSmoothed = emaN.IsComplete ? this.emaSmoothed.Run(this.currentValue) : 0;
             //form it into 2 * EMA(n) - EMA(EMA(n)
             this.currentValue = 2 * this.currentValue - emaSmoothed;
 

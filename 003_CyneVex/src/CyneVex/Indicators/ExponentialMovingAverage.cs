@@ -70,8 +70,8 @@ namespace CyneVex.Indicators
         }
 
         /// <summary>
-        /// Returns 0 for the first n calls. The call with counter == n outputs the seed and
-        /// discards that input.
+        /// Returns 0 for the first n-1 calls. The n-th call outputs the seed, the simple average
+        /// of the first n inputs.
         /// </summary>
         public float Run(float indicator)
         {
@@ -81,14 +81,14 @@ namespace CyneVex.Indicators
                 this.currentValue = 0;
             }
 
-            if (counter == this.lookBack)
+            if (counter == this.lookBack - 1)
             {
                 this.currentValue = ((float)this.smaSum / this.lookBack);
                 this.isComplete = true;
             }
 
             // Recursive update: value += weight * (input - value).
-            if (this.counter > this.lookBack)
+            if (this.counter >= this.lookBack)
             {
                 this.currentValue = this.currentValue + this.currDay * (indicator - this.currentValue);
             }

@@ -47,15 +47,13 @@ namespace CyneVex.Indicators
 
         public float Run(float indicator, bool dontIncludePositive = false)
         {
-            // The mean is taken before the positive clipping, so with dontIncludePositive the mean
-            // still includes positive values.
+            // Clipping positive inputs to 0 gives a downside-style deviation, as used by
+            // Sortino-type measures. Both averages take the clipped value.
+            if (dontIncludePositive && indicator  > 0) indicator = 0;
+
             float lastMA = this.maMeans.Run(indicator);
 
             isComplete = maMeans.IsComplete;
-
-            // Clipping positive inputs to 0 gives a downside-style deviation, as used by
-            // Sortino-type measures.
-            if (dontIncludePositive && indicator  > 0) indicator = 0;
 
 
             float ma = this.maSquaredPrice.Run(indicator * indicator);

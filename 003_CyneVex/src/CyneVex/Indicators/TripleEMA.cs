@@ -42,8 +42,8 @@ namespace CyneVex.Indicators
         public float Run(float indicator)
         {
             this.currentValue = emaN.Run(indicator);
-            float emaSmoothed1 = this.emaSmoothed1.Run(this.currentValue);
-            float emaSmoothed2 = this.emaSmoothed2.Run(emaSmoothed1);
+            float emaSmoothed1 = emaN.IsComplete ? this.emaSmoothed1.Run(this.currentValue) : 0;
+            float emaSmoothed2 = this.emaSmoothed1.IsComplete ? this.emaSmoothed2.Run(emaSmoothed1) : 0;
 
             //form it into 3 * EMA(n) - 3 * EMA(EMA(n) + EMA(EMA(EMA(n)
             this.currentValue = 3 * this.currentValue - 3 * emaSmoothed1 + emaSmoothed2;

@@ -26,12 +26,13 @@ namespace CyneVex.Models
 
         public int CompareTo(InstrumentKey key)
         {
-            // Sorts by Symbol only, so keys with the same symbol but different types compare as 0
-            // even though Equals is false.
+            // Sorts by Symbol, then by Type, so only equal keys compare as 0.
             if (key == null)
                 return 1;
-            else
+            else if (Symbol != key.Symbol)
                 return Symbol.CompareTo(key.Symbol);
+            else
+                return Type.CompareTo(key.Type);
         }
 
         public override int GetHashCode()

@@ -646,7 +646,7 @@ namespace CyneVex.Models
 
         /// <summary>
         /// Unlike IsStopTriggered, this reads the stop set at entry and writes nothing to the rule
-        /// list.
+        /// list. As there, a stop of 0 means no stop.
         /// </summary>
         public bool IsOriginalStopTriggered
         {
@@ -659,7 +659,7 @@ namespace CyneVex.Models
                 }
                 else
                 {
-                    hitStop = originalStopPrice < currentPrice;
+                    hitStop = originalStopPrice != 0 && originalStopPrice < currentPrice;
                 }
                 return hitStop;
             }
