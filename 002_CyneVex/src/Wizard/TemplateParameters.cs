@@ -139,7 +139,7 @@ namespace CyneVex.Wizard
                         SystemSetPath = "NASDAQ100.set",
                         SlippageMOP = 10.0f,
                         SlippageMOC = 0.0f,
-                        IndexOnlySetting = SysaLio.Indicators.IndexOnlyEnum.Nasdaq100,
+                        IndexOnlySetting = CyneVex.Indicators.IndexOnlyEnum.Nasdaq100,
                         SlippageLimitOnStop = 5.0f
                     };
 
@@ -149,7 +149,7 @@ namespace CyneVex.Wizard
                         SystemSetPath = "SP100.set",
                         SlippageMOP = 10.0f,
                         SlippageMOC = 0.0f,
-                        IndexOnlySetting = SysaLio.Indicators.IndexOnlyEnum.Sp100,
+                        IndexOnlySetting = CyneVex.Indicators.IndexOnlyEnum.Sp100,
                         SlippageLimitOnStop = 5.0f
                     };
 
@@ -159,7 +159,7 @@ namespace CyneVex.Wizard
                         SystemSetPath = "SP500.set",
                         SlippageMOP = 10.0f,
                         SlippageMOC = 0.0f,
-                        IndexOnlySetting = SysaLio.Indicators.IndexOnlyEnum.Sp500,
+                        IndexOnlySetting = CyneVex.Indicators.IndexOnlyEnum.Sp500,
                         SlippageLimitOnStop = 5.0f
                     };
 
@@ -172,7 +172,7 @@ namespace CyneVex.Wizard
                         SystemSetPath = "SPMC400.set",
                         SlippageMOP = 10.0f,
                         SlippageMOC = 0.0f,
-                        IndexOnlySetting = SysaLio.Indicators.IndexOnlyEnum.Sp400MidCap,
+                        IndexOnlySetting = CyneVex.Indicators.IndexOnlyEnum.Sp400MidCap,
                         SlippageLimitOnStop = 5.0f
                     };
 
@@ -182,7 +182,7 @@ namespace CyneVex.Wizard
                         SystemSetPath = "BIOTECH.set",
                         SlippageMOP = 10.0f,
                         SlippageMOC = 0.0f,
-                        IndexOnlySetting = SysaLio.Indicators.IndexOnlyEnum.Biotech,
+                        IndexOnlySetting = CyneVex.Indicators.IndexOnlyEnum.Biotech,
                         SlippageLimitOnStop = 5.0f
                     };
 
@@ -192,7 +192,7 @@ namespace CyneVex.Wizard
                         SystemSetPath = "Russell1000.set",
                         SlippageMOP = 10.0f,
                         SlippageMOC = 0.0f,
-                        IndexOnlySetting = SysaLio.Indicators.IndexOnlyEnum.Russell1000,
+                        IndexOnlySetting = CyneVex.Indicators.IndexOnlyEnum.Russell1000,
                         SlippageLimitOnStop = 5.0f
                     };
 
@@ -202,7 +202,7 @@ namespace CyneVex.Wizard
                         SystemSetPath = "Russell2000.set",
                         SlippageMOP = 10.0f,
                         SlippageMOC = 0.0f,
-                        IndexOnlySetting = SysaLio.Indicators.IndexOnlyEnum.Russell2000,
+                        IndexOnlySetting = CyneVex.Indicators.IndexOnlyEnum.Russell2000,
                         SlippageLimitOnStop = 5.0f
                     };
 
@@ -212,7 +212,7 @@ namespace CyneVex.Wizard
                         SystemSetPath = "Russell3000.set",
                         SlippageMOP = 10.0f,
                         SlippageMOC = 0.0f,
-                        IndexOnlySetting = SysaLio.Indicators.IndexOnlyEnum.Russell3000,
+                        IndexOnlySetting = CyneVex.Indicators.IndexOnlyEnum.Russell3000,
                         SlippageLimitOnStop = 5.0f
                     };
                 // The sector sets and the all-stocks set are not tied to an index and use
@@ -224,7 +224,7 @@ namespace CyneVex.Wizard
                         SystemSetPath = "All US Health Care 1993.set",
                         SlippageMOP = 10.0f,
                         SlippageMOC = 0.0f,
-                        IndexOnlySetting = SysaLio.Indicators.IndexOnlyEnum.IsNotIndex,
+                        IndexOnlySetting = CyneVex.Indicators.IndexOnlyEnum.IsNotIndex,
                         SlippageLimitOnStop = 5.0f
                     };
                 case WizardManager.WizardMarket.AllUSEnergy:
@@ -233,7 +233,7 @@ namespace CyneVex.Wizard
                         SystemSetPath = "All US Energy 1993.set",
                         SlippageMOP = 10.0f,
                         SlippageMOC = 0.0f,
-                        IndexOnlySetting = SysaLio.Indicators.IndexOnlyEnum.IsNotIndex,
+                        IndexOnlySetting = CyneVex.Indicators.IndexOnlyEnum.IsNotIndex,
                         SlippageLimitOnStop = 5.0f
                     };
                 case WizardManager.WizardMarket.AllUSConsumerStaples:
@@ -242,7 +242,7 @@ namespace CyneVex.Wizard
                         SystemSetPath = "All US Consumer Staples 1993.set",
                         SlippageMOP = 10.0f,
                         SlippageMOC = 0.0f,
-                        IndexOnlySetting = SysaLio.Indicators.IndexOnlyEnum.IsNotIndex,
+                        IndexOnlySetting = CyneVex.Indicators.IndexOnlyEnum.IsNotIndex,
                         SlippageLimitOnStop = 5.0f
                     };
                 case WizardManager.WizardMarket.AllUSUtilities:
@@ -251,7 +251,7 @@ namespace CyneVex.Wizard
                         SystemSetPath = "All US Utilities 1993.set",
                         SlippageMOP = 10.0f,
                         SlippageMOC = 0.0f,
-                        IndexOnlySetting = SysaLio.Indicators.IndexOnlyEnum.IsNotIndex,
+                        IndexOnlySetting = CyneVex.Indicators.IndexOnlyEnum.IsNotIndex,
                         SlippageLimitOnStop = 5.0f
                     };
                 case WizardManager.WizardMarket.AllUSFinancials:
@@ -260,7 +260,7 @@ namespace CyneVex.Wizard
                         SystemSetPath = "All US Financials 1993.set",
                         SlippageMOP = 10.0f,
                         SlippageMOC = 0.0f,
-                        IndexOnlySetting = SysaLio.Indicators.IndexOnlyEnum.IsNotIndex,
+                        IndexOnlySetting = CyneVex.Indicators.IndexOnlyEnum.IsNotIndex,
                         SlippageLimitOnStop = 5.0f
                     };
                 case WizardManager.WizardMarket.AllUSConsumerDiscretionary:
@@ -269,7 +269,7 @@ namespace CyneVex.Wizard
                         SystemSetPath = "All US Consumer Discretionary 1993.set",
                         SlippageMOP = 10.0f,
                         SlippageMOC = 0.0f,
-                        IndexOnlySetting = SysaLio.Indicators.IndexOnlyEnum.IsNotIndex,
+                        IndexOnlySetting = CyneVex.Indicators.IndexOnlyEnum.IsNotIndex,
                         SlippageLimitOnStop = 5.0f
                     };
                 case WizardManager.WizardMarket.AllUSIndustrials:
@@ -278,7 +278,7 @@ namespace CyneVex.Wizard
                         SystemSetPath = "All US Industrials 1993.set",
                         SlippageMOP = 10.0f,
                         SlippageMOC = 0.0f,
-                        IndexOnlySetting = SysaLio.Indicators.IndexOnlyEnum.IsNotIndex,
+                        IndexOnlySetting = CyneVex.Indicators.IndexOnlyEnum.IsNotIndex,
                         SlippageLimitOnStop = 5.0f
                     };
                 case WizardManager.WizardMarket.AllUSInformationTechnology:
@@ -287,7 +287,7 @@ namespace CyneVex.Wizard
                         SystemSetPath = "All US Information Technology 1993.set",
                         SlippageMOP = 10.0f,
                         SlippageMOC = 0.0f,
-                        IndexOnlySetting = SysaLio.Indicators.IndexOnlyEnum.IsNotIndex,
+                        IndexOnlySetting = CyneVex.Indicators.IndexOnlyEnum.IsNotIndex,
                         SlippageLimitOnStop = 5.0f
                     };
                 case WizardManager.WizardMarket.AllUSMaterials:
@@ -296,7 +296,7 @@ namespace CyneVex.Wizard
                         SystemSetPath = "All US Materials 1993.set",
                         SlippageMOP = 10.0f,
                         SlippageMOC = 0.0f,
-                        IndexOnlySetting = SysaLio.Indicators.IndexOnlyEnum.IsNotIndex,
+                        IndexOnlySetting = CyneVex.Indicators.IndexOnlyEnum.IsNotIndex,
                         SlippageLimitOnStop = 5.0f
                     };
                 case WizardManager.WizardMarket.AllUSRealEstate:
@@ -305,7 +305,7 @@ namespace CyneVex.Wizard
                         SystemSetPath = "All US Real Estate 1993.set",
                         SlippageMOP = 10.0f,
                         SlippageMOC = 0.0f,
-                        IndexOnlySetting = SysaLio.Indicators.IndexOnlyEnum.IsNotIndex,
+                        IndexOnlySetting = CyneVex.Indicators.IndexOnlyEnum.IsNotIndex,
                         SlippageLimitOnStop = 5.0f
                     };
                 case WizardManager.WizardMarket.AllUSCommunicationsServices:
@@ -314,7 +314,7 @@ namespace CyneVex.Wizard
                         SystemSetPath = "All US Communications Services 1993.set",
                         SlippageMOP = 10.0f,
                         SlippageMOC = 0.0f,
-                        IndexOnlySetting = SysaLio.Indicators.IndexOnlyEnum.IsNotIndex,
+                        IndexOnlySetting = CyneVex.Indicators.IndexOnlyEnum.IsNotIndex,
                         SlippageLimitOnStop = 5.0f
                     };
                 case WizardManager.WizardMarket.AllUSStockSet:
@@ -323,7 +323,7 @@ namespace CyneVex.Wizard
                         SystemSetPath = "All US stocks 1993.set",
                         SlippageMOP = 10.0f,
                         SlippageMOC = 0.0f,
-                        IndexOnlySetting = SysaLio.Indicators.IndexOnlyEnum.IsNotIndex,
+                        IndexOnlySetting = CyneVex.Indicators.IndexOnlyEnum.IsNotIndex,
                         SlippageLimitOnStop = 5.0f
                     };
                 // Unknown markets resolve to NASDAQ100. The recursion ends because NASDAQ100 has
@@ -368,7 +368,7 @@ namespace CyneVex.Wizard
             public string SystemSetPath { get; set; }
             public float SlippageMOP { get; set; }
             public float SlippageMOC { get; set; }
-            public SysaLio.Indicators.IndexOnlyEnum IndexOnlySetting { get; set; }
+            public CyneVex.Indicators.IndexOnlyEnum IndexOnlySetting { get; set; }
             public float SlippageLimitOnStop { get; set; }
         }
     }

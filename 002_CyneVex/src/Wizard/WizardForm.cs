@@ -171,7 +171,7 @@ namespace CyneVex.Wizard
                 if (manager.SelectedTemplate != null)
                 {
                     // Any template direction other than Long is treated as Short.
-                    manager.Direction = manager.SelectedTemplate.Direction == SysaLio.Indicators.Direction.Long ? WizardManager.WizardDirection.Long : WizardManager.WizardDirection.Short;
+                    manager.Direction = manager.SelectedTemplate.Direction == CyneVex.Indicators.Direction.Long ? WizardManager.WizardDirection.Long : WizardManager.WizardDirection.Short;
                     // A blank system name in the template falls back to the template's own name.
                     manager.SystemName = !string.IsNullOrWhiteSpace(manager.SelectedTemplate.SystemName) ? manager.SelectedTemplate.SystemName : templateName;
                 }

@@ -446,7 +446,7 @@ namespace CyneVex.Wizard
             yPos += 30;
 
             // Any direction other than Long is shown as "Short".
-            string dirDisplay = template.Direction == SysaLio.Indicators.Direction.Long ? "Long" : "Short";
+            string dirDisplay = template.Direction == CyneVex.Indicators.Direction.Long ? "Long" : "Short";
             AddTemplateSummaryItem(targetPanel, "Direction", dirDisplay, ref yPos);
 
             AddTemplateSummaryItem(targetPanel, "Stock Set", template.SystemSetPath ?? "N/A", ref yPos);

@@ -1,4 +1,3 @@
-using CyneVex.Suite;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -158,7 +157,7 @@ namespace CyneVex.util
         }
         private float GetCAGR(List<float> iterationEquity)
         {
-            return StatisticsHandler.GetCurrentCAGR(iterationEquity[0], iterationEquity[iterationEquity.Count - 1], Years);
+            return StatisticsRollingCAGR.GetCurrentCAGR(iterationEquity[0], iterationEquity[iterationEquity.Count - 1], Years);
         }
 
         private static int GetNextInt32(RNGCryptoServiceProvider rnd)

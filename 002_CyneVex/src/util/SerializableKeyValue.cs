@@ -1,4 +1,3 @@
-using CyneVex.StatisticsManagement;
 
 namespace CyneVex.util
 {

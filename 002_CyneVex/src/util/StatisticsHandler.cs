@@ -1,4 +1,3 @@
-using CyneVex.Suite;
 using System;
 using System.Linq;
 
@@ -10,7 +9,7 @@ namespace CyneVex.util
     /// </summary>
     class StatisticsRollingCAGR
     {
-        SysaLio.Indicators.MovingWindow movingWindow = new SysaLio.Indicators.MovingWindow();
+        CyneVex.Indicators.MovingWindow movingWindow = new CyneVex.Indicators.MovingWindow();
         float years = 1;
         public StatisticsRollingCAGR(int duration)
         {
@@ -31,7 +30,7 @@ namespace CyneVex.util
     }
     class StatisticsRollingReturns
     {
-        SysaLio.Indicators.MovingActualPercentDouble movingActualPercent = new SysaLio.Indicators.MovingActualPercentDouble();
+        CyneVex.Indicators.MovingActualPercentDouble movingActualPercent = new CyneVex.Indicators.MovingActualPercentDouble();
         private int rollingWindow = 126;
         public StatisticsRollingReturns(int duration)
         {
