@@ -4,10 +4,6 @@ using System.Text;
 using System.Data;
 using System.Data.SQLite;
 using System.Globalization;
-using EllaRel.Common;
-using Alvolix.General;
-using Alvolix.General.Registry;
-using EllaRel.Storage;
 
 namespace EllaRel.DataAccess
 {

@@ -461,7 +461,7 @@ namespace EllaRel.DataAccess
             {
                 // Check if we end on a Friday
                 //   - if we don't, the last weekly bar is incomplete and is removed
-                (var incompleteSuccess, var tblIncDaily) = GetCobraPriceData(assetId, new CobraDateTimeRecordstatus(fromdate), new CobraDateTimeRecordstatus(todate), 1, PaddingType.None, AdjustmentType.None, forseZeroVolumeOnSuspenedBars: forceZeroVolumeOnSuspendedBars);
+                (var incompleteSuccess, var tblIncDaily) = GetCobraPriceData(assetId, new CobraDateTimeRecordstatus(fromdate), new CobraDateTimeRecordstatus(todate), 1, PaddingType.None, AdjustmentType.None, forceZeroVolumeOnSuspendedBars: forceZeroVolumeOnSuspendedBars);
                 if (incompleteSuccess.IsSuccess() && tblIncDaily.Count > 0)
                 {
                     var lastInsertDate = tblIncDaily[tblIncDaily.Count - 1].Date;
@@ -520,7 +520,7 @@ namespace EllaRel.DataAccess
             {
                 // Check if we end on the last weekday of the quarter
                 //   - if we don't, the last quarterly bar is incomplete and is removed
-                (var incompleteSuccess, var tblIncDaily) = GetCobraPriceData(assetId, new CobraDateTimeRecordstatus(fromdate), new CobraDateTimeRecordstatus(todate), 1, PaddingType.None, AdjustmentType.None, forseZeroVolumeOnSuspenedBars: forceZeroVolumeOnSuspendedBars);
+                (var incompleteSuccess, var tblIncDaily) = GetCobraPriceData(assetId, new CobraDateTimeRecordstatus(fromdate), new CobraDateTimeRecordstatus(todate), 1, PaddingType.None, AdjustmentType.None, forceZeroVolumeOnSuspendedBars: forceZeroVolumeOnSuspendedBars);
                 if (incompleteSuccess.IsSuccess() && tblIncDaily.Count > 0)
                 {
                     var lastInsertDate = tblIncDaily[tblIncDaily.Count - 1].Date;
@@ -585,7 +585,7 @@ namespace EllaRel.DataAccess
             {
                 // Check if we end on the last weekday of the month
                 //   - if we don't, the last monthly bar is incomplete and is removed
-                (var incompleteSuccess, var tblIncDaily) = GetCobraPriceData(assetId, new CobraDateTimeRecordstatus(fromdate), new CobraDateTimeRecordstatus(todate), 1, PaddingType.None, AdjustmentType.None, forseZeroVolumeOnSuspenedBars: forceZeroVolumeOnSuspendedBars);
+                (var incompleteSuccess, var tblIncDaily) = GetCobraPriceData(assetId, new CobraDateTimeRecordstatus(fromdate), new CobraDateTimeRecordstatus(todate), 1, PaddingType.None, AdjustmentType.None, forceZeroVolumeOnSuspendedBars: forceZeroVolumeOnSuspendedBars);
                 if (incompleteSuccess.IsSuccess() && tblIncDaily.Count > 0)
                 {
                     var lastInsertDate = tblIncDaily[tblIncDaily.Count - 1].Date;
@@ -640,7 +640,7 @@ namespace EllaRel.DataAccess
             {
                 // Check if we end on the last weekday of the year
                 //   - if we don't, the last annual bar is incomplete and is removed
-                (var incompleteSuccess, var tblIncDaily) = GetCobraPriceData(assetId, new CobraDateTimeRecordstatus(fromdate), new CobraDateTimeRecordstatus(todate), 1, PaddingType.None, AdjustmentType.None, forseZeroVolumeOnSuspenedBars: forceZeroVolumeOnSuspendedBars);
+                (var incompleteSuccess, var tblIncDaily) = GetCobraPriceData(assetId, new CobraDateTimeRecordstatus(fromdate), new CobraDateTimeRecordstatus(todate), 1, PaddingType.None, AdjustmentType.None, forceZeroVolumeOnSuspendedBars: forceZeroVolumeOnSuspendedBars);
                 if (incompleteSuccess.IsSuccess() && tblIncDaily.Count > 0)
                 {
                     var lastInsertDate = tblIncDaily[tblIncDaily.Count - 1].Date;

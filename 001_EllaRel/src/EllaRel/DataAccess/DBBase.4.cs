@@ -1,14 +1,9 @@
-using Alvolix.Collections;
-using Alvolix.General;
-using Alvolix.General.ExceptionHandling;
-using Pelsalia.Data.Client.Tools;
 using Pelsalia.Tools;
 using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.SQLite;
 using System.Linq;
-using EllaRel.Storage;
 
 namespace EllaRel.DataAccess
 {
@@ -461,7 +456,7 @@ namespace EllaRel.DataAccess
 		//***************************************************************************************************
 		internal (OperationResult result, int count) GetRecordCount(int assetId, DateTime fromDate = default(DateTime), DateTime toDate = default(DateTime), PaddingType paddingSetting = PaddingType.NoPadding)
 		{             
-			(OperationResult result, List<RecOHLC> ohlcs) = GetData(assetId, fromDate, toDate, paddingSetting, AdjustmentType.NotAdjusted, limit: -1, lightMode: true, timebased: false);
+			(OperationResult result, List<RecOHLC> ohlcs) = GetData(assetId, fromDate, toDate, -1, paddingSetting, AdjustmentType.NotAdjusted);
 
 			if (result.IsSuccess())
 			{

@@ -1,4 +1,3 @@
-using Alvolix.Utils;
 using System;
 using System.Collections.Generic;
 using System.Data.SQLite;

@@ -1,6 +1,4 @@
-using CobraCommon;
 using Microsoft.Win32;
-using Alvolix.Genericfuncs.ObjectList;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -52,7 +52,6 @@ namespace EllaRel.DataAccess
         internal Func<WeeklyChartType> OnRequestWeeklyChartType;
         internal Func<MonthlyChartType> OnRequestMonthlyChartType;
         private TypeOfPriceDatabase dbLoaded;
-        internal string DbName;
 
         /// <summary>
         /// Reads from the in-memory asset index, not the database, so no shared lock is taken. A

@@ -10,14 +10,6 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.Runtime.Serialization.Formatters.Binary;
 using EllaRel;
-using EllaRel.General;
-using EllaRel.General.Rawdata;
-using EllaRel.General.Structures;
-using EllaRel.General.Tuples;
-using EllaRel.IO.Ngdb;
-using EllaRel.Maintenance;
-using EllaRel.Security.Signature;
-using EllaRel.Security.Signature.Alvolix;
 using static EllaRel.DataAccess.DBBase;
 using static EllaRel.DataAccess.DBBase.RecBlockIndex;
 
