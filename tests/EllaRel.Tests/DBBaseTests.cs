@@ -1,0 +1,251 @@
+using System;
+using System.Collections.Generic;
+using System.Data.SQLite;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using EllaRel.DataAccess;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace EllaRel.Tests
+{
+	public class DBBaseTests : IDisposable
+	{
+		static readonly Lazy<string> au = new Lazy<string>(TestDatabase.CreateAu);
+		readonly DBBase db;
+
+		public DBBaseTests()
+		{
+			APIHelper.LastUpdate = 1 | (uint)APyFeature.ActiveStocks_au;
+			db = new DBBase(au.Value, Database.au);
+		}
+
+		public void Dispose()
+		{
+			db.Close();
+			APIHelper.LastUpdate = 0;
+		}
+
+		static DateTime Day(int d) => new DateTime(2024, 1, d);
+
+		[Fact]
+		public void OpenDatabase_LoadsTheCobraStore()
+		{
+			Assert.Equal(TypeOfPriceDatabase.Cobra, db.DBLoaded);
+			Assert.Equal(10, db.GetRecordCount(1).count);
+		}
+
+		[Fact]
+		public void DailyBars_ComeBackInDateOrderWithTheirValues()
+		{
+			var (result, bars) = db.GetData(1, Day(10), Day(12), PaddingType.None, AdjustmentType.None);
+
+			Assert.True(result.IsSuccess());
+			Assert.Equal(new[] { Day(10), Day(11), Day(12) }, bars.Select(b => b.Date));
+			Assert.Equal(new double[] { 17, 18, 19 }, bars.Select(b => b.Close));
+			Assert.Equal(1000, bars[0].Volume);
+		}
+
+		[Fact]
+		public void WeeklyAndMonthlyBars_AggregateTheDays()
+		{
+			var (_, weeks) = db.GetDataW(1, Day(10), Day(12), PaddingType.None, AdjustmentType.INTERNAL);
+			var (_, months) = db.GetDataM(1, Day(1), Day(31), PaddingType.None, AdjustmentType.INTERNAL);
+
+			Assert.Single(weeks);
+			Assert.Equal(19, weeks[0].Close);
+			Assert.Equal(20, weeks[0].High);
+			Assert.Equal(3000, weeks[0].Volume);
+			Assert.Single(months);
+			Assert.Equal(19, months[0].Close);
+		}
+
+		[Fact]
+		public void Adjustment_SplitOnlyWithCapital_DividendAlways()
+		{
+			var (_, capital) = db.GetData(1, Day(5), Day(10), PaddingType.None, AdjustmentType.Capitalisation);
+			var (_, none) = db.GetData(1, Day(5), Day(10), PaddingType.None, AdjustmentType.None);
+
+			// 5 January, before both ex-dates: split 0.5 and dividend 0.98
+			Assert.Equal(14 * 0.49, capital[0].Close, 4);
+			Assert.Equal(2000, capital[0].Volume, 1);
+			Assert.Equal(14 * 0.98, none[0].Close, 4);
+			Assert.Equal(1000, none[0].Volume, 1);
+			// 9 January, after the split: only the dividend
+			Assert.Equal(16 * 0.98, capital[2].Close, 4);
+			// 10 January, the dividend's ex-date: unadjusted
+			Assert.Equal(17, capital[3].Close, 4);
+		}
+
+		[Fact]
+		public void DilutionsAndDividends_ReadFromTheCoreDatabase()
+		{
+			var (dilResult, dilutions) = db.GetDilutionInfo(1);
+			var divResult = db.GetDividendInfo(1, out List<DividendInfo> dividends);
+
+			Assert.True(dilResult.IsSuccess());
+			var dil = Assert.Single(dilutions);
+			Assert.Equal(Day(8), dil.ExDate);
+			Assert.Equal(0.5, dil.DilFact);
+			Assert.True(divResult.IsSuccess());
+			var div = Assert.Single(dividends);
+			Assert.Equal(Day(10), div.ExDate);
+			Assert.Equal(0.25, div.Amount);
+		}
+
+		[Fact]
+		public void IndexMembership_MarksTheDaysInTheIndex()
+		{
+			var dates = Enumerable.Range(1, 12).Select(d => new RecIndicator(Day(d), 0)).ToList();
+
+			var (result, series) = db.GetIndexConstituentTimeSeries(1, "$SPX", dates);
+			var (rangeResult, ranges) = db.GetWLExecutableRange(1, "$SPX");
+
+			Assert.True(result.IsSuccess());
+			Assert.Equal(Enumerable.Range(3, 8), series.Where(r => r.Value == 1).Select(r => r.Date.Day));
+			Assert.True(rangeResult.IsSuccess());
+			Assert.Equal((Day(3), Day(10)), Assert.Single(ranges));
+		}
+
+		[Fact]
+		public void IndexMembership_WithoutTheSubscriptionBit_IsDenied()
+		{
+			APIHelper.LastUpdate = 1;
+
+			Assert.False(db.GetWLExecutableRange(1, "$SPX").Item1.IsSuccess());
+		}
+
+		[Fact]
+		public void AssetInfoAndLists_ShowOnlyAssetsInTheMask()
+		{
+			AssetInfo info = db.GetAssetInfo("AAA");
+#pragma warning disable CS0618
+			List<AssetInfo> list = db.GetAssetList();
+#pragma warning restore CS0618
+
+			Assert.Equal(1, info.AssetId);
+			Assert.Equal("Alpha Limited", info.IssuerName);
+			Assert.Equal(10101010, info.Classification);
+			Assert.Equal("Australian Securities Exchange", info.ExchangeName);
+			Assert.Equal(new[] { "AAA" }, list.Select(a => a.Code));
+			Assert.Null(db.GetAssetInfo("BBB"));
+		}
+
+		[Fact]
+		public void AssetTypeList_ListsTheLookupTables()
+		{
+			Api.Database = db;
+			try
+			{
+				var types = Api.GetAssetTypeList();
+
+				Assert.Contains(types, t => t.Group == "BaseType" && t.Id == 1 && t.Name == "Equity");
+				Assert.Contains(types, t => t.Group == "ListingType" && t.Name == "Primary");
+			}
+			finally
+			{
+				Api.Database = null;
+			}
+		}
+
+		[Fact]
+		public void Classification_GivesTheGicsName()
+		{
+			var (result, name) = db.GetClassification(1, ClassificationScheme.GICS, ClassificationResult.ClassificationName);
+
+			Assert.True(result.IsSuccess());
+			Assert.Equal("Oil & Gas Drilling", name);
+		}
+
+		[Fact]
+		public void Update_ThroughJournalAndCommit_AddsBars()
+		{
+			string dir = TestDatabase.NewFolder();
+			TestDatabase.CreateEmpty(dir, "ca");
+			TestDatabase.Update(dir, "ca", new[] { (7, TestDatabase.Bar(Day(2), 5, 1)) });
+			TestDatabase.Update(dir, "ca", new[] { (7, TestDatabase.Bar(Day(3), 6, 1)), (8, TestDatabase.Bar(Day(3), 9, 1)) });
+
+			var ca = new DBBase(dir, Database.ca);
+			try
+			{
+				Assert.Equal(new double[] { 5, 6 }, ca.GetData(7, Day(1), Day(31), PaddingType.None, AdjustmentType.None).Item2.Select(b => b.Close));
+				Assert.Equal(9, Assert.Single(ca.GetData(8, Day(1), Day(31), PaddingType.None, AdjustmentType.None).Item2).Close);
+				Assert.False(File.Exists(dir + "ca.price.data.cobra.journal"));
+			}
+			finally
+			{
+				ca.Close();
+			}
+		}
+
+		[Fact]
+		public void Futures_LookUpTheMarket()
+		{
+			string dir = TestDatabase.NewFolder();
+			TestDatabase.CreateEmpty(dir, "future");
+			TestDatabase.Sql(dir, "future",
+				"CREATE TABLE futuresmarket(futuresmarketid INTEGER, code TEXT, alvolixlongname TEXT, ticksize REAL, lowesteverticksize REAL, initialmargin REAL, pointvalue REAL, currency TEXT, exchid INTEGER, recordstatus INTEGER)",
+				"CREATE TABLE issuerfuturesdetail(issuerid INTEGER, futuresmarketid INTEGER, sessionid INTEGER, recordstatus INTEGER)",
+				"CREATE TABLE issuer(issuerid INTEGER, issuername TEXT, issuercode TEXT, recordstatus INTEGER)",
+				"CREATE TABLE asset(assetid INTEGER, code TEXT, issuerid INTEGER, recordstatus INTEGER, pcode INTEGER)",
+				"INSERT INTO futuresmarket VALUES(1,'ES','E-mini S&P 500',0.25,0.25,12000,50,'USD',1,1)",
+				"INSERT INTO issuerfuturesdetail VALUES(5,1,1,1)",
+				"INSERT INTO issuer VALUES(5,'E-mini S&P 500 (Day)','ES.D',1)",
+				"INSERT INTO asset VALUES(100,'ESH24',5,1,1)");
+			var fut = new DBBase(dir, Database.future);
+			try
+			{
+				Assert.Equal("E-mini S&P 500", fut.GetFuturesMarketName("ES").Item2);
+				Assert.Equal(50, fut.GetFuturesMarketPointValue("ES.D").Item2);
+				Assert.Equal(12000, fut.GetFuturesMargin(100).Item2);
+				Assert.Equal(new[] { "ES" }, fut.GetFuturesMarketSymbols().Item2);
+			}
+			finally
+			{
+				fut.Close();
+			}
+		}
+
+		[Fact]
+		public void CobraDateTime_PacksDateAndStatus()
+		{
+			var daily = new CobraDateTimeRecordstatus(Day(5), true, 7);
+			var intraday = new CobraDateTimeRecordstatus(new DateTime(2024, 1, 5, 10, 30, 15), false, 2);
+
+			Assert.Equal(Day(5), daily.DateTime);
+			Assert.Equal(7, daily.RecordStatus);
+			Assert.Equal(new DateTime(2024, 1, 5, 10, 30, 15), intraday.DateTime);
+			Assert.True(daily == intraday);
+			Assert.True(daily < new CobraDateTimeRecordstatus(Day(6), true, 1));
+		}
+
+		[Fact]
+		public void MissingDatabase_Throws()
+		{
+			Assert.Throws<SQLiteException>(() => new DBBase(TestDatabase.NewFolder(), Database.us));
+		}
+
+		[Fact]
+		public void SchemaVersionOtherThan13_Throws()
+		{
+			string dir = TestDatabase.NewFolder();
+			TestDatabase.CreateEmpty(dir, "us", 12);
+
+			var e = Assert.Throws<SQLiteException>(() => new DBBase(dir, Database.us));
+			Assert.Contains("schema version 12", e.Message);
+		}
+
+		[Fact]
+		public void BadMarker_BlocksOpening()
+		{
+			string dir = TestDatabase.NewFolder();
+			TestDatabase.CreateEmpty(dir, "us");
+			File.WriteAllText(dir + "core.ngdb.bad", "");
+
+			var e = Assert.Throws<SQLiteException>(() => new DBBase(dir, Database.us));
+			Assert.Contains("corrupt", e.Message);
+		}
+	}
+}
