@@ -51,15 +51,17 @@ namespace EllaRel.Tests
 		[Fact]
 		public void WeeklyAndMonthlyBars_AggregateTheDays()
 		{
-			var (_, weeks) = db.GetDataW(1, Day(10), Day(12), PaddingType.None, AdjustmentType.INTERNAL);
-			var (_, months) = db.GetDataM(1, Day(1), Day(31), PaddingType.None, AdjustmentType.INTERNAL);
+			var (_, weeks) = db.GetDataW(1, Day(1), Day(12), PaddingType.None, AdjustmentType.INTERNAL);
+			var (_, months) = db.GetDataM(2, Day(1), Day(31), PaddingType.None, AdjustmentType.INTERNAL);
 
-			Assert.Single(weeks);
-			Assert.Equal(19, weeks[0].Close);
-			Assert.Equal(20, weeks[0].High);
-			Assert.Equal(3000, weeks[0].Volume);
-			Assert.Single(months);
-			Assert.Equal(19, months[0].Close);
+			Assert.Equal(new[] { Day(5), Day(12) }, weeks.Select(w => w.Date));
+			Assert.Equal(19, weeks[1].Close);
+			Assert.Equal(20, weeks[1].High);
+			Assert.Equal(5000, weeks[1].Volume);
+			var month = Assert.Single(months);
+			Assert.Equal(57, month.Close);
+			Assert.Equal(48, month.Low);
+			Assert.Equal(80, month.Volume);
 		}
 
 		[Fact]
@@ -118,7 +120,7 @@ namespace EllaRel.Tests
 		}
 
 		[Fact]
-		public void AssetInfoAndLists_ShowOnlyAssetsInTheMask()
+		public void AssetInfoAndLists_InfoOnlyForAssetsInTheMask()
 		{
 			AssetInfo info = db.GetAssetInfo("AAA");
 #pragma warning disable CS0618
@@ -129,7 +131,8 @@ namespace EllaRel.Tests
 			Assert.Equal("Alpha Limited", info.IssuerName);
 			Assert.Equal(10101010, info.Classification);
 			Assert.Equal("Australian Securities Exchange", info.ExchangeName);
-			Assert.Equal(new[] { "AAA" }, list.Select(a => a.Code));
+			Assert.Equal(new[] { "AAA", "BBB" }, list.Select(a => a.Code));
+			// BBB's pcode is outside the subscription mask
 			Assert.Null(db.GetAssetInfo("BBB"));
 		}
 

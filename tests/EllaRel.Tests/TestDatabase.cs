@@ -98,20 +98,22 @@ namespace EllaRel.Tests
 		/// The "au" test database: asset 1 (AAA) trades the ten weekdays from Monday 1 January
 		/// 2024, close 10 to 19, volume 1000; a 1:2 split goes ex on 8 January and a cash dividend
 		/// (factor 0.98) on 10 January; it is in the S&amp;P 500 from 3 to 10 January. Asset 2
-		/// (BBB) trades the same days at 50 but is outside the subscription (pcode 2).
+		/// (BBB) trades the weekdays from 22 to 31 January, close 50 to 57, volume 10, and is
+		/// outside the subscription (pcode 2).
 		/// </summary>
 		internal static string CreateAu()
 		{
 			string dir = NewFolder();
 			CreateEmpty(dir, "au");
 			var prices = new List<(int, DBBase.RecPrice)>();
-			for (int i = 0, d = 0; i < 10; d++)
+			for (int i = 0, j = 0, d = 0; d < 31; d++)
 			{
 				DateTime day = Monday.AddDays(d);
 				if (day.DayOfWeek == DayOfWeek.Saturday || day.DayOfWeek == DayOfWeek.Sunday) continue;
-				prices.Add((1, Bar(day, 10 + i, 1000)));
-				prices.Add((2, Bar(day, 50, 10)));
-				i++;
+				if (i < 10)
+					prices.Add((1, Bar(day, 10 + i++, 1000)));
+				if (day.Day >= 22)
+					prices.Add((2, Bar(day, 50 + j++, 10)));
 			}
 			var dilutions = new[]
 			{
