@@ -49,6 +49,18 @@ namespace EllaRel.Tests
 		}
 
 		[Fact]
+		public void PaddingStatus_MarksTheWeekendAsPadded()
+		{
+			// dates the padded prices also hold between them (2 to 4 January) are not asked for
+			var dates = new[] { 1, 5, 6, 7, 8 }.Select(d => new RecIndicator(Day(d), 0)).ToList();
+
+			var (result, series) = db.GetPaddingStatusTimeSeries(1, dates, PaddingType.CarryForwardPreviousValueWithIntradayPadding);
+
+			Assert.True(result.IsSuccess());
+			Assert.Equal(new[] { 6, 7 }, series.Where(r => r.Value == 1).Select(r => r.Date.Day));
+		}
+
+		[Fact]
 		public void WeeklyAndMonthlyBars_AggregateTheDays()
 		{
 			var (_, weeks) = db.GetDataW(1, Day(1), Day(12), PaddingType.None, AdjustmentType.INTERNAL);
@@ -95,6 +107,17 @@ namespace EllaRel.Tests
 			var div = Assert.Single(dividends);
 			Assert.Equal(Day(10), div.ExDate);
 			Assert.Equal(0.25, div.Amount);
+		}
+
+		[Fact]
+		public void AggregatedDividends_SumPerExDate()
+		{
+			var (result, list) = db.GetAggregatedDividendInfo(1);
+
+			Assert.True(result.IsSuccess());
+			var agg = Assert.Single(list);
+			Assert.Equal(0.25, agg.Amount);
+			Assert.Equal(100, agg.FrankedPct);
 		}
 
 		[Fact]

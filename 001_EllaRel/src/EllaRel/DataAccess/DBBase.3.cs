@@ -78,9 +78,7 @@ namespace EllaRel.DataAccess
 
                     while (!tbl.EOF)
                     {
-                        // Column 2 is skipped here, so the constructor receives columns 0, 1 and
-                        // 3.
-                        var divInfo = new AggregatedDividendInfo(assetId, tbl.FieldAsDateTime(0), tbl.FieldNAsDouble(1), tbl.FieldNAsDouble(3));
+                        var divInfo = new AggregatedDividendInfo(assetId, tbl.FieldAsDateTime(0), tbl.FieldNAsDouble(1), tbl.FieldNAsDouble(2));
                         retval.Add(divInfo);
                         tbl.Next();
                     }

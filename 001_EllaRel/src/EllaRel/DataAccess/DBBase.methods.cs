@@ -87,13 +87,15 @@ namespace EllaRel.DataAccess
             var (res, prices) = GetData(assetId, result[0].Date, result[result.Count - 1].Date, paddingSetting, AdjustmentType.None, -1, true);
             if (!res.IsSuccess())
                 return (res, null);
-            // j is the position in result that the current price row is compared with. Each price
-            // row moves it on by one.
+            // j is the position in result that the current price row is compared with. It moves
+            // past the result dates that come before each price row.
             int j = 0; ;
             foreach (var v in prices)
             {
-                while (v.Date < result[j].Date)
-                    ;
+                while (j < result.Count && result[j].Date < v.Date)
+                    j++;
+                if (j == result.Count)
+                    break;
                 if (v.Date == result[j].Date)
                 {
                     // A status of 15 or more marks a day that was padded rather than traded.
@@ -102,7 +104,6 @@ namespace EllaRel.DataAccess
                         result[j].Value = 1;
                     }
                 }
-                j++;
             }
             return (OperationResult.Success, result);
 
