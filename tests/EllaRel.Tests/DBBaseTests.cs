@@ -149,12 +149,14 @@ namespace EllaRel.Tests
 #pragma warning disable CS0618
 			List<AssetInfo> list = db.GetAssetList();
 #pragma warning restore CS0618
+			List<AssetInfoAdv> advanced = db.GetAdvancedAssetList();
 
 			Assert.Equal(1, info.AssetId);
 			Assert.Equal("Alpha Limited", info.IssuerName);
 			Assert.Equal(10101010, info.Classification);
 			Assert.Equal("Australian Securities Exchange", info.ExchangeName);
 			Assert.Equal(new[] { "AAA", "BBB" }, list.Select(a => a.Code));
+			Assert.Equal(new long?[] { 10101010, 0 }, advanced.Select(a => a.Classification));
 			// BBB's pcode is outside the subscription mask
 			Assert.Null(db.GetAssetInfo("BBB"));
 		}

@@ -727,7 +727,7 @@ namespace EllaRel.DataAccess
                         string symbol = tblAssetInfo.FieldNAsString(1);
                         string description = tblAssetInfo.FieldNAsString(3);
                         string issuer = tblAssetInfo.FieldNAsString(2);
-                        int? classificationResults = tblAssetInfo.FieldNAsInteger(4);
+                        int? classificationResults = int.Parse(tblAssetInfo.FieldNAsString(4));
                         long? classification = null;
                         if (classificationResults != null)
                         {
