@@ -150,6 +150,8 @@ namespace EllaRel.Tests
 			List<AssetInfo> list = db.GetAssetList();
 #pragma warning restore CS0618
 			List<AssetInfoAdv> advanced = db.GetAdvancedAssetList();
+			var ex = new AssetInfoEx { AssetId = 1, AssetTypeID = info.AssetTypeId };
+			db.PopulateAssetInfoEx(ref ex);
 
 			Assert.Equal(1, info.AssetId);
 			Assert.Equal("Alpha Limited", info.IssuerName);
@@ -157,6 +159,9 @@ namespace EllaRel.Tests
 			Assert.Equal("Australian Securities Exchange", info.ExchangeName);
 			Assert.Equal(new[] { "AAA", "BBB" }, list.Select(a => a.Code));
 			Assert.Equal(new long?[] { 10101010, 0 }, advanced.Select(a => a.Classification));
+			Assert.Equal(AssetDetailType.Equity, ex.DetailTable);
+			Assert.Equal("AUD", ex.Currency);
+			Assert.Equal(1.5, ex.EPS);
 			// BBB's pcode is outside the subscription mask
 			Assert.Null(db.GetAssetInfo("BBB"));
 		}

@@ -141,6 +141,8 @@ namespace EllaRel.Tests
 				"CREATE TABLE assetsubtype2(assetsubtype2id INTEGER, description TEXT, recordstatus INTEGER)",
 				"CREATE TABLE assetsubtype3(assetsubtype3id INTEGER, description TEXT, recordstatus INTEGER)",
 				"CREATE TABLE listingtype(listingtypeid INTEGER, description TEXT, recordstatus INTEGER)",
+				"CREATE TABLE assettype(assettypeid INTEGER, detailtable TEXT)",
+				"CREATE TABLE assetequitydetail(assetid INTEGER, issue REAL, assetbacking REAL, divrate REAL, eps REAL, frankedpct REAL, shortsell INTEGER)",
 				$"INSERT INTO asset VALUES(1,'AAA',10,1,'Alpha Ltd','Alpha',{d0},{d0 + 11},1,1,1,'AUD',1,1,1,NULL,NULL,1,1)",
 				$"INSERT INTO asset VALUES(2,'BBB',11,1,'Beta Ltd','Beta',{d0},{d0 + 11},1,1,2,'AUD',1,1,1,NULL,NULL,1,1)",
 				"INSERT INTO issuer VALUES(10,'Alpha Limited','AAA','Alpha','1010',1)",
@@ -153,7 +155,9 @@ namespace EllaRel.Tests
 				$"INSERT INTO dilution VALUES(1,{d0 + 7},0.5,1,{d0 + 4},0.5,1,1)",
 				"INSERT INTO assetbasetype VALUES(1,'Equity',1)",
 				"INSERT INTO assetsubtype1 VALUES(1,'Equity',1)",
-				"INSERT INTO listingtype VALUES(1,'Primary',1)");
+				"INSERT INTO listingtype VALUES(1,'Primary',1)",
+				"INSERT INTO assettype VALUES(1,'assetequitydetail')",
+				"INSERT INTO assetequitydetail VALUES(1,1000000,2.5,0.5,1.5,100,1)");
 			return dir;
 		}
 	}
