@@ -106,11 +106,7 @@ namespace EllaRel.DataAccess
 	/// </summary>
 	public enum ClassificationScheme
 	{
-		GICS = 1,
-		Industry = 9,
-		Level = 18,
-		IndexFamily = 19,
-		IndexSubfamily = 21
+		GICS = 1
 	}
 
 	public enum TypeOfPriceDatabase
