@@ -169,7 +169,7 @@ namespace EllaRel.Tests
 		[Fact]
 		public void AssetTypeList_ListsTheLookupTables()
 		{
-			Api.Database = db;
+			Api.Db = db;
 			try
 			{
 				var types = Api.GetAssetTypeList();
@@ -179,7 +179,7 @@ namespace EllaRel.Tests
 			}
 			finally
 			{
-				Api.Database = null;
+				Api.Db = null;
 			}
 		}
 
