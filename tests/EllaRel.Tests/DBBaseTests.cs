@@ -11,15 +11,28 @@ using Xunit;
 
 namespace EllaRel.Tests
 {
-	public class DBBaseTests : IDisposable
+	/// <summary>
+	/// The "au" test database, made once; removes every folder the tests made.
+	/// </summary>
+	public class AuDatabase : IDisposable
 	{
-		static readonly Lazy<string> au = new Lazy<string>(TestDatabase.CreateAu);
+		internal readonly string Dir = TestDatabase.CreateAu();
+
+		public void Dispose()
+		{
+			foreach (string dir in TestDatabase.Folders)
+				Directory.Delete(dir, true);
+		}
+	}
+
+	public class DBBaseTests : IClassFixture<AuDatabase>, IDisposable
+	{
 		readonly DBBase db;
 
-		public DBBaseTests()
+		public DBBaseTests(AuDatabase au)
 		{
 			APIHelper.LastUpdate = 1 | (uint)APyFeature.ActiveStocks_au;
-			db = new DBBase(au.Value, Database.au);
+			db = new DBBase(au.Dir, Database.au);
 		}
 
 		public void Dispose()

@@ -15,10 +15,13 @@ namespace EllaRel.Tests
 	{
 		internal static readonly DateTime Monday = new DateTime(2024, 1, 1);
 
+		internal static readonly List<string> Folders = new List<string>();
+
 		internal static string NewFolder()
 		{
 			string dir = Path.Combine(Path.GetTempPath(), "ellarel-" + Guid.NewGuid().ToString("N")) + "/";
 			Directory.CreateDirectory(dir);
+			Folders.Add(dir);
 			return dir;
 		}
 
