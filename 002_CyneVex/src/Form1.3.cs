@@ -622,6 +622,8 @@ namespace CyneVex
             nameToListOfStocksDict.TryAdd(IndexOnlyEnum.FinancialCurrencyVolatility, new List<string>());
             nameToListOfStocksDict.TryAdd(IndexOnlyEnum.Metals, new List<string>());
             nameToListOfStocksDict.TryAdd(IndexOnlyEnum.MetalsVolatility, new List<string>());
+            foreach (IndexOnlyEnum index in Enum.GetValues(typeof(IndexOnlyEnum))) // every index WriteIndexStockSets reads
+                nameToListOfStocksDict.TryAdd(index, new List<string>());
             return nameToListOfStocksDict;
         }
     }
