@@ -317,7 +317,7 @@ namespace CyneVex.backend
         {
             lock (db)
             {
-                return (db.GetAssetList() ?? new List<AssetInfo>()).Select(a => new KeyValuePair<int, string>(a.AssetId, a.Symbol)).ToList();
+                return (db.GetAssetList() ?? new List<AssetInfo>()).Select(a => new KeyValuePair<int, string>(a.AssetId, a.Code)).ToList();
             }
         }
 
@@ -336,6 +336,7 @@ namespace CyneVex.backend
                 {
                     db = File.Exists(Path.Combine(folder, "core_" + database + ".ngdb")) ? new DBBase(folder, database) : null;
                     openDatabases[key] = db;
+                    if (Api.Database == null || database == Database.us) Api.Database = db ?? Api.Database;
                 }
                 return db;
             }
@@ -378,7 +379,7 @@ namespace CyneVex.backend
             DBBase db = assetDatabase[aie.AssetId];
             lock (db)
             {
-                return db.GetClassification(aie.AssetId, (ClassificationScheme)1, ClassificationResult.ClassificationID).Item2;
+                return db.GetClassification(aie.AssetId, ClassificationScheme.GICS, ClassificationResult.ClassificationID).Item2;
             }
         }
 
