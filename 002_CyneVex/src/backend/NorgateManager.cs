@@ -2,6 +2,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Configuration;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using CyneVex.Indicators;
@@ -201,7 +202,8 @@ namespace CyneVex.backend
         /// <summary>
         /// Writes one index-membership file per symbol, directory + symbol + ".csv": a line
         /// "Index,StartDate,EndDate" and then one line per membership period that overlaps
-        /// startDate..endDate. No file when the symbol was in none of the indexes.
+        /// startDate..endDate, the index by its database name ($SPX, ...). No file when the symbol
+        /// was in none of the indexes.
         /// </summary>
         public static void GenerateICFiles(string symbol, AssetInfoEx assetInfoEx, List<AssetType> assetTypes, DateTime startDate, DateTime endDate, string directory)
         {
@@ -210,7 +212,7 @@ namespace CyneVex.backend
             foreach (var index in Indexes.Where(i => i.Name != null))
             {
                 foreach (var (start, end) in Membership(assetInfoEx, index.Name, startDate, endDate))
-                    lines.Add(index.Index + "," + start.ToString("yyyy-MM-dd") + "," + end.ToString("yyyy-MM-dd"));
+                    lines.Add(index.Name + "," + start.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture) + "," + end.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture));
             }
             if (lines.Count > 0)
                 WriteStockSet(lines, directory + symbol + ".csv", "Index,StartDate,EndDate");
