@@ -1,5 +1,4 @@
 using IBApi;
-using OrderManager.Utility;
 using CyneVex.backend;
 using CyneVex.messages;
 using System;

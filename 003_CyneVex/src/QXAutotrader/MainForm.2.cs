@@ -1,4 +1,3 @@
-using CSharpAPI;
 using NLog;
 using OxyPlot;
 using OxyPlot.Annotations;
@@ -7,13 +6,6 @@ using OxyPlot.Series;
 using CyneVex.backend;
 using CyneVex.Helpers;
 using QXAutotrader.Helpers;
-using QXAutotrader.WebAPI;
-using QXAutotrader_net47.Grids.Views;
-using BrireTec.extended;
-using BrireTec.Helpers;
-using BrireTec.Model;
-using BrireTec.util;
-using BrireTec.Task;
 using System;
 using System.ComponentModel;
 using System.Diagnostics;

@@ -1,19 +1,11 @@
 using AutoUpdaterDotNET;
-using CSharp_API;
 using NLog;
 using OxyPlot;
 using OxyPlot.Axes;
 using OxyPlot.Series;
 using OxyPlot.WindowsForms;
-using CyneVex.Enums;
 using CyneVex.Helpers;
-using CyneVex.Managers;
 using QXAutotrader.Helpers;
-using QXAutotrader.Service;
-using BrireTec.Helpers;
-using BrireTec.Helpers.Interface;
-using BrireTec.Managers;
-using BrireTec.Notifiers;
 using QXAutotrader_net47.Helpers;
 using System;
 using System.Collections.Generic;
@@ -33,7 +25,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using Timer = System.Windows.Forms.Timer;
-using static CyneVex.Configuration.MainSettings;
 
 namespace QXAutotrader
 {

@@ -1,16 +1,10 @@
 using IBApi;
 using NLog;
 using OxyPlot;
-using CyneVex.GraphicLayer;
 using CyneVex.Helpers;
 using QXAutotrader_net47.Helpers;
-using BrireTec;
-using BrireTec.Helpers;
-using BrireTec.backend;
-using BrireTec.util;
-using SysaLio.Helpers;
-using SysaLio.Indicators;
-using SysaLio.MainItems;
+using CyneVex.backend;
+using CyneVex.Indicators;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -23,7 +17,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Web;
 using System.Windows.Forms;
-using UTIL;
 using static System.Net.Mime.MediaTypeNames;
 
 namespace QXAutotrader

@@ -5,7 +5,6 @@ using CyneVex.License;
 using QXAutotrader.backend;
 using QXAutotrader_net47.Helpers;
 using QXAutotrader_net47.Models;
-using BrireTec.Helpers;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -1,5 +1,4 @@
 using CyneVex.Helpers;
-using BrireTec.Helpers;
 using System;
 using System.Collections.Generic;
 using System.Drawing;

@@ -2,13 +2,9 @@ using IBApi;
 using OxyPlot;
 using OxyPlot.Axes;
 using OxyPlot.Series;
-using BelmeVio.ADO.Clients;
-using BelmeVio.ADO.Security;
-using BelmeVio.config;
 using CyneVex.backend;
 using QXAutotrader_net47.Helpers;
-using BrireTec;
-using BrireTec.Helpers;
+using CyneVex.Helpers;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -25,7 +21,6 @@ using System.Threading.Tasks;
 using System.Web;
 using System.Web.Configuration;
 using System.Windows.Forms;
-using XSDataLayer;
 
 // Resources
 // https://ib-insync.readthedocs.io/api.html#position

@@ -1,14 +1,9 @@
-using CSharpAPI;
 using Newtonsoft.Json;
 using NLog;
 using CyneVex.backend;
-using CyneVex.brokers;
-using CyneVex.common;
 using CyneVex.Helpers;
 using CyneVex.Models;
-using CyneVex.Security;
 using QXAutotrader.Helpers;
-using QXAutotrader.News;
 using System.Windows.Forms;
 
 namespace QXAutotrader.Helpers

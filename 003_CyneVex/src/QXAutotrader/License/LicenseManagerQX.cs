@@ -11,8 +11,8 @@ using Timer = System.Timers.Timer;
 using System.IO;
 using System.Security.Cryptography;
 using Microsoft.Win32;
-using BrireTec.Helpers;
-using SysaLio.Indicators;
+using CyneVex.Helpers;
+using CyneVex.Indicators;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Globalization;
@@ -20,7 +20,7 @@ using System.Text;
 using System.Configuration;
 using System.Drawing;
 
-namespace QXAutotrader.License
+namespace CyneVex.License
 {
 	public class LicenseManagerQX
 	{
@@ -51,12 +51,26 @@ namespace QXAutotrader.License
 		private static int beforeExpirationDateMonthsWarning = 2;
 		private static int afterExpirationDateDaysShutDown = 10;
 
+		private static bool allowRetrieveAccountInfo = false;
+		private static bool allowRetrievePositionsInfo = false;
+
+		private static LicenseManagerQX instance;
+
+		/// <summary>
+		/// The one licence manager of the program; the first use logs in.
+		/// </summary>
+		public static LicenseManagerQX Instance => instance ??= new LicenseManagerQX();
+
 		public bool IsAllowAutotrader => allowAutotrader;
+		public bool IsAllowRetrieveAccountInfo => allowRetrieveAccountInfo;
+		public bool IsAllowRetrievePositionsInfo => allowRetrievePositionsInfo;
 		public bool IsAllowIntraday => allowIntraday;
 		public bool IsAllowEOD => allowEOD;
 		public DateTime ExpirationDate => expirationDate;
 
         public string GetEmail() { return email; }
+
+		public string GetLicense() { return license; }
 
 		private static List<string> _availableServers = new();
 
@@ -541,6 +555,22 @@ namespace QXAutotrader.License
 										}
 									}
 
+									if (jsonLg.AllowRetrieveAccountInfo != null)
+									{
+										if (!bool.TryParse(jsonLg.AllowRetrieveAccountInfo.ToString(), out allowRetrieveAccountInfo))
+										{
+											allowRetrieveAccountInfo = false;
+										}
+									}
+
+									if (jsonLg.AllowRetrievePositionsInfo != null)
+									{
+										if (!bool.TryParse(jsonLg.AllowRetrievePositionsInfo.ToString(), out allowRetrievePositionsInfo))
+										{
+											allowRetrievePositionsInfo = false;
+										}
+									}
+
 									if (jsonLg.AllowIntraday != null)
 									{
 										if (!bool.TryParse(jsonLg.AllowIntraday.ToString(), out allowIntraday))
@@ -731,8 +761,8 @@ namespace QXAutotrader.License
 			return allowedOptions.ToArray();
 		}
 
-		public void EnableLiveTradingTab(TabControl mainTabControl, TabPage liveTradingTab, ComboBox enableLiveTrading,
-						Panel liveTradingPanel)
+		public void EnableLiveTradingTab(TabControl mainTabControl, TabPage liveTradingTab = null, ComboBox enableLiveTrading = null,
+						Panel liveTradingPanel = null)
 		{
 			bool tabPage = false;
 			bool switchPanel = false;
@@ -749,18 +779,22 @@ namespace QXAutotrader.License
 					tabPage = false;
 					break;
 				case LicenseTypes.CyneVex:
-					switchPanel = enableLiveTrading.Text == "Yes" ? true : false;
+					switchPanel = enableLiveTrading?.Text == "Yes" ? true : false;
 					
 					tabPage = false;
 					break;
 				case LicenseTypes.SuperQuantum:
-					switchPanel = enableLiveTrading.Text == "Yes" ? true : false;
+					switchPanel = enableLiveTrading?.Text == "Yes" ? true : false;
 
-					tabPage = enableLiveTrading.Text == "Yes" ? true : false;
+					tabPage = enableLiveTrading?.Text == "Yes" ? true : false;
 					break;
 				default:
 					break;
 			}
+
+			// CyneVex's Form1 passes only its tab control: it has no live trading tab or panel to switch.
+			if (liveTradingTab == null)
+				return;
 
 			if (!tabPage)
 			{

@@ -2,21 +2,16 @@ using System;
 using System.Collections.Generic;
 using System.Collections.Concurrent;
 using System.Threading.Tasks;
-using CSharpAPI;
 
 using Newtonsoft.Json;
 using NLog;
 using CyneVex.backend;
-using CyneVex.brokers;
-using CyneVex.common;
 using CyneVex.Indicators;
 using CyneVex.Helpers;
-using CyneVex.Security;
 using System.Globalization;
 using System.Windows.Forms;
 using CyneVex.Models;
 using QXAutotrader.Helpers;
-using QXAutotrader.News;
 
 using AutoUpdaterDotNET;
 using System.Drawing.Imaging;
@@ -24,7 +19,6 @@ using System.Net.Http;
 using System.Text.Json;
 using System.Linq.Expressions;
 using System.Threading;
-using CyneVex.Utilities;
 using IBApi;
 
 

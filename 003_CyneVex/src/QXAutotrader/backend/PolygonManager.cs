@@ -5,11 +5,8 @@ using System.Text.Json;
 using System.Windows.Forms;
 using CyneVex.backend;
 using CyneVex.Indicators;
-using CSharpAPI;
 using CyneVex.Models;
 
-using NLog.LayoutRenderers.Wrappers;
-using CyneVex.Utilities;
 using System.Drawing.Imaging;
 using IBApi;
 using System.Net.Http.Headers;

@@ -5,7 +5,6 @@ using CyneVex.backend;
 using CyneVex.Indicators;
 using CyneVex.Models;
 using QXAutotrader.Helpers;
-using QXAutotrader.News;
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;

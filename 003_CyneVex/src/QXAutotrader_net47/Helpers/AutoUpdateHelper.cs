@@ -3,8 +3,6 @@ using AutoUpdaterDotNET.Helpers;
 using Microsoft.Win32;
 using NLog;
 using CyneVex.Helpers;
-using BrireTec.Helpers;
-using BrireTec.util;
 using System;
 using System.IO;
 using System.Linq;

@@ -1,9 +1,7 @@
 using NLog;
 using CyneVex.Helpers;
 using QXAutotrader;
-using BrireTec.Helpers;
-using BrireTec.Models;
-using BrireTec.util;
+using CyneVex.Models;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -11,8 +9,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using System.Xml.Serialization;
-using static QXAutotrader_net47.Job;
-using static QXAutotrader_net47.QXA_Settings;
 
 namespace QXAutotrader_net47.Helpers
 {
