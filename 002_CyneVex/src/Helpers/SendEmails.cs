@@ -109,6 +109,7 @@ namespace CyneVex.Helpers
             }
             catch (Exception ex)
             {
+                Log.Instance.AddToLog("Sending e-mail '" + email.Subject + "' failed: " + ex.Message);
                 if (!keepWhenFailed)
                     throw;
                 Directory.CreateDirectory(PendingEmailsFolder);
