@@ -54,3 +54,12 @@ namespace OxyPlot.WindowsForms
         public void InvalidatePlot(bool updateData) { }
     }
 }
+namespace CyneVex
+{
+    public class ResultsMonteCarloModel
+    {
+        public System.Windows.Forms.ComboBox AutostartOnBacktest { get; set; }
+        public bool RunSimulationClicked { get; set; }
+        public void Run(Suite suite, OxyPlot.WindowsForms.PlotView plot) { }
+    }
+}

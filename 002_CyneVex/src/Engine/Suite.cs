@@ -271,7 +271,6 @@ public class Suite
             p.ApplyCommission(rules.CommissionPerTrade, rules.CommissionPerShare);
             sys.Cash += p.PositionValue;
             p.ExitDateInd = dateInd;
-            p.ExitRules = p.GetExitDebugInfo();
             p.ClosePosition();
             sys.OpenPositions.Remove(p);
             trades++;
