@@ -46,8 +46,8 @@ public class Suite
     [JsonIgnore] public bool RobustnessSuiteCombo { get; set; }
     [JsonIgnore] public object FormSystemScreenManager { get; set; }
     [JsonIgnore] public object SystemHandler { get; set; }
-    [JsonIgnore] public object signal { get; set; }
-    [JsonIgnore] public object IBClientObject { get; set; }
+    [JsonIgnore] public IBApi.EReaderMonitorSignal signal { get; set; }
+    [JsonIgnore] public IBApi.IBClient IBClientObject { get; set; }
     [JsonIgnore] public IsFormClosedClass isFormClosedClass { get; set; }
     [JsonIgnore] public object SendEmailsSettings { get; set; }
     /// <summary>The form's price cache: data hash -> bars by symbol.</summary>
@@ -107,7 +107,7 @@ public class Suite
         if (IsGenerateOrders && IsCompleted)
         {
             string file = OrdersWriter.Write(this, Path.Combine(StockDataAccess.BaseFolder, "Orders"));
-            Log("Orders written to " + file);
+            CyneVex.Helpers.Log.Instance.AddToLog("Orders written to " + file);
         }
         if (IsCompleted && SuiteSettings.GlobalSettings.IsSaveResultAfterRun)
             SaveResults(Path.Combine(ResultFolder, "suiteResults"), this, UIHelperInstance.NextResultID ?? 0);
@@ -428,10 +428,5 @@ public class Suite
         JsonConvert.PopulateObject(json, suite, jsonSettings);
         suite.JsonInitialize();
         return suite;
-    }
-
-    private static void Log(string message)
-    {
-        Console.WriteLine(message);
     }
 }
