@@ -267,7 +267,7 @@ public class Suite
         foreach (var p in sys.OpenPositions.Where(p => p.isExitTriggered).ToList())
         {
             if (!data[p.Symbol].Index.TryGetValue(date, out int j)) continue;
-            p.CurrentPrice = data[p.Symbol].Bars[j].openPrice;
+            p.CurrentPrice = Slipped(data[p.Symbol].Bars[j].openPrice, rules, !sys.IsLong);
             p.ApplyCommission(rules.CommissionPerTrade, rules.CommissionPerShare);
             sys.Cash += p.PositionValue;
             p.ExitDateInd = dateInd;
@@ -279,7 +279,7 @@ public class Suite
         foreach (var order in sys.PendingEntries)
         {
             if (!data[order.Symbol].Index.TryGetValue(date, out int j)) continue;
-            float open = data[order.Symbol].Bars[j].openPrice;
+            float open = Slipped(data[order.Symbol].Bars[j].openPrice, rules, sys.IsLong);
             int shares = Math.Min(order.Quantity, (int)Math.Floor(sys.Cash / open));
             if (shares <= 0) continue;
             float sign = sys.IsLong ? 1 : -1;
@@ -311,6 +311,7 @@ public class Suite
 
         // The close: prices, stops, targets, timed and average exits.
         double exposure = 0;
+        var closedToday = new List<Position>();
         foreach (var p in sys.OpenPositions)
         {
             var bars = data[p.Symbol];
@@ -322,6 +323,20 @@ public class Suite
                 p.CurrentLowPrice = bar.lowPrice;
                 p.LifeDuration++;
                 p.PositionPreviousNotionalValue = p.PositionValue;
+                if (!p.isExitTriggered && rules.StopType == StopType.DuringDay && p.EntryStopPrice != 0
+                    && (sys.IsLong ? bar.lowPrice <= p.EntryStopPrice : bar.highPrice >= p.EntryStopPrice))
+                {
+                    // Filled during the bar: at the stop, or at the open when the bar opened through it.
+                    p.CurrentPrice = sys.IsLong ? Math.Min(bar.openPrice, p.EntryStopPrice) : Math.Max(bar.openPrice, p.EntryStopPrice);
+                    p.ExitRulesList.Add(" Stop during the day: $" + p.EntryStopPrice.ToString("f2") + ";");
+                    p.ApplyCommission(rules.CommissionPerTrade, rules.CommissionPerShare);
+                    sys.Cash += p.PositionValue;
+                    p.ExitDateInd = dateInd;
+                    p.ClosePosition();
+                    closedToday.Add(p);
+                    trades++;
+                    continue;
+                }
                 if (!p.isExitTriggered)
                 {
                     bool exit = p.IsStopTriggered;
@@ -341,6 +356,7 @@ public class Suite
             }
             exposure += Math.Abs((double)p.CurrentPrice * p.Shares);
         }
+        sys.OpenPositions.RemoveAll(closedToday.Contains);
         double equity = sys.Cash + sys.OpenPositions.Sum(p => p.PositionValue);
         sys.Equity.Add(equity);
         sys.DailyExposure.Add(equity > 0 ? 100 * exposure / equity : 0);
@@ -353,6 +369,7 @@ public class Suite
         var candidates = new List<SuiteOrder>();
         foreach (var symbol in sys.Symbols)
         {
+            if (rules.TradingDates.Count > 0 && !rules.TradingDates.Any(r => date >= r.StartDate.Date && date <= r.EndDate.Date)) break;
             if (held.Contains(symbol) || !data.TryGetValue(symbol, out var bars) || !bars.Index.TryGetValue(date, out int j) || j == 0) continue;
             var sma = bars.Average(rules.EntrySMADays);
             if (float.IsNaN(sma[j]) || float.IsNaN(sma[j - 1])) continue;
@@ -363,12 +380,14 @@ public class Suite
         }
         sys.DailyCandidates.Add(candidates.Count);
         int slots = rules.MaxPositions - sys.OpenPositions.Count(p => !p.isExitTriggered);
-        foreach (var c in candidates.OrderByDescending(c => c.Rank).ThenBy(c => c.Symbol).Take(Math.Max(0, slots)))
+        foreach (var c in candidates.OrderByDescending(c => c.Rank).ThenBy(c => c.Symbol).Take(Math.Max(0, Math.Min(slots, rules.MaxEntryOrders))))
         {
             c.Quantity = rules.Shares(equity, c.Price);
             if (c.Quantity > 0) sys.PendingEntries.Add(c);
         }
     }
+
+    private static float Slipped(float price, SystemRules rules, bool isBuy) => price * (1 + (isBuy ? 1 : -1) * rules.SlippageOpenPercent / 100);
 
     /// <summary>Lets go of the controls and the price data of a result that is being removed.</summary>
     public void ClearUIHelper()

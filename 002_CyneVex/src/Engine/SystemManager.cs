@@ -45,7 +45,12 @@ namespace CyneVex
         public bool IsLong => Direction == Direction.Long;
     }
 
-    /// <summary>The rule values a system runs with (SystemRules.From reads them from its settings).</summary>
+    /// <summary>
+    /// The rule values a system runs with, read by From from its settings where the engine has
+    /// the rule: entry SMA/SMACross/SMAAboveBelow (look-back), exit SMA/SMACross/SMAAboveBelow and
+    /// TimedExit (look-back), stop PercentStop and PercentProfit (value), sizing from
+    /// EquityManagerIndicators. Other indicator types are not run.
+    /// </summary>
     public class SystemRules
     {
         /// <summary>Entry when the close crosses the simple moving average of this many bars (above for long, below for short).</summary>
@@ -61,13 +66,43 @@ namespace CyneVex
         /// <summary>Percent of equity per position (SizePercent) or risked to the stop (RiskPercent).</summary>
         public float PositionPercent { get; set; } = 10;
         public float MaxPercentOfEquity { get; set; } = 100;
-        public int MaxPositions { get; set; } = 10;
+        /// <summary>New entry orders a day at most.</summary>
+        public int MaxEntryOrders { get; set; } = int.MaxValue;
+        public int MaxPositions { get; set; } = int.MaxValue;
+        /// <summary>With StopType.DuringDay the stop fills during the bar it is touched (at the stop, or the open when it gaps through).</summary>
+        public StopType StopType { get; set; }
+        /// <summary>Slippage of the fills at the open, in percent of the price (against the trade).</summary>
+        public float SlippageOpenPercent { get; set; }
+        /// <summary>Date ranges new entries are allowed in; none = always.</summary>
+        public List<StartEndDateRange> TradingDates { get; set; } = new List<StartEndDateRange>();
         public float CommissionPerTrade { get; set; }
         public float CommissionPerShare { get; set; }
 
+        private static bool IsAverage(IndicatorSetting i) => i.Type == IndicatorType.SMA || i.Type == IndicatorType.SMACross || i.Type == IndicatorType.SMAAboveBelow;
+
         public static SystemRules From(SystemSettings system)
         {
-            return new SystemRules();
+            var rules = new SystemRules { StopType = system.StopType, SlippageOpenPercent = system.SlippageMOP, TradingDates = system.StartEndDateCollection ?? new List<StartEndDateRange>() };
+            var entry = system.EntryIndicators?.FirstOrDefault(i => IsAverage(i) && i.LookBack > 0);
+            if (entry != null) rules.EntrySMADays = rules.ExitSMADays = entry.LookBack;
+            var exits = (system.ExitIndicators ?? new List<IndicatorSetting>()).Concat(system.StopIndicators ?? new List<IndicatorSetting>()).ToList();
+            var exit = exits.FirstOrDefault(i => IsAverage(i) && i.LookBack > 0);
+            if (exit != null) rules.ExitSMADays = exit.LookBack;
+            foreach (var i in exits)
+            {
+                if (i.Type == IndicatorType.TimedExit) rules.DaysInTrade = i.LookBack > 0 ? i.LookBack : (int)i.Value;
+                if (i.Type == IndicatorType.PercentStop) rules.StopPercent = i.Value;
+                if (i.Type == IndicatorType.PercentProfit) rules.ProfitTargetPercent = i.Value;
+            }
+            var equity = system.EquityManagerIndicators;
+            if (equity != null)
+            {
+                if (Enum.TryParse(equity.EquityType, true, out PositionTypeEnum type)) rules.PositionType = type;
+                if (equity.PercentRisk > 0) rules.PositionPercent = equity.PercentRisk;
+                if (equity.MaxPercentOfEquity > 0) rules.MaxPercentOfEquity = equity.MaxPercentOfEquity;
+                if (equity.MaxEntryOrders > 0) rules.MaxEntryOrders = equity.MaxEntryOrders;
+            }
+            return rules;
         }
 
         /// <summary>Shares for an order at price; the stop distance is StopPercent of the price.</summary>
