@@ -112,6 +112,78 @@ namespace CyneVex.Tests
             Assert.True(suite.IsCompleted);
         }
 
+        private static IndicatorSetting Rule(IndicatorType type, int lookBack, float value = 0) => new IndicatorSetting { Type = type, LookBack = lookBack, Value = value };
+
+        private static Position OnlyAAA(Suite suite) => suite.Systems[0].Trades.First(t => t.Symbol == "AAA");
+
+        [Fact]
+        public void StopsFromTheSettings()
+        {
+            // During the day: stop 10 % under 12 = 10.8, touched by the low of 2020-02-03 (9), filled at 10.8 that day.
+            var system = System(1);
+            system.StopType = StopType.DuringDay;
+            system.StopIndicators.Add(Rule(IndicatorType.PercentStop, 0, 10));
+            var suite = RunSuite(MakeSettings(system));
+            var aaa = OnlyAAA(suite);
+            Assert.Equal(new DateTime(2020, 2, 3), Day(suite, aaa.ExitDateInd));
+            Assert.Equal(833 * (10.8 - 12), aaa.Profit, 2);
+
+            // On the close (next open): a 5 % target (12.6) is hit by the close of 13 on 2020-01-17, sold at the next open (12).
+            system = System(1);
+            system.StopIndicators.Add(Rule(IndicatorType.PercentProfit, 0, 5));
+            suite = RunSuite(MakeSettings(system));
+            aaa = OnlyAAA(suite);
+            Assert.Equal(new DateTime(2020, 1, 20), Day(suite, aaa.ExitDateInd));
+            Assert.Contains("Profit", aaa.GetExitDebugInfo());
+            Assert.Equal(0, aaa.Profit, 3);
+        }
+
+        [Fact]
+        public void EntriesAndExitsFromTheSettings()
+        {
+            // Timed exit after 3 bars: in on 2020-01-17, third bar 2020-01-21, out at the open of 2020-01-22.
+            var system = System(1);
+            system.ExitIndicators.Add(Rule(IndicatorType.TimedExit, 3));
+            var suite = RunSuite(MakeSettings(system));
+            Assert.Equal(new DateTime(2020, 1, 22), Day(suite, OnlyAAA(suite).ExitDateInd));
+
+            // A 5-bar average: CCC's 55 on 2020-02-10 still crosses it; entries only allowed in January leave CCC out.
+            system = System(1);
+            system.EntryIndicators.Add(Rule(IndicatorType.SMA, 5));
+            system.StartEndDateCollection = new List<StartEndDateRange> { new StartEndDateRange { StartDate = start, EndDate = new DateTime(2020, 1, 31) } };
+            suite = RunSuite(MakeSettings(system));
+            Assert.Equal(new[] { "AAA" }, suite.Systems[0].Trades.Select(t => t.Symbol));
+            Assert.Equal(5, suite.Systems[0].Rules.ExitSMADays);
+
+            // Short: AAA closes below its average on 2020-02-03, sold short at 9 the next open with floor(10000/9) shares.
+            system = System(1);
+            system.Direction = Direction.Short;
+            suite = RunSuite(MakeSettings(system));
+            var shortTrade = Assert.Single(suite.Systems[0].Trades);
+            Assert.Equal(("AAA", 1111, false), (shortTrade.Symbol, shortTrade.Shares, shortTrade.LongShortDirection));
+            Assert.Equal(new DateTime(2020, 2, 4), Day(suite, shortTrade.EnterDateInd));
+            Assert.Equal(100000, suite.Equity.Last(), 3);
+        }
+
+        [Fact]
+        public void SizingFromTheSettings()
+        {
+            // Risk 2 % of 100000 over a 10 % stop of 12: 2000 / 1.2 = 1666, capped at 15 % of equity: 15000 / 12 = 1250.
+            var system = System(1);
+            system.EquityManagerIndicators = new EquityManagerSettings { EquityType = "RiskPercent", PercentRisk = 2, MaxPercentOfEquity = 15 };
+            system.StopIndicators.Add(Rule(IndicatorType.PercentStop, 0, 10));
+            Assert.Equal(1250, OnlyAAA(RunSuite(MakeSettings(system))).Shares);
+            system.EquityManagerIndicators.MaxPercentOfEquity = 0;
+            Assert.Equal(1666, OnlyAAA(RunSuite(MakeSettings(system))).Shares);
+
+            // 1 % slippage at the open: bought at 12.12, sold at 8.91.
+            system = System(1);
+            system.SlippageMOP = 1;
+            var aaa = OnlyAAA(RunSuite(MakeSettings(system)));
+            Assert.Equal(12.12f, aaa.EntryPrice, 4);
+            Assert.Equal(833 * (8.91 - 12.12), aaa.Profit, 1);
+        }
+
         [Fact]
         public void AllocationFollowsRunOnlyThisSystemAndCombos()
         {
