@@ -200,10 +200,16 @@ namespace CyneVex.Tests
             // The unallocated 80000 stays as cash: AAA's loss is 166 shares * -3 (floor(2000/12) = 166).
             Assert.Equal(100000 - 498 + 35, combo.Equity.Last(), 3);
 
+            // One system (F5) at its own percent, and at 100 % (F9) through the run copy of SettingsManager.
+            settings.SuiteCombinations.Clear();
             settings.Systems[1].RunOnlyThisSystem = true;
             var one = RunSuite(settings);
             Assert.Equal(2, Assert.Single(one.Systems).SystemID);
             Assert.Equal(30000, one.Systems[0].StartingEquity, 3);
+            var manager = new CyneVex.Managers.SettingsManager { CurrentSettings = settings };
+            var full = RunSuite(manager.LoadSettings(true));
+            Assert.Equal(100000, Assert.Single(full.Systems).StartingEquity, 3);
+            Assert.Equal(97678, full.Equity.Last(), 3);
         }
 
         [Fact]
@@ -214,6 +220,23 @@ namespace CyneVex.Tests
             Assert.False(suite.IsCompleted);
             Assert.Equal(21, suite.Dates.Count);   // progress comes every 20 days: the run stops after day 21
             Assert.Equal(suite.Dates.Count, suite.Equity.Count);
+        }
+
+        [Fact]
+        public void PriceCacheIsReusedAndCleared()
+        {
+            var cache = new Dictionary<string, Dictionary<string, List<StockDataStruct>>>();
+            var first = RunSuite(MakeSettings(System(1)), s => s.StockDataCacheDictionary = cache);
+            Assert.Same(first.stockDataAccessPublic.TestDataStruct, cache[first.CacheSignatureForStockData]);
+            Directory.Delete(Path.Combine(folder, "Data"), true);
+            var second = RunSuite(MakeSettings(System(1)), s => s.StockDataCacheDictionary = cache);
+            Assert.Equal(first.CacheSignatureForStockData, second.CacheSignatureForStockData);
+            Assert.Equal(first.Equity, second.Equity);   // from the cache: the files are gone
+
+            second.UIHelperInstance.ListViewTrades = new ListView();
+            second.ClearUIHelper();
+            Assert.Null(second.stockDataAccessPublic.TestDataStruct);
+            Assert.Null(second.UIHelperInstance.ListViewTrades);
         }
 
         [Fact]
