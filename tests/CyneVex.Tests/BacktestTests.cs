@@ -317,8 +317,12 @@ namespace CyneVex.Tests
             // The run ends on 2020-02-03, when AAA closed below its average: an exit for the next open.
             var settings = MakeSettings(System(1));
             settings.GlobalSettings.EndDate = new DateTime(2020, 2, 3);
-            var ui = new UIHelper { ListViewLastOrders = new ListView() };
-            var suite = RunSuite(settings, s => { s.IsGenerateOrders = true; s.UIHelperInstance = ui; ui.CurrentSuite = s; });
+            // As from the command line: orders, then the window closes (IsExitAfterRun).
+            var form = new Form();
+            form.Show();
+            var ui = new UIHelper { ListViewLastOrders = new ListView(), MainForm = form };
+            var suite = RunSuite(settings, s => { s.IsGenerateOrders = true; s.IsExitAfterRun = true; s.UIHelperInstance = ui; ui.CurrentSuite = s; });
+            Assert.True(form.IsDisposed);
             var order = ui.ListViewLastOrders.Items.Cast<ListViewItem>().Single();
             Assert.Equal(new[] { "S1", "Long Exit", "833", "AAA" }, order.SubItems.Cast<ListViewItem.ListViewSubItem>().Take(4).Select(c => c.Text));
 

@@ -94,24 +94,35 @@ public class Suite
         var watch = Stopwatch.StartNew();
         RunDateTime = DateTime.Now;
         UIHelperInstance.CurrentSuite = this;
-        Systems = BuildSystems();
-        if (RenderingSystems == null || RenderingSystems.Count == 0) RenderingSystems = Systems;
-
-        LoadData();
-        Backtest();
-
-        IsCancelled = !IsRunEnabled;
-        IsCompleted = !IsCancelled;
-        ElapsedSeconds = watch.Elapsed.TotalSeconds;
-        UIHelperInstance.RenderResults(true, true, true, true);
-        if (IsGenerateOrders && IsCompleted)
+        try
         {
-            string file = OrdersWriter.Write(this, Path.Combine(StockDataAccess.BaseFolder, "Orders"));
-            CyneVex.Helpers.Log.Instance.AddToLog("Orders written to " + file);
+            Systems = BuildSystems();
+            if (RenderingSystems == null || RenderingSystems.Count == 0) RenderingSystems = Systems;
+
+            LoadData();
+            Backtest();
+
+            IsCancelled = !IsRunEnabled;
+            IsCompleted = !IsCancelled;
+            ElapsedSeconds = watch.Elapsed.TotalSeconds;
+            UIHelperInstance.RenderResults(true, true, true, true);
+            if (IsGenerateOrders && IsCompleted)
+            {
+                string file = OrdersWriter.Write(this, Path.Combine(StockDataAccess.BaseFolder, "Orders"));
+                CyneVex.Helpers.Log.Instance.AddToLog("Orders written to " + file);
+            }
+            if (IsCompleted && SuiteSettings.GlobalSettings.IsSaveResultAfterRun)
+                SaveResults(Path.Combine(ResultFolder, "suiteResults"), this, UIHelperInstance.NextResultID ?? 0);
         }
-        if (IsCompleted && SuiteSettings.GlobalSettings.IsSaveResultAfterRun)
-            SaveResults(Path.Combine(ResultFolder, "suiteResults"), this, UIHelperInstance.NextResultID ?? 0);
-        UIHelperInstance.RunFinished();
+        catch (Exception ex)
+        {
+            CyneVex.Helpers.Log.Instance.AddToLog("Backtest failed: " + ex);
+            throw;
+        }
+        finally
+        {
+            UIHelperInstance.RunFinished();
+        }
         if (IsExitAfterRun) UIHelperInstance.ExitApplication();
     }
 

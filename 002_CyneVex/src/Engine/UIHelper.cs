@@ -92,6 +92,28 @@ namespace CyneVex
         public Label RobustnesssIV_CAGR_MDD { get; set; }
         public CheckBox EnableRobustnessTests { get; set; }
 
+        // The pickers and the reset button are shared by all results: they act on the result shown last.
+        private static UIHelper shown;
+        private static readonly HashSet<Control> wired = new HashSet<Control>();
+
+        private void WirePickers()
+        {
+            shown = this;
+            foreach (var box in new[] { BoxListShowBySelectedSystems, BoxListShowBySuiteComboEquities })
+                if (box != null && wired.Add(box))
+                    box.ItemCheck += (s, e) => box.BeginInvoke(new Action(() => { if (shown?.CurrentSuite != null) shown.RenderEquityCharts(shown.CurrentSuite); }));
+            if (ButtonResetShowSystems != null && wired.Add(ButtonResetShowSystems))
+                ButtonResetShowSystems.Click += (s, e) => shown?.ResetShownSystems();
+        }
+
+        /// <summary>Shows every system again in the by-system charts.</summary>
+        public void ResetShownSystems()
+        {
+            if (BoxListShowBySelectedSystems == null || CurrentSuite == null) return;
+            for (int i = 0; i < BoxListShowBySelectedSystems.Items.Count; i++) BoxListShowBySelectedSystems.SetItemChecked(i, true);
+            RenderEquityCharts(CurrentSuite);
+        }
+
         private void OnUI(Action action)
         {
             if (MainForm != null && MainForm.IsHandleCreated && MainForm.InvokeRequired) MainForm.Invoke(action);
@@ -144,9 +166,12 @@ namespace CyneVex
             if (suite == null) return;
             OnUI(() =>
             {
+                WirePickers();
                 var stats = SuiteStatistics(suite);
                 if (isUIHelperInitialLoad)
                 {
+                    var resultsTab = MainTabControl?.TabPages.Cast<TabPage>().FirstOrDefault(t => t.Name == "tabViewResults");
+                    if (resultsTab != null) MainTabControl.SelectedTab = resultsTab;
                     if (ListViewAllResults != null)
                     {
                         var item = Row(suite, "Result #" + NextResultID, suite.IsCancelled ? "Cancelled" : F(stats.CAGR) + " / " + F(stats.MaxDD));
