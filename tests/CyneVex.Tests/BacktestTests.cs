@@ -240,6 +240,22 @@ namespace CyneVex.Tests
         }
 
         [Fact]
+        public void MetaDataStockSetsAndCSVFolders()
+        {
+            Directory.CreateDirectory(Path.Combine(folder, "MetaData"));
+            File.WriteAllLines(Path.Combine(folder, "MetaData", "futures.csv"), new[] { "Symbol,Name,BigPointValue,Margin,Sector", "ES&,E-mini S&P,50,12000.5,Index", "GC&,Gold,100,8000,Metals" });
+            var meta = StockDataAccess.ReadMetaData(true);
+            Assert.Equal(new[] { "ES&", "GC&" }, meta.Select(m => m.Symbol));
+            Assert.Equal((50f, 12000.5f, InstrumentType.Future, "Index"), (meta[0].BigPointValue, meta[0].Margin, meta[0].Type, meta[0].Sector));
+
+            var sda = new StockDataAccess();
+            Assert.Null(sda.ReadRawSetSymbols(Path.Combine(folder, "Stock Sets", "missing.set")));
+            Assert.True(sda.LoadCSV("BBB", sda.GetAllFoldersList(new List<string>(), null).ToArray(), out var where));
+            Assert.Equal(Path.Combine(folder, "Data", "US"), where);
+            Assert.False(sda.LoadCSV("ZZZ", sda.GetAllFoldersList(new List<string>(), null).ToArray(), out _));
+        }
+
+        [Fact]
         public void StatisticsOfAKnownCurve()
         {
             var dates = new List<DateTime> { new DateTime(2020, 1, 1), new DateTime(2021, 1, 1), new DateTime(2022, 1, 1) };
