@@ -362,6 +362,32 @@ namespace CyneVex.Tests
         }
 
         [Fact]
+        public void MonteCarloOfTheSelectedResult()
+        {
+            var suite = RunSuite(MakeSettings(System(1)));
+            var mc = suite.UIHelperInstance.ResultsMonteCarloModel;
+            mc.NumberOfEquityCurves = new TextBox { Text = "3" };
+            mc.NumberOfIterations = new TextBox { Text = "200" };
+            mc.SampleGrouping = new TextBox();
+            mc.TypeOfSimulation = new ComboBox();
+            mc.SimulationOn = new ComboBox();
+            mc.ListViewResults = new ListView();
+            mc.SetDefaults();
+            Assert.Equal(("1", "Reorder", "Daily returns"), (mc.SampleGrouping.Text, mc.TypeOfSimulation.Text, mc.SimulationOn.Text));
+            suite.UIHelperInstance.PlotMonteCarlo = new PlotView();
+            mc.RunSimulationClicked = true;
+            suite.UIHelperInstance.RenderResults(true, true, false, false);
+
+            Assert.False(mc.RunSimulationClicked);
+            Assert.Equal(201, mc.LastRun.IterationsStatistics.Count);   // 200 paths and the result itself
+            // Reordering daily returns keeps their product: every path ends at the result's final equity.
+            var path = mc.LastRun.GetOneRun(5, (float)suite.StartingEquity, out bool ruined);
+            Assert.Equal(suite.Equity.Last(), path.Last(), 0);
+            Assert.Equal(5, mc.ListViewResults.Items.Count);
+            Assert.Equal(3, suite.UIHelperInstance.PlotMonteCarlo.Model.Series.Count);
+        }
+
+        [Fact]
         public void RobustnessTakesOutTheBestTrades()
         {
             var suite = RunSuite(MakeSettings(System(1)));
