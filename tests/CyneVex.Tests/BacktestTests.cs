@@ -200,6 +200,9 @@ namespace CyneVex.Tests
             // The unallocated 80000 stays as cash: AAA's loss is 166 shares * -3 (floor(2000/12) = 166).
             Assert.Equal(100000 - 498 + 35, combo.Equity.Last(), 3);
 
+            settings.SuiteCombinations[0].isRunningThisComboOwnAllocation = false;
+            Assert.Equal(40000, Assert.Single(RunSuite(settings).Systems).StartingEquity, 3);   // the combo's own percentages
+
             // One system (F5) at its own percent, and at 100 % (F9) through the run copy of SettingsManager.
             settings.SuiteCombinations.Clear();
             settings.Systems[1].RunOnlyThisSystem = true;
