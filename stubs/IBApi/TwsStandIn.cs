@@ -1,7 +1,7 @@
 // Stand-in for Interactive Brokers Trader Workstation (TWS) itself, which is not rebuilt: a small TCP server on
 // 127.0.0.1 speaking the line protocol of EClientSocket.cs. It keeps the orders it is given and the account's
 // positions, and answers with order status, open orders and positions from that state. A market order that is
-// transmitted and not "at the open" (Tif OPG) fills at once at its limit/aux price (0 when none) and moves the
+// transmitted, not "at the open" (Tif OPG) and not "good after" a time fills at once at its limit/aux price (0 when none) and moves the
 // position; every other order stays working until it is cancelled.
 using System;
 using System.Collections.Generic;
@@ -189,7 +189,7 @@ namespace IBApi
             orders.Add(order);
             if (!order.Transmit)
                 order.Status = "Inactive";
-            else if (order.OrderType == "MKT" && order.Tif != "OPG")
+            else if (order.OrderType == "MKT" && order.Tif != "OPG" && string.IsNullOrEmpty(order.GoodAfterTime))
             {
                 order.Status = "Filled";
                 order.Filled = order.Quantity;
