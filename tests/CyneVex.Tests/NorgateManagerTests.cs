@@ -7,6 +7,7 @@ using System.Linq;
 using System.Xml.Serialization;
 using CyneVex.backend;
 using CyneVex.Indicators;
+using CyneVex.Models;
 using EllaRel.DataAccess;
 using Xunit;
 
@@ -138,13 +139,16 @@ namespace CyneVex.Tests
         }
 
         [Fact]
-        public void PriceRead_BarsOfTheSymbolBetweenTheDates()
+        public void BacktestPriceRead_TheDatabaseBarsBetweenTheDates()
         {
-            DivData data = NorgateManager.AnalyzeStock("AAPL", Day(2024, 1, 2), Day(2024, 1, 4), AdjustmentType.CapitalSpecial);
+            var settings = new Settings();
+            settings.GlobalSettings.StartDate = Day(2024, 1, 2);
+            settings.GlobalSettings.EndDate = Day(2024, 1, 4);
+            var bars = new StockDataAccess().ReadStockData("AAPL", InstrumentType.Stock, settings, 0, "CapitalSpecial", true, false, null);
 
-            Assert.Equal(new[] { Day(2024, 1, 2), Day(2024, 1, 3), Day(2024, 1, 4) }, data.Bars.Select(b => b.recordDateTime));
-            Assert.Equal(new float[] { 16, 17, 18 }, data.Bars.Select(b => b.closePrice));
-            Assert.Equal(200000, data.Bars[0].volume);
+            Assert.Equal(new[] { Day(2024, 1, 2), Day(2024, 1, 3), Day(2024, 1, 4) }, bars.Select(b => b.recordDateTime));
+            Assert.Equal(new float[] { 16, 17, 18 }, bars.Select(b => b.closePrice));
+            Assert.Equal(200000, bars[0].volume);
             Assert.Null(NorgateManager.AnalyzeStock("HIDN", Day(2024, 1, 2), Day(2024, 1, 4), AdjustmentType.CapitalSpecial));
         }
 
