@@ -31,7 +31,7 @@ namespace CyneVex.backend
     /// </summary>
     public static class NorgateManager
     {
-        /// <summary>Database folder; null when the setting is missing, and then nothing loads.</summary>
+        /// <summary>Database folder; without it (no setting) the equity loads throw and nothing is read.</summary>
         public static string DatabaseFolder { get; set; } = ConfigurationManager.AppSettings["ellaRelDatabaseFolder"];
 
         public static ConcurrentDictionary<int, string> AllNonFutures_US { get; } = new ConcurrentDictionary<int, string>();
@@ -303,7 +303,7 @@ namespace CyneVex.backend
 
         private static void LoadAllEquities(Database database, ConcurrentDictionary<int, string> symbols)
         {
-            if (DatabaseFolder == null)
+            if (string.IsNullOrEmpty(DatabaseFolder))
                 throw new InvalidOperationException("No database folder: set appSettings ellaRelDatabaseFolder");
             symbols.Clear();
             DBBase db = Open(database);
@@ -329,7 +329,7 @@ namespace CyneVex.backend
         /// </summary>
         private static DBBase Open(Database database)
         {
-            if (DatabaseFolder == null) return null;
+            if (string.IsNullOrEmpty(DatabaseFolder)) return null;
             string folder = DatabaseFolder.EndsWith("/") || DatabaseFolder.EndsWith("\\") ? DatabaseFolder : DatabaseFolder + Path.DirectorySeparatorChar;
             lock (openDatabases)
             {
@@ -338,7 +338,7 @@ namespace CyneVex.backend
                 {
                     db = File.Exists(Path.Combine(folder, "core_" + database + ".ngdb")) ? new DBBase(folder, database) : null;
                     openDatabases[key] = db;
-                    if (Api.Database == null || database == Database.us) Api.Database = db ?? Api.Database;
+                    if (db != null && (Api.Database == null || database == Database.us)) Api.Database = db;
                 }
                 return db;
             }
