@@ -26,7 +26,7 @@ namespace CyneVex.backend
     /// Symbol dictionaries map asset id to symbol. The stock-set rules: a stock is a
     /// common/ordinary equity; it belongs to a year set when it has bars between the start and
     /// end dates with an average volume of at least the threshold, to the low-dollar (penny) set
-    /// when it closed under $1 on one of those bars, and to the IPO set when its first bar comes
+    /// when it closed under $1 (as traded) on one of those bars, and to the IPO set when its first bar comes
     /// after the start date. Sector rules use the GICS code of the asset (scheme 1).
     /// </summary>
     public static class NorgateManager
@@ -354,7 +354,7 @@ namespace CyneVex.backend
             }
         }
 
-        /// <summary>Bars of a common/ordinary stock, none for other assets.</summary>
+        /// <summary>Unadjusted bars (prices as traded) of a common/ordinary stock, none for other assets.</summary>
         private static List<RecOHLC> StockBars(AssetInfoEx aie, DateTime startDate, DateTime endDate)
         {
             if (aie == null) return new List<RecOHLC>();
@@ -363,7 +363,7 @@ namespace CyneVex.backend
             {
                 if (db.GetEquityType(aie.AssetId).Item2 != "Commmon/Ordinary") return new List<RecOHLC>();
             }
-            return Bars(aie, startDate, endDate, AdjustmentType.CapitalSpecial);
+            return Bars(aie, startDate, endDate, AdjustmentType.NotAdjusted);
         }
 
         private static List<(DateTime, DateTime)> Membership(AssetInfoEx aie, string indexName, DateTime startDate, DateTime endDate)
