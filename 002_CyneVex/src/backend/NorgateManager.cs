@@ -338,7 +338,7 @@ namespace CyneVex.backend
                 {
                     db = File.Exists(Path.Combine(folder, "core_" + database + ".ngdb")) ? new DBBase(folder, database) : null;
                     openDatabases[key] = db;
-                    if (db != null && (Api.Database == null || database == Database.us)) Api.Database = db;
+                    if (db != null && (Api.Db == null || database == Database.us)) Api.Db = db;
                 }
                 return db;
             }
