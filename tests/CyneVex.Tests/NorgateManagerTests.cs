@@ -18,16 +18,22 @@ namespace CyneVex.Tests
     /// database the test makes (EllaRel.Tests' approach: Cobra files through DBBase's journal and
     /// commit code, core_us.ngdb through SQLite) and the subscription mask set by the test.
     /// </summary>
-    public class NorgateManagerTests : IDisposable
+    public class NorgateManagerTests : IDisposable, IClassFixture<NorgateManagerTests.UsDatabase>
     {
-        static readonly Lazy<string> us = new Lazy<string>(CreateUs);
+        public class UsDatabase : IDisposable
+        {
+            public readonly string Folder = CreateUs();
+
+            public void Dispose() => Directory.Delete(Folder, true);
+        }
+
         static readonly DateTime Now = DateTime.Now;
         readonly string output = Path.Combine(Path.GetTempPath(), "sets-" + Guid.NewGuid().ToString("N")) + "/";
 
-        public NorgateManagerTests()
+        public NorgateManagerTests(UsDatabase us)
         {
             APIHelper.LastUpdate = 1 | (uint)APyFeature.ActiveStocks_us;
-            NorgateManager.DatabaseFolder = us.Value;
+            NorgateManager.DatabaseFolder = us.Folder;
             NorgateManager.LoadAllUSEquities();
         }
 
