@@ -143,7 +143,7 @@ namespace CyneVex.ImportExport
 
 		private void BtnMoveAll_Click(object sender, EventArgs e)
 		{
-			foreach (ListViewItem item in this.lvSystemsToSelect.Items)
+			foreach (ListViewItem item in this.lvSystemsToSelect.Items.Cast<ListViewItem>().ToList())
 			{
 				this.MoveToRightSide(item);
 			}
@@ -159,7 +159,7 @@ namespace CyneVex.ImportExport
 
 		private void BtnMoveBackAll_Click(object sender, EventArgs e)
 		{
-			foreach (ListViewItem item in this.lvSystemsToDelete.Items)
+			foreach (ListViewItem item in this.lvSystemsToDelete.Items.Cast<ListViewItem>().ToList())
 			{
 				this.MoveToLeftSide(item);
 			}

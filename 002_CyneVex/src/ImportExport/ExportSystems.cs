@@ -118,7 +118,7 @@ namespace CyneVex.ImportExport
 
 		private void BtnMoveAll_Click(object sender, EventArgs e)
 		{
-			foreach (ListViewItem item in this.lvSystemsToSelect.Items)
+			foreach (ListViewItem item in this.lvSystemsToSelect.Items.Cast<ListViewItem>().ToList())
 			{
 				this.MoveToRightSide(item);
 			}
@@ -134,7 +134,7 @@ namespace CyneVex.ImportExport
 
 		private void BtnMoveBackAll_Click(object sender, EventArgs e)
 		{
-			foreach (ListViewItem item in this.lvSystemsToImport.Items)
+			foreach (ListViewItem item in this.lvSystemsToImport.Items.Cast<ListViewItem>().ToList())
 			{
 				this.MoveToLeftSide(item);
 			}

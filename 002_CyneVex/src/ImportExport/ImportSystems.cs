@@ -104,7 +104,7 @@ namespace CyneVex.ImportExport
 
         private void btnMoveAll_Click(object sender, EventArgs e)
         {
-            foreach (ListViewItem item in lvSystemsToSelect.Items)
+            foreach (ListViewItem item in lvSystemsToSelect.Items.Cast<ListViewItem>().ToList())
             {
                 MoveToRightSide(item);
             }
@@ -120,7 +120,7 @@ namespace CyneVex.ImportExport
 
         private void btnMoveBackAll_Click(object sender, EventArgs e)
         {
-            foreach (ListViewItem item in lvSystemsToImport.Items)
+            foreach (ListViewItem item in lvSystemsToImport.Items.Cast<ListViewItem>().ToList())
             {
                 MoveToLeftSide(item);
             }

@@ -560,7 +560,7 @@ namespace CyneVex.ui
                 StockSettFilePath = System.IO.Path.Combine(SetsFolder, nextSelectedFile);
                 Initialize();
 
-                OnSetNameChange?.Invoke(Path.GetFileName(StockSettFilePath),  Path.GetFileName(nextSelectedFile));
+                OnSetNameChange?.Invoke(currentFile,  Path.GetFileName(nextSelectedFile));
             }
             catch (Exception ex)
             {
@@ -572,6 +572,8 @@ namespace CyneVex.ui
         private bool TryRenameStockSetIfChanged(string newName)
         {
             string oldName = Path.GetFileNameWithoutExtension(StockSettFilePath);
+            // The combo shows file names with ".set"; names are compared and made without it.
+            newName = Path.GetFileNameWithoutExtension(newName);
 
             // Returns without renaming when the name is empty or equals the current name ignoring
             // case.
@@ -580,7 +582,7 @@ namespace CyneVex.ui
                 return false;
 
             string correctedName = GetCorrectSetName(newName, SetsFolder);
-            string newPath = Path.Combine(SetsFolder, correctedName);
+            string newPath = Path.Combine(SetsFolder, correctedName + ".set");
 
             try
             {
