@@ -6,6 +6,7 @@ using System.Net;
 using System.Text;
 using CyneVex.Helpers;
 using CyneVex.Indicators;
+using CyneVex.Managers;
 using CyneVex.Models;
 using Newtonsoft.Json;
 
@@ -25,6 +26,9 @@ namespace CyneVex
         public static string Write(Suite suite, string folder)
         {
             Directory.CreateDirectory(folder);
+            // The suite file: the one the form handed over, else the last suite worked with.
+            string suitePath = suite.SuitePath ?? new SettingsManager().LoadLastWorkableSuite();
+            if (!string.IsNullOrEmpty(suitePath)) suite.SuitePath = Path.GetFullPath(suitePath);
             string suiteName = string.IsNullOrEmpty(suite.SuitePath) ? "Suite" : Path.GetFileNameWithoutExtension(suite.SuitePath);
             string baseName = suiteName + "_" + DateTime.Now.ToString("yyyyMMdd_HHmmss", inv);
             DateTime lastBar = suite.Dates.Count > 0 ? suite.Dates.Last() : DateTime.MinValue;
