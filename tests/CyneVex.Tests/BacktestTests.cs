@@ -318,6 +318,22 @@ namespace CyneVex.Tests
             Assert.Equal(new[] { "Suite", "S1" }, ui.ListViewTestResults.Items.Cast<ListViewItem>().Select(i => i.Text));
             Assert.Equal("Benchmark", ui.PlotViewFull.Model.Series[1].Title);
 
+            // Chart selectors: the suite alone or with each system; drawdown shown or hidden; correlation by combo.
+            Assert.Equal(4, ui.PlotViewFull.Model.Series.Count);   // suite, benchmark and both drawdowns
+            ui.ComShowHideDrawDown = new ComboBox { Text = "Hide" };
+            ui.ComShowHideBenchmarkDrawDown = new ComboBox { Text = "Show" };
+            ui.RenderResults(true, true, false, false);
+            Assert.Equal(new[] { "Suite", "Benchmark", "Benchmark drawdown %" }, ui.PlotViewFull.Model.Series.Select(x => x.Title));
+            ui.ComShowAllOrSomeExposures = new ComboBox { Text = "Suite" };
+            ui.RenderExposureCharts(false);
+            Assert.Single(ui.PlotTotalExposure.Model.Series);
+            ui.ComShowAllOrSomeExposures.Text = "All";
+            ui.RenderExposureCharts(false);
+            Assert.Equal(2, ui.PlotTotalExposure.Model.Series.Count);
+            ui.ComShowCorrelationBy = new ComboBox { Text = "Suite Combos" };
+            ui.RenderNonCorrelationMatrix(false);
+            Assert.Empty(ui.CorrelationMatrixLV.Items);   // no combo in this suite
+
             ui.FillTradesListView(true);
             Assert.Equal(4, ui.ListViewTrades.Items.Count);   // two trades, each with its debug row
             var first = ui.ListViewTrades.Items[0];

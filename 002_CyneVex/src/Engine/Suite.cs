@@ -193,7 +193,8 @@ public class Suite
             sda.ReadStockData(symbols[i], TypeOf(symbols[i]), SuiteSettings, MaxLookBack, NDUPriceConstruction, IsAllowEllaRel, IsUseNewIC, ResultFolder);
             onProgressChange?.Invoke(i + 1, symbols.Count);
         }
-        if (StockDataCacheDictionary != null) StockDataCacheDictionary[sda.DataHash] = sda.TestDataStruct;
+        // A load cut short by Cancel is not kept for later runs.
+        if (StockDataCacheDictionary != null && IsRunEnabled) StockDataCacheDictionary[sda.DataHash] = sda.TestDataStruct;
         var firsts = sda.TestDataStruct.Values.Where(b => b.Count > 0).Select(b => b[0].recordDateTime).ToList();
         sda.SmallestStartDate = firsts.Count > 0 ? firsts.Min() : sda.StartDate;
     }
