@@ -356,7 +356,12 @@ namespace CyneVex.Tests
             var form = new Form();
             form.Show();
             var ui = new UIHelper { ListViewLastOrders = new ListView(), MainForm = form };
-            var suite = RunSuite(settings, s => { s.IsGenerateOrders = true; s.IsExitAfterRun = true; s.UIHelperInstance = ui; ui.CurrentSuite = s; });
+            using (var smtp = new QXAutotrader.Tests.Orders.SmtpListener())
+            {
+                var mail = new CyneVex.Helpers.SendEmails { SmtpServer = "127.0.0.1", SmtpPort = smtp.Port, FromEmail = "cynevex@example.com", ToEmail = "trader@example.com" };
+                RunSuite(settings, s => { s.IsGenerateOrders = true; s.IsExitAfterRun = true; s.SendEmailsSettings = mail; s.UIHelperInstance = ui; ui.CurrentSuite = s; });
+                Assert.Contains("Subject: CyneVex orders: test_", Assert.Single(smtp.Messages));
+            }
             Assert.True(form.IsDisposed);
             var order = ui.ListViewLastOrders.Items.Cast<ListViewItem>().Single();
             Assert.Equal(new[] { "S1", "Long Exit", "833", "AAA" }, order.SubItems.Cast<ListViewItem.ListViewSubItem>().Take(4).Select(c => c.Text));

@@ -49,6 +49,7 @@ public class Suite
     [JsonIgnore] public IBApi.EReaderMonitorSignal signal { get; set; }
     [JsonIgnore] public IBApi.IBClient IBClientObject { get; set; }
     [JsonIgnore] public IsFormClosedClass isFormClosedClass { get; set; }
+    /// <summary>The form's e-mail settings (CyneVex.Helpers.SendEmails): the order files are mailed with them.</summary>
     [JsonIgnore] public object SendEmailsSettings { get; set; }
     /// <summary>The form's price cache: data hash -> bars by symbol.</summary>
     [JsonIgnore] public Dictionary<string, Dictionary<string, List<StockDataStruct>>> StockDataCacheDictionary { get; set; }
@@ -110,6 +111,10 @@ public class Suite
             {
                 string file = OrdersWriter.Write(this, Path.Combine(StockDataAccess.BaseFolder, "Orders"));
                 CyneVex.Helpers.Log.Instance.AddToLog("Orders written to " + file);
+                // The e-mail settings of the form, when they name a recipient, get the order files.
+                if (SendEmailsSettings is CyneVex.Helpers.SendEmails mail && !string.IsNullOrEmpty(mail.ToEmail))
+                    mail.SendEmailTo("CyneVex orders: " + Path.GetFileNameWithoutExtension(file), File.ReadAllText(file), true,
+                        new List<string> { file, Path.ChangeExtension(file, ".json") });
             }
             if (IsCompleted && SuiteSettings.GlobalSettings.IsSaveResultAfterRun)
                 SaveResults(Path.Combine(ResultFolder, "suiteResults"), this, UIHelperInstance.NextResultID ?? 0);
