@@ -275,7 +275,14 @@ namespace CyneVex.Tests
         [Fact]
         public void SaveAndLoadResults()
         {
-            var suite = RunSuite(MakeSettings(System(1)));
+            var settings = MakeSettings(System(1), System(2, 0, enabled: false));
+            settings.GlobalSettings.IsSaveResultAfterRun = settings.GlobalSettings.IsSaveSuiteConfigAfterRun = settings.GlobalSettings.IsSaveSystemSettingsAfterRun = true;
+            var suite = RunSuite(settings);
+            var saved = Directory.GetFiles(Path.Combine(folder, "Results")).Select(Path.GetFileName).ToList();
+            Assert.Equal(3, saved.Count);   // the result, the suite file and the one system run
+            Assert.Contains("suiteResults_0.json.gz", saved);
+            Assert.Contains(saved, f => f.StartsWith("S1_") && f.EndsWith(".json"));
+            Assert.Contains(saved, f => f.StartsWith("suite_") && f.EndsWith(".config"));
             string path = Suite.SaveResults(Path.Combine(suite.ResultFolder, "currentSuiteResults"), suite, 3);
             Assert.Equal(Path.Combine(folder, "Results", "currentSuiteResults_3.json.gz"), path);
             var loaded = Suite.ReadResults(path);
@@ -285,10 +292,10 @@ namespace CyneVex.Tests
             Assert.Same(loaded, loaded.UIHelperInstance.CurrentSuite);
 
             // Form1.8.cs: PopulateObject into a suite that already holds the run settings.
-            var populated = new Suite(null, null, null, null) { SuiteSettings = MakeSettings(System(1)) };
+            var populated = new Suite(null, null, null, null) { SuiteSettings = MakeSettings(System(1), System(2)) };
             JsonConvert.PopulateObject(Suite.ToJson(suite), populated);
             populated.JsonInitialize();
-            Assert.Single(populated.SuiteSettings.Systems);
+            Assert.Equal(2, populated.SuiteSettings.Systems.Count);
             Assert.Equal(2, populated.Systems[0].Trades.Count);
             Assert.Equal(suite.Equity.Last(), populated.Equity.Last());
         }

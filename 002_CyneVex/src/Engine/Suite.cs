@@ -116,8 +116,8 @@ public class Suite
                     mail.SendEmailTo("CyneVex orders: " + Path.GetFileNameWithoutExtension(file), File.ReadAllText(file), true,
                         new List<string> { file, Path.ChangeExtension(file, ".json") });
             }
-            if (IsCompleted && SuiteSettings.GlobalSettings.IsSaveResultAfterRun)
-                SaveResults(Path.Combine(ResultFolder, "suiteResults"), this, UIHelperInstance.NextResultID ?? 0);
+            if (IsCompleted)
+                SaveAfterRun();
         }
         catch (Exception ex)
         {
@@ -129,6 +129,28 @@ public class Suite
             UIHelperInstance.RunFinished();
         }
         if (IsExitAfterRun) UIHelperInstance.ExitApplication();
+    }
+
+    /// <summary>
+    /// The saving the settings ask for after a run, into ResultFolder: the result
+    /// (IsSaveResultAfterRun), the suite file (IsSaveSuiteConfigAfterRun) and the settings of each
+    /// system run (IsSaveSystemSettingsAfterRun, or the form's "save system settings" item).
+    /// </summary>
+    private void SaveAfterRun()
+    {
+        var global = SuiteSettings.GlobalSettings;
+        string stamp = RunDateTime.ToString("yyyyMMdd_HHmmss");
+        var manager = new CyneVex.Managers.SettingsManager();
+        if (global.IsSaveResultAfterRun)
+            SaveResults(Path.Combine(ResultFolder, "suiteResults"), this, UIHelperInstance.NextResultID ?? 0);
+        if (global.IsSaveSuiteConfigAfterRun)
+            manager.SaveSettings(Path.Combine(ResultFolder, "suite_" + stamp + ".config"), SuiteSettings);
+        if (global.IsSaveSystemSettingsAfterRun || UIHelperInstance.saveSystemSettings)
+        {
+            Directory.CreateDirectory(ResultFolder);
+            foreach (var system in SuiteSettings.Systems.Where(x => Systems.Any(r => r.SystemID == x.SystemID)))
+                manager.SaveSystemAsTemplate(system, Path.Combine(ResultFolder, system.SystemName + "_" + stamp + ".json"));
+        }
     }
 
     /// <summary>
