@@ -275,7 +275,14 @@ namespace CyneVex.Tests
         [Fact]
         public void SaveAndLoadResults()
         {
-            var suite = RunSuite(MakeSettings(System(1)));
+            var settings = MakeSettings(System(1), System(2, 0, enabled: false));
+            settings.GlobalSettings.IsSaveResultAfterRun = settings.GlobalSettings.IsSaveSuiteConfigAfterRun = settings.GlobalSettings.IsSaveSystemSettingsAfterRun = true;
+            var suite = RunSuite(settings);
+            var saved = Directory.GetFiles(Path.Combine(folder, "Results")).Select(Path.GetFileName).ToList();
+            Assert.Equal(3, saved.Count);   // the result, the suite file and the one system run
+            Assert.Contains("suiteResults_0.json.gz", saved);
+            Assert.Contains(saved, f => f.StartsWith("S1_") && f.EndsWith(".json"));
+            Assert.Contains(saved, f => f.StartsWith("suite_") && f.EndsWith(".config"));
             string path = Suite.SaveResults(Path.Combine(suite.ResultFolder, "currentSuiteResults"), suite, 3);
             Assert.Equal(Path.Combine(folder, "Results", "currentSuiteResults_3.json.gz"), path);
             var loaded = Suite.ReadResults(path);
@@ -285,10 +292,10 @@ namespace CyneVex.Tests
             Assert.Same(loaded, loaded.UIHelperInstance.CurrentSuite);
 
             // Form1.8.cs: PopulateObject into a suite that already holds the run settings.
-            var populated = new Suite(null, null, null, null) { SuiteSettings = MakeSettings(System(1)) };
+            var populated = new Suite(null, null, null, null) { SuiteSettings = MakeSettings(System(1), System(2)) };
             JsonConvert.PopulateObject(Suite.ToJson(suite), populated);
             populated.JsonInitialize();
-            Assert.Single(populated.SuiteSettings.Systems);
+            Assert.Equal(2, populated.SuiteSettings.Systems.Count);
             Assert.Equal(2, populated.Systems[0].Trades.Count);
             Assert.Equal(suite.Equity.Last(), populated.Equity.Last());
         }
@@ -318,6 +325,22 @@ namespace CyneVex.Tests
             Assert.Equal(new[] { "Suite", "S1" }, ui.ListViewTestResults.Items.Cast<ListViewItem>().Select(i => i.Text));
             Assert.Equal("Benchmark", ui.PlotViewFull.Model.Series[1].Title);
 
+            // Chart selectors: the suite alone or with each system; drawdown shown or hidden; correlation by combo.
+            Assert.Equal(4, ui.PlotViewFull.Model.Series.Count);   // suite, benchmark and both drawdowns
+            ui.ComShowHideDrawDown = new ComboBox { Text = "Hide" };
+            ui.ComShowHideBenchmarkDrawDown = new ComboBox { Text = "Show" };
+            ui.RenderResults(true, true, false, false);
+            Assert.Equal(new[] { "Suite", "Benchmark", "Benchmark drawdown %" }, ui.PlotViewFull.Model.Series.Select(x => x.Title));
+            ui.ComShowAllOrSomeExposures = new ComboBox { Text = "Suite" };
+            ui.RenderExposureCharts(false);
+            Assert.Single(ui.PlotTotalExposure.Model.Series);
+            ui.ComShowAllOrSomeExposures.Text = "All";
+            ui.RenderExposureCharts(false);
+            Assert.Equal(2, ui.PlotTotalExposure.Model.Series.Count);
+            ui.ComShowCorrelationBy = new ComboBox { Text = "Suite Combos" };
+            ui.RenderNonCorrelationMatrix(false);
+            Assert.Empty(ui.CorrelationMatrixLV.Items);   // no combo in this suite
+
             ui.FillTradesListView(true);
             Assert.Equal(4, ui.ListViewTrades.Items.Count);   // two trades, each with its debug row
             var first = ui.ListViewTrades.Items[0];
@@ -340,7 +363,12 @@ namespace CyneVex.Tests
             var form = new Form();
             form.Show();
             var ui = new UIHelper { ListViewLastOrders = new ListView(), MainForm = form };
-            var suite = RunSuite(settings, s => { s.IsGenerateOrders = true; s.IsExitAfterRun = true; s.UIHelperInstance = ui; ui.CurrentSuite = s; });
+            using (var smtp = new QXAutotrader.Tests.Orders.SmtpListener())
+            {
+                var mail = new CyneVex.Helpers.SendEmails { SmtpServer = "127.0.0.1", SmtpPort = smtp.Port, FromEmail = "cynevex@example.com", ToEmail = "trader@example.com" };
+                RunSuite(settings, s => { s.IsGenerateOrders = true; s.IsExitAfterRun = true; s.SendEmailsSettings = mail; s.UIHelperInstance = ui; ui.CurrentSuite = s; });
+                Assert.Contains("Subject: CyneVex orders: test_", Assert.Single(smtp.Messages));
+            }
             Assert.True(form.IsDisposed);
             var order = ui.ListViewLastOrders.Items.Cast<ListViewItem>().Single();
             Assert.Equal(new[] { "S1", "Long Exit", "833", "AAA" }, order.SubItems.Cast<ListViewItem.ListViewSubItem>().Take(4).Select(c => c.Text));

@@ -49,6 +49,7 @@ public class Suite
     [JsonIgnore] public IBApi.EReaderMonitorSignal signal { get; set; }
     [JsonIgnore] public IBApi.IBClient IBClientObject { get; set; }
     [JsonIgnore] public IsFormClosedClass isFormClosedClass { get; set; }
+    /// <summary>The form's e-mail settings (CyneVex.Helpers.SendEmails): the order files are mailed with them.</summary>
     [JsonIgnore] public object SendEmailsSettings { get; set; }
     /// <summary>The form's price cache: data hash -> bars by symbol.</summary>
     [JsonIgnore] public Dictionary<string, Dictionary<string, List<StockDataStruct>>> StockDataCacheDictionary { get; set; }
@@ -110,9 +111,13 @@ public class Suite
             {
                 string file = OrdersWriter.Write(this, Path.Combine(StockDataAccess.BaseFolder, "Orders"));
                 CyneVex.Helpers.Log.Instance.AddToLog("Orders written to " + file);
+                // The e-mail settings of the form, when they name a recipient, get the order files.
+                if (SendEmailsSettings is CyneVex.Helpers.SendEmails mail && !string.IsNullOrEmpty(mail.ToEmail))
+                    mail.SendEmailTo("CyneVex orders: " + Path.GetFileNameWithoutExtension(file), File.ReadAllText(file), true,
+                        new List<string> { file, Path.ChangeExtension(file, ".json") });
             }
-            if (IsCompleted && SuiteSettings.GlobalSettings.IsSaveResultAfterRun)
-                SaveResults(Path.Combine(ResultFolder, "suiteResults"), this, UIHelperInstance.NextResultID ?? 0);
+            if (IsCompleted)
+                SaveAfterRun();
         }
         catch (Exception ex)
         {
@@ -124,6 +129,28 @@ public class Suite
             UIHelperInstance.RunFinished();
         }
         if (IsExitAfterRun) UIHelperInstance.ExitApplication();
+    }
+
+    /// <summary>
+    /// The saving the settings ask for after a run, into ResultFolder: the result
+    /// (IsSaveResultAfterRun), the suite file (IsSaveSuiteConfigAfterRun) and the settings of each
+    /// system run (IsSaveSystemSettingsAfterRun, or the form's "save system settings" item).
+    /// </summary>
+    private void SaveAfterRun()
+    {
+        var global = SuiteSettings.GlobalSettings;
+        string stamp = RunDateTime.ToString("yyyyMMdd_HHmmss");
+        var manager = new CyneVex.Managers.SettingsManager();
+        if (global.IsSaveResultAfterRun)
+            SaveResults(Path.Combine(ResultFolder, "suiteResults"), this, UIHelperInstance.NextResultID ?? 0);
+        if (global.IsSaveSuiteConfigAfterRun)
+            manager.SaveSettings(Path.Combine(ResultFolder, "suite_" + stamp + ".config"), SuiteSettings);
+        if (global.IsSaveSystemSettingsAfterRun || UIHelperInstance.saveSystemSettings)
+        {
+            Directory.CreateDirectory(ResultFolder);
+            foreach (var system in SuiteSettings.Systems.Where(x => Systems.Any(r => r.SystemID == x.SystemID)))
+                manager.SaveSystemAsTemplate(system, Path.Combine(ResultFolder, system.SystemName + "_" + stamp + ".json"));
+        }
     }
 
     /// <summary>
@@ -193,7 +220,8 @@ public class Suite
             sda.ReadStockData(symbols[i], TypeOf(symbols[i]), SuiteSettings, MaxLookBack, NDUPriceConstruction, IsAllowEllaRel, IsUseNewIC, ResultFolder);
             onProgressChange?.Invoke(i + 1, symbols.Count);
         }
-        if (StockDataCacheDictionary != null) StockDataCacheDictionary[sda.DataHash] = sda.TestDataStruct;
+        // A load cut short by Cancel is not kept for later runs.
+        if (StockDataCacheDictionary != null && IsRunEnabled) StockDataCacheDictionary[sda.DataHash] = sda.TestDataStruct;
         var firsts = sda.TestDataStruct.Values.Where(b => b.Count > 0).Select(b => b[0].recordDateTime).ToList();
         sda.SmallestStartDate = firsts.Count > 0 ? firsts.Min() : sda.StartDate;
     }
