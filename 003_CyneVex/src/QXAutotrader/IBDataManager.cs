@@ -1,6 +1,7 @@
 using IBApi;
 using CyneVex.backend;
 using CyneVex.messages;
+using QXAutotrader.backend;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

@@ -6,6 +6,7 @@ using OxyPlot.Series;
 using CyneVex.backend;
 using CyneVex.Helpers;
 using QXAutotrader.Helpers;
+using QXAutotrader.backend;
 using System;
 using System.ComponentModel;
 using System.Diagnostics;
@@ -42,7 +43,7 @@ namespace QXAutotrader
             string decryptedPassword = QXAutotrader_net47.Helpers.EncryptionHelper.DecryptString(mainConfig.TraderWorkstationPassword);
 
             // Call the robust helper from indicator library
-            bool success = await BrireTec.Helpers.TwsLifecycleHelper.RestartAndLoginAsync(
+            bool success = await CyneVex.Helpers.TwsLifecycleHelper.RestartAndLoginAsync(
                 mainConfig.TraderWorkstationPath,
                 mainConfig.TraderWorkstationLogin,
                 decryptedPassword

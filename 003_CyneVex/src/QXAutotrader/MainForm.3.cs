@@ -30,7 +30,6 @@ using System.Web;
 using System.Windows.Forms;
 using System.Xml;
 using DataView = System.Data.DataView;
-using DateTimeExtensions = CyneVex.Helpers.DateTimeExtensions;
 using Debug = System.Diagnostics.Debug;
 using Font = System.Drawing.Font;
 using File = System.IO.File;

@@ -93,7 +93,7 @@ namespace QXAutotrader
 		/// Running, Failed and Waiting map to a grid status; for any other value the grid and log
 		/// are left alone.
 		/// </summary>
-		private void Scheduler_StatusChanged(TradingScheduler scheduler, TradingScheduler.Status schedulerStatus)
+		private void updateUIStatusBySchedulerConfigAndStatus(TradingScheduler scheduler, TradingScheduler.Status schedulerStatus)
 		{
 			// The grid row is looked up by config Id rather than kept on the scheduler, so the row
 			// is found again on every change.

@@ -3,6 +3,7 @@ using OxyPlot;
 using OxyPlot.Axes;
 using OxyPlot.Series;
 using CyneVex.backend;
+using QXAutotrader.backend;
 using QXAutotrader_net47.Helpers;
 using CyneVex.Helpers;
 using System;
@@ -576,7 +577,7 @@ namespace QXAutotrader
                     // (failed-reconnect notice). Without dismissing it, the user's "Reconnect" click
                     // lands on the Warning button instead of the real reconnect button, and the
                     // timeout-alarm guard sees an Active window (Warning) and never fires its click.
-                    warningAcked = BrireTec.Helpers.AppRespondChecker.AckTwsWarningByPid(twsPid);
+                    warningAcked = CyneVex.Helpers.AppRespondChecker.AckTwsWarningByPid(twsPid);
                     AddToLog(warningAcked
                         ? $"TWS startup: Warning/Message dialog acknowledged (PID {twsPid})."
                         : $"TWS startup: no Warning/Message dialog detected (PID {twsPid}).");

@@ -173,6 +173,11 @@ namespace QXAutotrader.backend
 		/// </summary>
 		public AggregateBarsCollection ReadClosePriceForCurrentDate(String symbol, DateTime startDate, DateTime endDate, BarType barType, int multiplier, WebClient webClient)
 		{
+			return ReadClosePriceForCurrentDate(symbol, startDate, endDate, barType, multiplier, true, webClient);
+		}
+
+		public AggregateBarsCollection ReadClosePriceForCurrentDate(String symbol, DateTime startDate, DateTime endDate, BarType barType, int multiplier, bool adjusted, WebClient webClient)
+		{
 			var currentStartDate = startDate.ToString("yyyy-MM-dd");
 			var currentEndDate = endDate.ToString("yyyy-MM-dd");
 			
@@ -190,7 +195,7 @@ namespace QXAutotrader.backend
 			}
 			
 
-			String fullUrl2 = polygonSnapshot_STOCK_AGGR_APIURL + "ticker/" + symbol + "/range/" + multiplier.ToString() + "/" + type + "/" + currentStartDate + "/" + currentEndDate + "?adjusted=true&sort=asc&apiKey=" + this.apiKey;
+			String fullUrl2 = polygonSnapshot_STOCK_AGGR_APIURL + "ticker/" + symbol + "/range/" + multiplier.ToString() + "/" + type + "/" + currentStartDate + "/" + currentEndDate + "?adjusted=" + (adjusted ? "true" : "false") + "&sort=asc&apiKey=" + this.apiKey;
 
 			try
 			{
@@ -247,7 +252,7 @@ namespace QXAutotrader.backend
 						for (int i = 0; i < aggregateBars.resultsCount; i++)
 						{
 							var data = aggregateBars.results[i];
-							var dtOffset = DateTimeOffset.FromUnixTimeMilliseconds(data.t);
+							var dtOffset = DateTimeOffset.FromUnixTimeMilliseconds((long)data.t);
 
 							TimeSpan easternOffset = DateTime.Now - DateTime.UtcNow;
 							TimeZoneInfo easternZone = TimeZoneInfo.FindSystemTimeZoneById("Eastern Standard Time");
@@ -349,7 +354,7 @@ namespace QXAutotrader.backend
 							// The historical bars use a fixed −5 h offset, so during daylight
 							// saving the bar times are an hour off from the MostRecentDataWins
 							// path.
-							var dtOffset = DateTimeOffset.FromUnixTimeMilliseconds(data.t).DateTime.AddHours(-5);
+							var dtOffset = DateTimeOffset.FromUnixTimeMilliseconds((long)data.t).DateTime.AddHours(-5);
 
 							if (lastDt < dtOffset)
 							{
@@ -501,6 +506,62 @@ namespace QXAutotrader.backend
 			}
 
 			return res.isCollected;
+		}
+	
+		private static String polygonWebsocketURL = "wss://socket.polygon.io/stocks";
+		private System.Net.WebSockets.ClientWebSocket socket;
+
+		/// <summary>
+		/// Raised for each message of the websocket: a WebSocketAggregate for each minute bar.
+		/// </summary>
+		public event EventHandler<object> onWebsocketMessage;
+
+		/// <summary>
+		/// Connects to Polygon.io's stocks websocket and authenticates with the API key; messages are
+		/// read in the background until the socket closes.
+		/// </summary>
+		public void Start()
+		{
+			socket = new System.Net.WebSockets.ClientWebSocket();
+			socket.ConnectAsync(new Uri(polygonWebsocketURL), System.Threading.CancellationToken.None).Wait();
+			SendSocket("{\"action\":\"auth\",\"params\":\"" + apiKey + "\"}");
+			System.Threading.Tasks.Task.Run(ReadSocket);
+		}
+
+		public void SubscribeAggregatesPerMinuteStock(String symbol)
+		{
+			SendSocket("{\"action\":\"subscribe\",\"params\":\"AM." + symbol + "\"}");
+		}
+
+		private void SendSocket(String message)
+		{
+			var bytes = new ArraySegment<byte>(System.Text.Encoding.UTF8.GetBytes(message));
+			socket.SendAsync(bytes, System.Net.WebSockets.WebSocketMessageType.Text, true, System.Threading.CancellationToken.None).Wait();
+		}
+
+		private async System.Threading.Tasks.Task ReadSocket()
+		{
+			var buffer = new byte[8192];
+			var message = new System.Text.StringBuilder();
+			while (socket.State == System.Net.WebSockets.WebSocketState.Open)
+			{
+				var received = await socket.ReceiveAsync(new ArraySegment<byte>(buffer), System.Threading.CancellationToken.None);
+				message.Append(System.Text.Encoding.UTF8.GetString(buffer, 0, received.Count));
+				if (!received.EndOfMessage)
+					continue;
+
+				using (JsonDocument document = JsonDocument.Parse(message.ToString()))
+				{
+					foreach (JsonElement item in document.RootElement.EnumerateArray())
+					{
+						if (item.TryGetProperty("ev", out JsonElement ev) && ev.GetString() == "AM")
+							onWebsocketMessage?.Invoke(this, JsonSerializer.Deserialize<WebSocketAggregate>(item.GetRawText()));
+						else
+							onWebsocketMessage?.Invoke(this, item.GetRawText());
+					}
+				}
+				message.Clear();
+			}
 		}
 	}
 }

@@ -17,6 +17,10 @@ namespace QXAutotrader_net47.Models
         const string defaultSuiteFolderPath = @"SavedSuites\";
 
         public DateTime LastOrdersListDateTime {  get; set; } = DateTime.MinValue;
+        /// <summary>
+        /// When the data behind the loaded orders was last updated (Norgate), shown once the orders are sent.
+        /// </summary>
+        public DateTimeOffset LastSuccessfulTimestampNorgateUpdate { get; set; }
         public static string GetLatestOrderFileForDate(string qxpath, string suiteName, DateTime selectedDate, bool returnJson = true)
         {
             // An empty string is returned for every failure case, so callers test with
