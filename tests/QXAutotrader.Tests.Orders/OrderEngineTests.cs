@@ -1,0 +1,97 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using CyneVex.Helpers;
+using CyneVex.Indicators;
+using CyneVex.Models;
+using IBApi;
+using QXAutotrader;
+using QXAutotrader_net47.Helpers;
+using Xunit;
+
+namespace QXAutotrader.Tests.Orders
+{
+    public class OrderEngineTests
+    {
+        /// <summary>
+        /// CyneVex's order file of one system (the layout of its orders writer) and the same orders as JSON.
+        /// </summary>
+        internal static SuiteLiveOrdersList WriteCyneVexOrders(string htmlPath)
+        {
+            File.WriteAllText(htmlPath, "<html><body><p>SuitePath: x</p><h1>System: S1</h1><h1>Orders</h1>"
+                + "<table><caption>Open positions</caption><tr><td>Long</td><td>5</td><td>IBM</td><td>0</td><td></td><td></td></tr></table>"
+                + "<table><caption>New orders</caption><tr><td>Long Entry</td><td>10</td><td>AAPL</td><td>100</td><td></td><td>Limit</td></tr>"
+                + "<tr><td>Long Entry</td><td>1</td><td>ES</td><td>0</td><td></td><td>On Open</td></tr></table>"
+                + "<p>Data has been updated through at least: 2026-12-17</p></body></html>");
+            return new SuiteLiveOrdersList
+            {
+                SuiteName = "x",
+                LiveOrders = { new LiveOrdersList { SystemName = "S1", Orders = {
+                    new CyneVex.Models.Order { Symbol = "AAPL", Quantity = 10, OrderDirection = Direction.Long, EntryOrderType = EntryOrderType.Limit, EntryPrice = 100, instrumentType = InstrumentType.Stock },
+                    new CyneVex.Models.Order { Symbol = "ES", Quantity = 1, OrderDirection = Direction.Long, EntryOrderType = EntryOrderType.OnMarket, instrumentType = InstrumentType.Future } },
+                    OpenPositions = { new CalcPosition { Symbol = "IBM", Type = "Long", Shares = 5 } } } }
+            };
+        }
+
+        private static OrderGeneratorEOD Engine(TwsStandIn tws)
+        {
+            var compare = new Compare();
+            return new OrderGeneratorEOD
+            {
+                IBHost = "127.0.0.1", IBPort = tws.Port, IBClientID = 3, IBAccount = tws.Account, IBAuthorizeLiveTrading = true, IBAutoTransmit = true,
+                IBAutoSubmitOrders = SumbitOrdersFor.Stocks, isAllowStoringPositions = true, _mainConfigName = "Test",
+                _generateCompareReport = (a, q) => compare.GenerateCompareReport(a, q)
+            };
+        }
+
+        [Fact]
+        public void StockOrdersAreSentAndTheComparedReportIsMailed()
+        {
+            string html = Path.Combine(Path.GetTempPath(), "h10-orders.html");
+            var orders = WriteCyneVexOrders(html);
+            using (var tws = new TwsStandIn(0))
+            using (var smtp = new SmtpListener())
+            {
+                tws.SetPosition("IBM", "STK", 5, 90);
+                var engine = Engine(tws);
+                engine.LastHTMLOrderFile = html;
+                engine.sendEmailsSettings = new SendEmails { SmtpServer = "127.0.0.1", SmtpPort = smtp.Port, ToEmail = "user@example.com" };
+                engine.RunOrders(orders, new IBClient(new EReaderMonitorSignal()), new EReaderMonitorSignal());
+                while (!engine.DoneSendingOrders)
+                    Thread.Sleep(50);
+
+                var sent = Assert.Single(tws.Orders);
+                Assert.Equal("AAPL BUY 10 LMT 100 Submitted S1", $"{sent.Symbol} {sent.Action} {sent.Quantity} {sent.OrderType} {sent.LmtPrice} {sent.Status} {sent.OrderRef}");
+                Assert.Single(smtp.Messages);
+                // Both symbols agree with CyneVex (green): the new AAPL order and the IBM position.
+                string mail = smtp.Messages[0].Replace("=\r\n", "").Replace("=3D", "=");
+                Assert.Contains("#008000", mail.Substring(mail.IndexOf("Symbol: AAPL") - 300, 300));
+                Assert.Contains("#008000", mail.Substring(mail.IndexOf("Symbol: IBM") - 300, 300));
+            }
+        }
+
+        [Fact]
+        public void AllPositionsAndOrdersAreClosed()
+        {
+            using (var tws = new TwsStandIn(0))
+            {
+                tws.SetPosition("MSFT", "STK", 50, 300);
+                tws.SetPosition("XOM", "STK", -20, 100);
+                var engine = Engine(tws);
+                var client = new IBClient(new EReaderMonitorSignal());
+                engine.RunOrders(WriteCyneVexOrders(Path.Combine(Path.GetTempPath(), "h10-close.html")), client, new EReaderMonitorSignal());
+                while (!engine.DoneSendingOrders)
+                    Thread.Sleep(50);
+
+                engine.CloseAllPositions(client, null);
+                Assert.Equal(0, tws.GetPosition("MSFT"));
+                Assert.Equal(0, tws.GetPosition("XOM"));
+                engine.CloseAllOrders(client, null);
+                Thread.Sleep(200);
+                Assert.DoesNotContain(tws.Orders, o => o.Status == "Submitted");
+            }
+        }
+    }
+}
