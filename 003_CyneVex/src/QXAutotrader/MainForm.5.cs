@@ -339,7 +339,7 @@ namespace QXAutotrader
                 lbOrderFileCreationDate.Text = "None";
                 qxOrders = null;
 
-                webBrowserObject.Navigate((Uri)null);
+                webBrowserObject.Navigate("about:blank");
             }
 
             SupportEnableCheckBoxes(mainConfig, mainConfig.enableDisableUI);

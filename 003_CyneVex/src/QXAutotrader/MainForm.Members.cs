@@ -33,7 +33,9 @@ namespace QXAutotrader
             mainPersistedDataConfig = MainPersistedData.LoadPersistedData(mainPersistedDataFilePath, mainConfig.Id);
 
             emailConfiguration = new EmailConfiguration();
-            updateHelper = new AutoUpdateHelper();
+            // Made on a pool thread: its constructor waits for the update check, whose continuation would
+            // otherwise wait for this thread's message loop, which is not running yet.
+            updateHelper = TaskManager.Run(() => new AutoUpdateHelper()).Result;
 
             Init();
         }

@@ -24,7 +24,7 @@ namespace QXAutotrader_net47.Helpers
     {
         private const string _registryKey = @"SOFTWARE\QX\Autotrader";
         private const string _registryValueName = "InstallPath";
-        private string updateServerPath { get; set; } = "https://updates.example/";
+        private string updateServerPath { get; set; } = System.Configuration.ConfigurationManager.AppSettings["updateServer"] ?? "https://updates.example/";
         private Version currentSoftwareVersion { get; set; }
         private Version lastUploadedVersion { get; set; }
         public Version GetCurrentSoftwareVersion()
@@ -48,7 +48,7 @@ namespace QXAutotrader_net47.Helpers
         public AutoUpdateHelper()
         {
             var _entryAssembly = Assembly.GetEntryAssembly();
-            var _fileVersionAttribute = _entryAssembly.GetCustomAttribute(typeof(AssemblyFileVersionAttribute));
+            var _fileVersionAttribute = _entryAssembly?.GetCustomAttribute(typeof(AssemblyFileVersionAttribute));
             var _installVersion = _entryAssembly?.GetCustomAttribute<AssemblyFileVersionAttribute>();
             if (_installVersion != null)
                 currentSoftwareVersion = Version.Parse(_installVersion.Version);

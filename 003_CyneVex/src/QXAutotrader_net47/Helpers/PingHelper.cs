@@ -33,7 +33,7 @@ namespace QXAutotrader_net47.Helpers
             }
         }
 
-        private static string baseUrl = "https://ping-service.example/";
+        private static string baseUrl = System.Configuration.ConfigurationManager.AppSettings["pingServer"] ?? "https://ping-service.example/";
 
 
         private static readonly HttpClient httpClient = new HttpClient

@@ -1,0 +1,222 @@
+using CyneVex.Indicators;
+using CyneVex.License;
+using Newtonsoft.Json.Linq;
+using QXAutotrader_net47.Helpers;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
+using System.Threading;
+using System.Windows.Forms;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace QXAutotrader.Tests
+{
+    /// <summary>
+    /// The jobs of QXAutotrader's window behind the licence gate. The licence state is set here, in test
+    /// code only: the licence manager is made without logging in.
+    /// </summary>
+    public class MainFormTests
+    {
+        private const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
+
+        private static string ConfigFile => Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "mainConfig.config");
+
+        private static void OpenLicenceGate()
+        {
+            Type manager = typeof(LicenseManagerQX);
+            manager.GetField("currentLicenseLevel", Any).SetValue(null, LicenseTypes.Quantum);
+            manager.GetField("allowAutotrader", Any).SetValue(null, true);
+            manager.GetField("expirationDate", Any).SetValue(null, DateTime.Today.AddYears(1));
+            manager.GetField("email", Any).SetValue(null, "user@example.com");
+            manager.GetField("instance", Any).SetValue(null, FormatterServices.GetUninitializedObject(manager));
+        }
+
+        /// <summary>
+        /// Runs the test on an STA thread with a new window on fresh files; dialogs the window opens are
+        /// answered with the given result.
+        /// </summary>
+        private static void WithForm(Action<MainForm> test, DialogResult answer = DialogResult.OK)
+        {
+            Exception failure = null;
+            var thread = new Thread(() =>
+            {
+                try
+                {
+                    OpenLicenceGate();
+                    File.Delete(ConfigFile);
+                    File.Delete(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "mainpersisteddata.dat"));
+                    MainPersistedData.mainPersistantConfigs = new List<MainPersistedData>();
+
+                    using (var form = new MainForm())
+                    using (var answering = new System.Windows.Forms.Timer { Interval = 200 })
+                    {
+                        answering.Tick += (s, e) =>
+                        {
+                            foreach (Form dialog in Application.OpenForms.Cast<Form>().Where(f => f != form && f.Modal).ToList())
+                                dialog.DialogResult = answer;
+                        };
+                        answering.Start();
+                        test(form);
+                    }
+                }
+                catch (Exception ex)
+                {
+                    failure = ex;
+                }
+            });
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            thread.Join();
+            if (failure != null)
+                throw new Exception(failure.ToString());
+        }
+
+        private static object Call(MainForm form, string method, params object[] args) =>
+            typeof(MainForm).GetMethods(Any).First(m => m.Name == method && m.GetParameters().Length == args.Length).Invoke(form, args);
+
+        private static T Get<T>(MainForm form, string member) =>
+            (T)(typeof(MainForm).GetField(member, Any)?.GetValue(form) ?? typeof(MainForm).GetProperty(member, Any).GetValue(form));
+
+        private static JArray SavedConfigs() => JArray.Parse(File.ReadAllText(ConfigFile));
+
+        [Fact]
+        public void ProfilesAreAddedCopiedSwitchedAndDeleted()
+        {
+            WithForm(form =>
+            {
+                var grid = Get<DataGridView>(form, "dgMainConfigSelector");
+                Assert.Single(MainConfig.mainConfigs);
+
+                Call(form, "AddConfig");
+                Assert.Equal(2, grid.Rows.Count);
+                Assert.Equal("Config 2", Get<MainConfig>(form, "mainConfig").Name);
+
+                Call(form, "CopyConfig", 1);
+                MainConfig copy = Get<MainConfig>(form, "mainConfig");
+                Assert.Equal("Config 2 Copy", copy.Name);
+                Assert.Equal(3, SavedConfigs().Count);
+                Assert.Equal(copy.Id, MainPersistedData.GetMainPersistedConfigById(copy.Id).Id);
+
+                grid.Rows[0].Selected = true;
+                Assert.Equal("Config 1", Get<MainConfig>(form, "mainConfig").Name);
+                Assert.Equal("Config 1", Get<TextBox>(form, "textConfigName").Text);
+
+                Call(form, "DeleteConfig", 2);
+                Assert.Equal(new[] { "Config 1", "Config 2" }, SavedConfigs().Select(c => (string)c["Name"]));
+                Assert.Null(MainPersistedData.GetMainPersistedConfigById(copy.Id));
+            }, DialogResult.Yes);
+        }
+
+        [Fact]
+        public void SettingsAreSavedWithTheTwsPasswordEncrypted()
+        {
+            WithForm(form =>
+            {
+                Get<TextBox>(form, "textConfigName").Text = "Main";
+                Get<TextBox>(form, "textIBClientPort").Text = "7500";
+                Get<TextBox>(form, "textTraderWorkstationPassword").Text = "s3cret";
+                Get<ComboBox>(form, "comIBAutoSubmitOrders").Text = "Stocks Only";
+
+                Call(form, "btnSaveSettings_Click", null, null, false);
+
+                JToken saved = SavedConfigs()[0];
+                Assert.Equal("Main", (string)saved["Name"]);
+                Assert.Equal(7500, (int)saved["IBClientPort"]);
+                Assert.Equal((int)SumbitOrdersFor.Stocks, (int)saved["AutoSubitOrdersFor"]);
+                Assert.NotEqual("s3cret", (string)saved["TraderWorkstationPassword"]);
+                Assert.Equal("s3cret", EncryptionHelper.DecryptString((string)saved["TraderWorkstationPassword"]));
+            });
+        }
+
+        [Fact]
+        public void InvalidSettingsAreNotTaken()
+        {
+            WithForm(form =>
+            {
+                Get<TextBox>(form, "textIBClientPort").Text = "port";
+                Get<TextBox>(form, "textConfigName").Text = "bad/name";
+
+                Call(form, "btnSaveSettings_Click", null, null, false);
+
+                MainConfig config = Get<MainConfig>(form, "mainConfig");
+                Assert.Equal(7497, config.IBClientPort);
+                Assert.Equal("Config 1", config.Name);
+                Assert.Equal(2, Get<List<Control>>(form, "controlsErrorValidation").Count);
+            });
+        }
+
+        [Fact]
+        public void SchedulerSettingsAreSavedAndResetClearsTheSchedule()
+        {
+            WithForm(form =>
+            {
+                Get<CheckBox>(form, "chEnableScheduler").Checked = true;
+                Get<TextBox>(form, "textQXStartTime").Text = "14:30";
+                Get<CheckBox>(form, "chSchedulerStartQXandGenerateOrders").Checked = true;
+
+                Call(form, "btnSaveSettings_Click", null, null, false);
+
+                MainConfig config = Get<MainConfig>(form, "mainConfig");
+                MainPersistedData persisted = MainPersistedData.GetMainPersistedConfigById(config.Id);
+                Assert.True(config.AllowRunScheduler);
+                Assert.Equal(new TimeSpan(14, 30, 0), config.QXStartTime.TimeOfDay);
+                Assert.True(config.Task1SchedulerRunQX);
+                Assert.True(persisted.TasksStatuses[0].Scheduled);
+                Assert.False(persisted.TasksStatuses[1].Scheduled);
+
+                // Reset with the scheduler off, so that its loop does not plan the profile again meanwhile
+                Get<CheckBox>(form, "chEnableScheduler").Checked = false;
+                config.ScheduledQueue.Add(new TradingScheduler.ScheduledRun { Time = DateTime.Now.AddHours(1) });
+                persisted.retryErrorCountScheduler = 3;
+                persisted.nextRunTime = DateTime.Now.AddHours(1);
+                persisted.TasksStatuses[0].LastSuccessfulRunDate = DateTime.Today;
+
+                Call(form, "btnResetScheduler_Click", null, null);
+
+                Assert.Empty(config.ScheduledQueue);
+                Assert.Equal(0, persisted.retryErrorCountScheduler);
+                Assert.Equal(DateTime.MinValue, persisted.nextRunTime);
+                Assert.Equal(DateTime.MinValue, persisted.TasksStatuses[0].LastSuccessfulRunDate);
+                Assert.False(SavedConfigs()[0]["AllowRunScheduler"].Value<bool>());
+            });
+        }
+
+        [Fact]
+        public void EmailConfigurationIsHandedToTheOrderSender()
+        {
+            WithForm(form =>
+            {
+                Call(form, "configureEmailSettingsToolStripMenuItem_Click", null, EventArgs.Empty);
+
+                var emailConfiguration = Get<CyneVex.Helpers.EmailConfiguration>(form, "emailConfiguration");
+                Assert.Equal(DialogResult.OK, emailConfiguration.DialogResult);
+                Assert.Same(emailConfiguration.SendEmailsSettings, Get<OrderGeneratorEOD>(form, "OrderGeneratorEOD").sendEmailsSettings);
+            });
+        }
+
+        [Fact]
+        public void EachProfileLogsIntoItsOwnTab()
+        {
+            WithForm(form =>
+            {
+                Call(form, "AddConfig");
+                var tabs = Get<TabControl>(form, "tabControlUserLog");
+                Assert.Equal(new[] { "[ Config 1 ] Log", "[ Config 2 ] Log", "Debug" }, tabs.TabPages.Cast<TabPage>().Select(t => t.Text));
+
+                form.AddToLog("order sent", "Config 2");
+                form.AddToLog("general message");
+                Assert.Contains("order sent", tabs.TabPages[1].Controls[0].Text);
+                Assert.DoesNotContain("order sent", tabs.TabPages[0].Controls[0].Text);
+                Assert.Contains("general message", Get<TextBox>(form, "textEODSchedulerLogging1").Text);
+
+                Call(form, "DeleteConfig", 1);
+                Assert.Equal(2, tabs.TabPages.Count);
+            }, DialogResult.Yes);
+        }
+    }
+}
