@@ -5,6 +5,7 @@ using OxyPlot.Axes;
 using OxyPlot.Series;
 using OxyPlot.WindowsForms;
 using CyneVex.Helpers;
+using CyneVex.Managers;
 using QXAutotrader.Helpers;
 using QXAutotrader_net47.Helpers;
 using System;

@@ -7,6 +7,7 @@ using CyneVex.backend;
 using CyneVex.Indicators;
 using CyneVex.Models;
 
+using NLog.LayoutRenderers.Wrappers;
 using System.Drawing.Imaging;
 using IBApi;
 using System.Net.Http.Headers;
