@@ -40,7 +40,7 @@ namespace QXAutotrader.Tests
         /// Runs the test on an STA thread with a new window on fresh files; dialogs the window opens are
         /// answered with the given result.
         /// </summary>
-        private static void WithForm(Action<MainForm> test, DialogResult answer = DialogResult.OK)
+        private static void WithForm(Action<MainForm> test, DialogResult answer = DialogResult.OK, Action<Form> answerDialog = null)
         {
             Exception failure = null;
             var thread = new Thread(() =>
@@ -58,7 +58,12 @@ namespace QXAutotrader.Tests
                         answering.Tick += (s, e) =>
                         {
                             foreach (Form dialog in Application.OpenForms.Cast<Form>().Where(f => f != form && f.Modal).ToList())
-                                dialog.DialogResult = answer;
+                            {
+                                if (answerDialog != null)
+                                    answerDialog(dialog);
+                                else
+                                    dialog.DialogResult = answer;
+                            }
                         };
                         answering.Start();
                         test(form);
@@ -187,15 +192,23 @@ namespace QXAutotrader.Tests
         }
 
         [Fact]
-        public void EmailConfigurationIsHandedToTheOrderSender()
+        public void EmailConfigurationIsSavedAndHandedToTheOrderSender()
         {
+            File.Delete(CyneVex.Helpers.EmailConfiguration.SettingsFile);
             WithForm(form =>
             {
                 Call(form, "configureEmailSettingsToolStripMenuItem_Click", null, EventArgs.Empty);
 
                 var emailConfiguration = Get<CyneVex.Helpers.EmailConfiguration>(form, "emailConfiguration");
-                Assert.Equal(DialogResult.OK, emailConfiguration.DialogResult);
+                Assert.Equal("alerts@example.com", emailConfiguration.SendEmailsSettings.ToEmail);
+                Assert.Equal(2525, emailConfiguration.SendEmailsSettings.SmtpPort);
                 Assert.Same(emailConfiguration.SendEmailsSettings, Get<OrderGeneratorEOD>(form, "OrderGeneratorEOD").sendEmailsSettings);
+                Assert.Contains("alerts@example.com", File.ReadAllText(CyneVex.Helpers.EmailConfiguration.SettingsFile));
+            }, answerDialog: dialog =>
+            {
+                dialog.Controls.Find("textSmtpPort", true)[0].Text = "2525";
+                dialog.Controls.Find("textToEmail", true)[0].Text = "alerts@example.com";
+                ((Button)dialog.Controls.Find("btnOK", true)[0]).PerformClick();
             });
         }
 

@@ -267,13 +267,14 @@ namespace QXAutotrader
 
         private void editFuturesMetaDataToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            // The futures metadata lives beside CyneVex (MetaData\*.csv); CyneVex edits it.
+            // The futures metadata lives beside CyneVex (MetaData\*.csv), edited with CyneVex's editor.
             using (OpenFileDialog dlg = new OpenFileDialog())
             {
                 dlg.InitialDirectory = Path.Combine(Path.GetDirectoryName(mainConfig.QXPath) ?? "", "MetaData");
                 dlg.Filter = "CSV files (*.csv)|*.csv|All files (*.*)|*.*";
+                dlg.Title = "Select FuturesMeta file";
                 if (dlg.ShowDialog(this) == DialogResult.OK)
-                    Process.Start(dlg.FileName);
+                    new BrireTec.ui.FuturesMetaDataManager(dlg.FileName, false).Show();
             }
         }
 
