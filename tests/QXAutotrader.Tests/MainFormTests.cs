@@ -176,6 +176,8 @@ namespace QXAutotrader.Tests
 
                 // Reset with the scheduler off, so that its loop does not plan the profile again meanwhile
                 Get<CheckBox>(form, "chEnableScheduler").Checked = false;
+                lock (MainConfig.mainConfigs)
+                    config.AllowRunScheduler = false;
                 config.ScheduledQueue.Add(new TradingScheduler.ScheduledRun { Time = DateTime.Now.AddHours(1) });
                 persisted.retryErrorCountScheduler = 3;
                 persisted.nextRunTime = DateTime.Now.AddHours(1);
