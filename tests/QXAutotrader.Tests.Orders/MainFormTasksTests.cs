@@ -1,0 +1,257 @@
+using CyneVex.Helpers;
+using CyneVex.Indicators;
+using CyneVex.License;
+using IBApi;
+using Newtonsoft.Json;
+using QXAutotrader_net47.Helpers;
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace QXAutotrader.Tests.Orders
+{
+    /// <summary>
+    /// The task pipeline of QXAutotrader's window behind the licence gate (the licence state is set here, in
+    /// test code only), with a CyneVex stand-in script, the TWS stand-in and a local SMTP listener.
+    /// </summary>
+    public class MainFormTasksTests
+    {
+        private const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
+
+        private static void OpenLicenceGate()
+        {
+            Type manager = typeof(LicenseManagerQX);
+            manager.GetField("currentLicenseLevel", Any).SetValue(null, LicenseTypes.Quantum);
+            manager.GetField("allowAutotrader", Any).SetValue(null, true);
+            manager.GetField("allowRetrievePositionsInfo", Any).SetValue(null, true);
+            manager.GetField("expirationDate", Any).SetValue(null, DateTime.Today.AddYears(1));
+            manager.GetField("email", Any).SetValue(null, "user@example.com");
+            manager.GetField("instance", Any).SetValue(null, FormatterServices.GetUninitializedObject(manager));
+        }
+
+        private static object Call(MainForm form, string method, params object[] args) =>
+            typeof(MainForm).GetMethods(Any).First(m => m.Name == method && m.GetParameters().Length == args.Length).Invoke(form, args);
+
+        private static T Get<T>(MainForm form, string member) =>
+            (T)(typeof(MainForm).GetField(member, Any)?.GetValue(form) ?? typeof(MainForm).GetProperty(member, Any).GetValue(form));
+
+        /// <summary>
+        /// Keeps the window's thread answering while work started elsewhere runs.
+        /// </summary>
+        private static void PumpUntil(Func<bool> done, int seconds = 60)
+        {
+            var until = DateTime.Now.AddSeconds(seconds);
+            while (!done() && DateTime.Now < until)
+            {
+                Application.DoEvents();
+                Thread.Sleep(20);
+            }
+            Assert.True(done(), "timed out");
+        }
+
+        private static void PumpWhile(Action work) 
+        {
+            var task = Task.Run(work);
+            PumpUntil(() => task.IsCompleted);
+            task.GetAwaiter().GetResult();
+        }
+
+        /// <summary>
+        /// A window whose profile starts the CyneVex stand-in of <paramref name="folder"/> (a script that records
+        /// its command line and writes the order file of the suite it is given, after <paramref name="delay"/>
+        /// seconds) and sends to the TWS stand-in.
+        /// </summary>
+        private static void WithForm(Action<MainForm, TwsStandIn, string> test, int delay = 0)
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "h10-cynevex-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            OrderEngineTests.WriteCyneVexOrders(Path.Combine(folder, "body.html"));
+            File.WriteAllText(Path.Combine(folder, "orders.json"), JsonConvert.SerializeObject(OrderEngineTests.WriteCyneVexOrders(Path.Combine(folder, "body.html"))));
+            string exe = Path.Combine(folder, "CyneVex.exe");
+            File.WriteAllText(exe, "#!/bin/sh\nd=$(dirname \"$0\")\nprintf '%s|' \"$@\" > \"$d/args.txt\"\nsleep " + delay + "\nmkdir -p \"$d/Orders\"\n"
+                + "printf '<p>SuitePath: %s</p>\\n' \"$2\" > \"$d/Orders/Alpha_1.html\"\ncat \"$d/body.html\" >> \"$d/Orders/Alpha_1.html\"\ncp \"$d/orders.json\" \"$d/Orders/Alpha_1.json\"\n");
+            Process.Start("chmod", "+x \"" + exe + "\"").WaitForExit();
+
+            Exception failure = null;
+            var thread = new Thread(() =>
+            {
+                try
+                {
+                    OpenLicenceGate();
+                    File.Delete(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "mainConfig.config"));
+                    File.Delete(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "mainpersisteddata.dat"));
+                    MainPersistedData.mainPersistantConfigs = new List<MainPersistedData>();
+                    File.AppendAllText("/tmp/h10prog.txt", "start\n");
+                    using (var tws = new TwsStandIn(0))
+                    using (var form = new MainForm())
+                    using (var answering = new System.Windows.Forms.Timer { Interval = 200 })
+                    {
+                        File.AppendAllText("/tmp/h10prog.txt", "form\n");
+                        answering.Tick += (s, e) =>
+                        {
+                            foreach (Form dialog in Application.OpenForms.Cast<Form>().Where(f => f != form && f.Modal).ToList())
+                                dialog.DialogResult = DialogResult.OK;
+                        };
+                        answering.Start();
+                        form.Show();
+                        File.AppendAllText("/tmp/h10prog.txt", "shown\n");
+                        MainConfig config = form.mainConfig;
+                        config.QXPath = exe;
+                        config.QXSuiteToRun = "Alpha";
+                        config.IBIP = "127.0.0.1";
+                        config.IBClientPort = tws.Port;
+                        config.IBAccount = tws.Account;
+                        config.AutoSubitOrdersFor = SumbitOrdersFor.Stocks;
+                        config.AutoTransmitOrders = true;
+                        config.AllowTWSToRestart = false;
+                        form.InitForm();
+                        File.AppendAllText("/tmp/h10prog.txt", "init\n");
+                        test(form, tws, folder);
+                        File.AppendAllText("/tmp/h10prog.txt", "tested\n");
+                    }
+                }
+                catch (Exception ex)
+                {
+                    failure = ex;
+                }
+            });
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            thread.Join();
+            if (failure != null)
+                throw new Exception(failure.ToString());
+        }
+
+        private static MainPersistedData Persisted(MainForm form) => MainPersistedData.GetMainPersistedConfigById(form.mainConfig.Id);
+
+        [Fact]
+        public void Task1StartsCyneVexForTheSuiteInOrdersMode()
+        {
+            WithForm((form, tws, folder) =>
+            {
+                Call(form, "btnRunQXandGenerateOrders_Click", null, null);
+
+                string suite = Path.Combine(folder, @"SavedSuites\", "Alpha.config");
+                Assert.Equal($"--suite|{suite}|--orders|--exit|--quiet|", File.ReadAllText(Path.Combine(folder, "args.txt")));
+                Assert.True(Persisted(form).TasksStatuses[0].IsCompleted && !Persisted(form).TasksStatuses[0].IsError);
+                Assert.EndsWith("Alpha_1.html", form.mainConfig.lastGeneratedOrderFile);
+            });
+        }
+
+        [Fact]
+        public void LastOrdersAreLoadedOnlyForTheProfilesSuite()
+        {
+            WithForm((form, tws, folder) =>
+            {
+                Call(form, "btnRunQXandGenerateOrders_Click", null, null);
+                form.mainConfig.CheckForSuiteNameOnLoadingOrders = true;
+                form.mainConfig.QXSuiteToRun = Path.Combine(folder, "SavedSuites", "Alpha.config");
+                Call(form, "btnLoadLastQXOrders_Click", null, null, false);
+                Assert.Null(Get<object>(form, "qxOrders"));
+                Assert.Contains("not of 'Alpha'", form.mainConfig.failedRunning);
+
+                form.mainConfig.ResetFailedRunnig();
+                form.mainConfig.QXSuiteToRun = "Alpha";
+                form.mainConfig.CheckForSuiteNameOnLoadingOrders = false;
+                Call(form, "btnLoadLastQXOrders_Click", null, null, false);
+                var orders = Get<QXAutotrader_net47.Models.QXOrders>(form, "qxOrders");
+                Assert.Equal(new DateTime(2026, 12, 17), orders.LastOrdersListDateTime);
+                Assert.Equal("Alpha_1.html", Get<Label>(form, "lbLastOrdersFileLoaded").Text);
+            });
+        }
+
+        [Fact]
+        public void RunAllGeneratesLoadsAndSendsTheStockOrdersToTws()
+        {
+            WithForm((form, tws, folder) =>
+            {
+                Persisted(form).TasksStatuses[0].IsSelected = true;
+                Persisted(form).TasksStatuses[1].IsSelected = true;
+
+                PumpWhile(() => ((Task)Call(form, "ProcessRunAllButton", form.mainConfig.Id, false)).Wait());
+
+                var sent = Assert.Single(tws.Orders);
+                Assert.Equal("AAPL BUY 10 LMT", $"{sent.Symbol} {sent.Action} {sent.Quantity} {sent.OrderType}");
+                Assert.True(File.Exists(Path.Combine(folder, "args.txt")));
+                Assert.True(Persisted(form).TasksStatuses[1].IsCompleted && !Persisted(form).TasksStatuses[1].IsError);
+                Assert.Equal("Completed", form.mainConfig.runStatusRunning);
+            });
+        }
+
+        [Fact]
+        public void CancelStopsCyneVexAndSendsNothing()
+        {
+            WithForm((form, tws, folder) =>
+            {
+                Persisted(form).TasksStatuses[0].IsSelected = true;
+                Persisted(form).TasksStatuses[1].IsSelected = true;
+                var run = Task.Run(() => ((Task)Call(form, "ProcessRunAllButton", form.mainConfig.Id, false)).Wait());
+                PumpUntil(() => File.Exists(Path.Combine(folder, "args.txt")));
+
+                Call(form, "btnCancelCompleting_Click", null, null);
+                PumpUntil(() => run.IsCompleted, 20);
+
+                Assert.False(Directory.Exists(Path.Combine(folder, "Orders")));
+                Assert.Empty(tws.Orders);
+                Assert.Equal("Cancelled", form.mainConfig.runStatusRunning);
+            }, delay: 30);
+        }
+
+        [Fact]
+        public void TheSchedulerRunsTheProfileAtItsTime()
+        {
+            WithForm((form, tws, folder) =>
+            {
+                MainPersistedData persisted = Persisted(form);
+                persisted.TasksStatuses[0].Scheduled = true;
+                persisted.TasksStatuses[1].Scheduled = true;
+                form.mainConfig.ScheduledQueue.Add(new TradingScheduler.ScheduledRun { Time = DateTime.Now.AddSeconds(3) });
+                form.mainConfig.AllowRunScheduler = true;
+
+                PumpUntil(() => tws.Orders.Count > 0 && !form.mainConfig.isRunAllTaskRunning, 90);
+                form.mainConfig.AllowRunScheduler = false;
+
+                Assert.Equal("AAPL", Assert.Single(tws.Orders).Symbol);
+            });
+        }
+
+        [Fact]
+        public void AllPositionsAndOrdersAreClosedFromTheMenu()
+        {
+            WithForm((form, tws, folder) =>
+            {
+                tws.SetPosition("MSFT", "STK", 50, 300);
+                Call(form, "closeAllOpenIBPositionsToolStripMenuItem_Click", null, EventArgs.Empty);
+                PumpUntil(() => tws.GetPosition("MSFT") == 0);
+                Assert.Equal("SELL 50 MKT Filled", $"{tws.Orders[0].Action} {tws.Orders[0].Quantity} {tws.Orders[0].OrderType} {tws.Orders[0].Status}");
+            });
+        }
+
+        [Fact]
+        public void OrdersAndLogsAreMailed()
+        {
+            WithForm((form, tws, folder) =>
+            {
+                using (var smtp = new SmtpListener())
+                {
+                    var mail = Get<EmailConfiguration>(form, "emailConfiguration").SendEmailsSettings;
+                    mail.SmtpServer = "127.0.0.1";
+                    mail.SmtpPort = smtp.Port;
+                    mail.ToEmail = "user@example.com";
+                    Call(form, "mailLogs", false);
+                    Assert.Contains("files.zip", Assert.Single(smtp.Messages));
+                }
+            });
+        }
+    }
+}
