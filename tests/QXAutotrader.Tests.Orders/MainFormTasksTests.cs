@@ -91,12 +91,10 @@ namespace QXAutotrader.Tests.Orders
                     File.Delete(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "mainConfig.config"));
                     File.Delete(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "mainpersisteddata.dat"));
                     MainPersistedData.mainPersistantConfigs = new List<MainPersistedData>();
-                    File.AppendAllText("/tmp/h10prog.txt", "start\n");
                     using (var tws = new TwsStandIn(0))
                     using (var form = new MainForm())
                     using (var answering = new System.Windows.Forms.Timer { Interval = 200 })
                     {
-                        File.AppendAllText("/tmp/h10prog.txt", "form\n");
                         answering.Tick += (s, e) =>
                         {
                             foreach (Form dialog in Application.OpenForms.Cast<Form>().Where(f => f != form && f.Modal).ToList())
@@ -104,7 +102,6 @@ namespace QXAutotrader.Tests.Orders
                         };
                         answering.Start();
                         form.Show();
-                        File.AppendAllText("/tmp/h10prog.txt", "shown\n");
                         MainConfig config = form.mainConfig;
                         config.QXPath = exe;
                         config.QXSuiteToRun = "Alpha";
@@ -115,9 +112,7 @@ namespace QXAutotrader.Tests.Orders
                         config.AutoTransmitOrders = true;
                         config.AllowTWSToRestart = false;
                         form.InitForm();
-                        File.AppendAllText("/tmp/h10prog.txt", "init\n");
                         test(form, tws, folder);
-                        File.AppendAllText("/tmp/h10prog.txt", "tested\n");
                     }
                 }
                 catch (Exception ex)
