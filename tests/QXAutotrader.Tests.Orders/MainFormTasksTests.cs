@@ -112,6 +112,7 @@ namespace QXAutotrader.Tests.Orders
                         config.AutoTransmitOrders = true;
                         config.AllowTWSToRestart = false;
                         form.InitForm();
+                        Call(form, "UpdateTasksStateBasedOnPaths", MainPersistedData.GetMainPersistedConfigById(config.Id), config);
                         test(form, tws, folder);
                     }
                 }
