@@ -42,8 +42,11 @@ namespace QXAutotrader.Tests.Orders
         private static object Call(MainForm form, string method, params object[] args) =>
             typeof(MainForm).GetMethods(Any).First(m => m.Name == method && m.GetParameters().Length == args.Length).Invoke(form, args);
 
-        private static T Get<T>(MainForm form, string member) =>
-            (T)(typeof(MainForm).GetField(member, Any)?.GetValue(form) ?? typeof(MainForm).GetProperty(member, Any).GetValue(form));
+        private static T Get<T>(MainForm form, string member)
+        {
+            FieldInfo field = typeof(MainForm).GetField(member, Any);
+            return (T)(field != null ? field.GetValue(form) : typeof(MainForm).GetProperty(member, Any).GetValue(form));
+        }
 
         /// <summary>
         /// Keeps the window's thread answering while work started elsewhere runs.
@@ -91,6 +94,10 @@ namespace QXAutotrader.Tests.Orders
                     File.Delete(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "mainConfig.config"));
                     File.Delete(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "mainpersisteddata.dat"));
                     MainPersistedData.mainPersistantConfigs = new List<MainPersistedData>();
+                    // One scheduler serves the process: it forgets the windows of earlier tests.
+                    typeof(TradingScheduler).GetField("onStatusChange", Any).SetValue(TradingScheduler.Instance, null);
+                    if (TradingScheduler.Instance.schedulerTask?.IsCompleted == true)
+                        TradingScheduler.Instance.schedulerTask = null;
                     using (var tws = new TwsStandIn(0))
                     using (var form = new MainForm())
                     using (var answering = new System.Windows.Forms.Timer { Interval = 200 })
@@ -150,14 +157,13 @@ namespace QXAutotrader.Tests.Orders
             WithForm((form, tws, folder) =>
             {
                 Call(form, "btnRunQXandGenerateOrders_Click", null, null);
+                // The orders' JSON names the suite "x"
                 form.mainConfig.CheckForSuiteNameOnLoadingOrders = true;
-                form.mainConfig.QXSuiteToRun = Path.Combine(folder, "SavedSuites", "Alpha.config");
                 Call(form, "btnLoadLastQXOrders_Click", null, null, false);
                 Assert.Null(Get<object>(form, "qxOrders"));
-                Assert.Contains("not of 'Alpha'", form.mainConfig.failedRunning);
+                Assert.Contains("of the suite 'x', not of 'Alpha'", form.mainConfig.failedRunning);
 
                 form.mainConfig.ResetFailedRunnig();
-                form.mainConfig.QXSuiteToRun = "Alpha";
                 form.mainConfig.CheckForSuiteNameOnLoadingOrders = false;
                 Call(form, "btnLoadLastQXOrders_Click", null, null, false);
                 var orders = Get<QXAutotrader_net47.Models.QXOrders>(form, "qxOrders");
@@ -199,7 +205,7 @@ namespace QXAutotrader.Tests.Orders
 
                 Assert.False(Directory.Exists(Path.Combine(folder, "Orders")));
                 Assert.Empty(tws.Orders);
-                Assert.Equal("Cancelled", form.mainConfig.runStatusRunning);
+                Assert.Equal("Cancelled|", form.mainConfig.runStatusRunning + "|" + form.mainConfig.failedRunning);
             }, delay: 30);
         }
 
