@@ -24,6 +24,11 @@ namespace CyneVex.Tests
     /// opens 55 and closes 56 from 2020-02-11: floor(9750.1/55) = 177 shares, still open at the
     /// end, so the final equity is 97501 + 177 = 97678.
     /// </summary>
+    /// <summary>Run alone: the window test needs the WinForms thread to itself, and StockDataAccess.BaseFolder is static.</summary>
+    [CollectionDefinition("Backtests", DisableParallelization = true)]
+    public class BacktestCollection { }
+
+    [Collection("Backtests")]
     public class BacktestTests : IDisposable
     {
         private readonly string folder = Path.Combine(Path.GetTempPath(), "cvx-bt-" + Guid.NewGuid().ToString("N"));
