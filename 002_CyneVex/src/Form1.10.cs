@@ -10,7 +10,6 @@ using System.Diagnostics;
 using System.Drawing.Imaging;
 using CyneVex.Models.Enums;
 using CyneVexData;
-using SysaLio;
 using QXCommon;
 using EllaRel.DataAccess.API;
 using AspectSync;
@@ -278,7 +277,7 @@ namespace CyneVex
             }
 
             // Pro, ProPlus and Premium all count as premium for the stock selector.
-            bool isPremium = screenManager.LicenseManagerQX.CurrentLincenseLevel == SysaLio.Indicators.LicenseTypes.Premium || screenManager.LicenseManagerQX.CurrentLincenseLevel == SysaLio.Indicators.LicenseTypes.ProPlus || screenManager.LicenseManagerQX.CurrentLincenseLevel == SysaLio.Indicators.LicenseTypes.Pro;
+            bool isPremium = screenManager.LicenseManagerQX.CurrentLincenseLevel == CyneVex.Indicators.LicenseTypes.Premium || screenManager.LicenseManagerQX.CurrentLincenseLevel == CyneVex.Indicators.LicenseTypes.ProPlus || screenManager.LicenseManagerQX.CurrentLincenseLevel == CyneVex.Indicators.LicenseTypes.Pro;
 
             var dialog = new DialogStockSelector(stockSetsPath, isPremium)
             {

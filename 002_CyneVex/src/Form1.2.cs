@@ -8,11 +8,12 @@ using System.IO;
 using IBApi;
 using System.Threading;
 using CyneVex.ImportExport;
-using SysaLio.Indicators;
+using CyneVex.Indicators;
 using CyneVex.backend;
 using CyneVex.Wizard;
 using CyneVex.util;
 using CyneVex.Helpers;
+using CyneVex.Models;
 
 namespace CyneVex
 {
@@ -831,7 +832,7 @@ namespace CyneVex
         //..< AutomaticallyCheckNewVersion
         private void TimerEventProcessor(Object sender,EventArgs e)
         {
-            AutoCheckNewVersion();
+            CheckForProgramUpdate();
         }
 
         private void InititalizeNewVersionAutoCheck()
@@ -845,7 +846,7 @@ namespace CyneVex
             myTimer.Start();
 
             //Also check this when loaded
-            AutoCheckNewVersion();
+            CheckForProgramUpdate();
         }
 
         private void Form1_Load(object sender, EventArgs e)

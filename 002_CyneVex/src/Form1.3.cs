@@ -17,7 +17,7 @@ using CyneVex.ReportCards.ReportCards;
 using CyneVex.UIModel;
 using CyneVex.util;
 using CyneVex.Utility;
-using SysaLio.Indicators;
+using CyneVex.Indicators;
 using SkinFramework;
 using System;
 using System.Collections.Concurrent;
@@ -189,9 +189,6 @@ namespace CyneVex
             }
         }
 
-        private async void AutoCheckNewVersion()
-        {
-        }
         private void btnCheckForUpdate_Click(object sender, EventArgs e)
         {
             // Show save file dialog

@@ -1,10 +1,10 @@
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using SysaLio;
+using CyneVex;
 using CyneVex.backend;
 using NLog;//LogManager
-using SysaLio.Indicators;
+using CyneVex.Indicators;
 
 namespace CyneVex
 {

@@ -9,7 +9,7 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 using EllaRel.Maintenance;
 using EllaRel.DataAccess;
-using SysaLio.Indicators;
+using CyneVex.Indicators;
 using Newtonsoft.Json;
 using System.Text.Json;
 using System.Text.Json.Serialization;

@@ -3,7 +3,7 @@ using NLog;
 using NLog.Targets;
 using EllaRel.DataAccess;
 using CyneVex.backend;
-using SysaLio.Indicators;
+using CyneVex.Indicators;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

@@ -24,8 +24,8 @@ using CyneVex.Managers;
 using CyneVex.Models;
 using CyneVex.Permissions;
 using CyneVex.util;
-using SysaLio;
-using SysaLio.Indicators;
+using CyneVex;
+using CyneVex.Indicators;
 using BrireTec;
 using BrireTec.Helpers;
 using BrireTec.Logging;
@@ -382,7 +382,7 @@ namespace CyneVex
             {
                 var combo = (SuiteCombo)this.lvSuiteSuiteCombos.SelectedItems[0].Tag;
                 // Selecting in the right-hand list mirrors the selection into the main combo list.
-                SelectSuiteComboInTheList(combo, this.lvSuiteCombos, exclusive:true, lvSelect: true);
+                SelectSuiteComboInTheList(combo, this.lvSuiteCombos, selected: true, dontUseChecked: true);
             }
         }
 
@@ -391,7 +391,7 @@ namespace CyneVex
             var combo = (SuiteCombo)e.Item.Tag;
             // The check state writes isRunInSuite straight into the combo. Nothing is saved here.
             combo.isRunInSuite = e.Item.Checked;
-            SelectSuiteComboInTheList(combo, this.lvSuiteCombos, exclusive: true, lvSelect:true);
+            SelectSuiteComboInTheList(combo, this.lvSuiteCombos, selected: true, dontUseChecked: true);
             this.settingsManager.UIHelperClass.EnableDisableSystem(settingsManager.CurrentSettings);
         }
 
@@ -578,20 +578,20 @@ namespace CyneVex
                 this.suite.IsUseNewIC,
                 this.suite.ResultFolder);
 
-            var currentChartType = SysaLio.Indicators.ChartType.Candlestick;
+            var currentChartType = CyneVex.Indicators.ChartType.Candlestick;
             switch (comChartType.Text)
             {
                 case "Candlestick":
-                    currentChartType = SysaLio.Indicators.ChartType.Candlestick;
+                    currentChartType = CyneVex.Indicators.ChartType.Candlestick;
                     break;
                 case "Bar chart":
-                    currentChartType = SysaLio.Indicators.ChartType.Bar;
+                    currentChartType = CyneVex.Indicators.ChartType.Bar;
                     break;
                 case "Bar chart just High and Low":
-                    currentChartType = SysaLio.Indicators.ChartType.BarHighLow;
+                    currentChartType = CyneVex.Indicators.ChartType.BarHighLow;
                     break;
                 case "Heikin-Ashi":
-                    currentChartType = SysaLio.Indicators.ChartType.HeikinAshi;
+                    currentChartType = CyneVex.Indicators.ChartType.HeikinAshi;
                     break;
                 // Unknown text is reset to "Candlestick", matching the default chart type already
                 // set.

@@ -1,10 +1,126 @@
 using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
+using AutoUpdaterDotNET;
+using CyneVex.backend;
+using CyneVex.Helpers;
+using CyneVex.Indicators;
+using IBApi;
 
 namespace CyneVex
 {
     public partial class Form1 : Form
     {
+        private SettingsManager settingsManager;
+        private ScreenManager screenManager;
+        private Suite suite;
+        private List<Suite> viewResultsList = new List<Suite>();
+        private int? nextResultsID = 0;
+        private string currentSuitePath;
+        private string saveToDirectory = "SavedSuites\\";
+        private string backupDirectory = "SavedSuites\\Backup\\";
+        private string currentSoftwareVersion;
+        private volatile bool isSerializeRunning;
+        private bool _ellaRelAPIavailable;
+        private bool _showDebug;
+        private bool runFromSystemRun;
+        private bool runAt100Percent;
+        private bool isConnected;
+        private bool IsGenerateOrders;
+        private bool IsExitAfterRun;
+        private bool IsSuppressMessages;
+        private Dictionary<string, StockDataStructList> StockDataCacheDictionary = new Dictionary<string, StockDataStructList>();
+        private Dictionary<string, DividendsList> StockDataDividendsCacheDictionary = new Dictionary<string, DividendsList>();
+        private ConcurrentDictionary<int, string> AllStocksSymbols = new ConcurrentDictionary<int, string>();
+        private ConcurrentDictionary<int, string> AllStocksSymbolsOLD = new ConcurrentDictionary<int, string>();
+        private ConcurrentDictionary<int, string> AllFuturesSymbols = new ConcurrentDictionary<int, string>();
+        private ConcurrentDictionary<int, string> AllNonFuturesSymbols = new ConcurrentDictionary<int, string>();
+        private ConcurrentDictionary<int, string> AllNonFuturesSymbols_CA = new ConcurrentDictionary<int, string>();
+        private ConcurrentDictionary<int, string> AllNonFuturesSymbols_AU = new ConcurrentDictionary<int, string>();
+        private EReaderMonitorSignal signal = new EReaderMonitorSignal();
+        private IBClient ibClient;
+        private SendEmailsSettings sendEmailsSettings;
+        private IsFormClosedClass isFormClosedClass = new IsFormClosedClass();
+        private ListViewColumnSorter lvwColumnSorter = new ListViewColumnSorter();
+        private ListViewColumnSorter lvwViewResultsColumnSorter = new ListViewColumnSorter();
+        private OrdersScreen ordersManager;
+        private System.Windows.Forms.Timer coalesceTimer;
+
+        /// <summary>
+        /// Command line (QXAutotrader's Task 1 uses it): --suite "path" loads that suite instead of
+        /// the last workable one, --orders generates orders once the window is shown (as F7 does),
+        /// --exit closes the program after that run, --quiet suppresses the loaded/saved boxes.
+        /// </summary>
+        public Form1(string[] args)
+        {
+            InitializeComponent();
+            form = this;
+            settingsManager = new SettingsManager();
+            screenManager = new ScreenManager(this);
+
+            KeyPreview = true;
+            KeyDown += ShortcutKeys_KeyDown;
+            SetToolTips();
+            SetInitSkinControls();
+            SetSkin();
+            lvTestResults.ListViewItemSorter = lvwViewResultsColumnSorter;
+
+            currentSoftwareVersion = Assembly.GetEntryAssembly()?.GetCustomAttribute<AssemblyFileVersionAttribute>()?.Version;
+            lbVersion.Text = "Version " + currentSoftwareVersion;
+
+            // Symbol dictionaries (asset id -> symbol) come from the Norgate database when it can
+            // be read; otherwise they stay empty and the runs read CSV files.
+            try
+            {
+                NorgateManager.LoadAllUSEquities();
+                NorgateManager.LoadAllCAEquities();
+                NorgateManager.LoadAllAUEquities();
+                AllNonFuturesSymbols = new ConcurrentDictionary<int, string>(NorgateManager.AllNonFutures_US);
+                AllNonFuturesSymbols_CA = new ConcurrentDictionary<int, string>(NorgateManager.AllNonFutures_CA);
+                AllNonFuturesSymbols_AU = new ConcurrentDictionary<int, string>(NorgateManager.AllNonFutures_AU);
+                AllStocksSymbols = new ConcurrentDictionary<int, string>(AllNonFuturesSymbols.Concat(AllNonFuturesSymbols_CA).Concat(AllNonFuturesSymbols_AU));
+                _ellaRelAPIavailable = true;
+            }
+            catch (Exception)
+            {
+                _ellaRelAPIavailable = false;
+            }
+            AllFuturesSymbols = new ConcurrentDictionary<int, string>((StockDataAccess.ReadMetaData(true) ?? new List<CyneVex.Models.Instrument>())
+                .Select((i, idx) => new KeyValuePair<int, string>(idx, i.Symbol)));
+
+            string suitePath = null;
+            for (int i = 0; i < args.Length; i++)
+            {
+                switch (args[i])
+                {
+                    case "--suite": if (i + 1 < args.Length) suitePath = args[++i]; break;
+                    case "--orders": IsGenerateOrders = true; break;
+                    case "--exit": IsExitAfterRun = true; break;
+                    case "--quiet": IsSuppressMessages = true; break;
+                }
+            }
+            suitePath = suitePath ?? settingsManager.LoadLastWorkableSuite();
+            if (suitePath != null)
+            {
+                LoadSuite(suitePath);
+            }
+            if (IsGenerateOrders)
+            {
+                Shown += (s, e) => RunOrders_Click(null, null);
+            }
+
+            Load += Form1_Load;
+            AutoUpdater.CheckForUpdateEvent += AutoUpdaterOnCheckForUpdateEvent;
+        }
+
+        private void RecordLastTimeRunStockGeneration()
+        {
+            Log.Instance.AddToLog("Stock sets generated at " + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), null);
+        }
+
         private void ShortcutKeys_KeyDown(object sender, KeyEventArgs e)
         {
             // Handlers get null event args, so they must not read them.
