@@ -15,7 +15,6 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 using static CyneVex.backend.GlobalUtilities;
 using static CyneVex.backend.NorgateManager;
-using static CyneVex.backend.TaxDataManager;
 using GlobalUtilities = CyneVex.backend.GlobalUtilities;
 using NDU = EllaRel.DataAccess;
 

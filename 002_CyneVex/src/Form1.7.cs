@@ -1,11 +1,8 @@
 using AutoUpdaterDotNET;
-using CSharpAPI;
 using EllaRel.DataAccess;
 using OxyPlot.Series;
-using CyneVex.Strategies;
 using CyneVex.backend;
 using CyneVex.Helpers;
-using CyneVex.Internal;
 using CyneVex.Managers;
 using CyneVex.UIModel;
 using CyneVex.util;

@@ -1,5 +1,4 @@
 using AutoUpdaterDotNET;
-using CSharpAPI;
 using Newtonsoft.Json;
 using NLog;
 using EllaRel.DataAccess;
@@ -11,7 +10,6 @@ using CyneVex.backend;
 using CyneVex.Models;
 using Skin;
 using CyneVex.Indicators;
-using BrireTec.Indicators;
 using SkinFramework;
 using System;
 using System.Collections.Concurrent;

@@ -1,28 +1,8 @@
-using CyneVex.Management.Form;
 using CyneVex.Properties;
-using CyneVex.RLang;
-using CyneVex.Statistics;
-using CyneVex.Statistics.Stats;
-using CyneVex.Suite;
-using CyneVex.SystemParameters;
-using CyneVex.SystemParameters.MarketContext;
-using CyneVex.SystemParameters.Ranking;
-using CyneVex.SystemParameters.SeasonalContext;
-using CyneVex.SystemParameters.TradeManagement;
-using CyneVex.SystemParameters.Trend;
-using CyneVex.SystemParameters.TrendPullback;
-using CyneVex.SystemParameters.Universe;
-using CyneVex.UndercoverQX;
-using CyneVex.UndercoverQX.Live;
-using CyneVex.UndercoverQX.Statistics;
-using CyneVex.UndercoverQX.UI;
-using CyneVex.UndercoverQX.UI.Signals;
-using CyneVex.UndercoverQX.UI.Signals.Management;
 using AutoUpdaterDotNET;
 using System.Net.Http;
 using System.Threading;
 using System.Windows.Forms;
-using static CyneVex.Enums;
 using Timer = System.Windows.Forms.Timer;
 
 namespace CyneVex
