@@ -8,6 +8,7 @@ using AutoUpdaterDotNET;
 using CyneVex.backend;
 using CyneVex.Helpers;
 using CyneVex.Indicators;
+using CyneVex.Models;
 using IBApi;
 
 namespace CyneVex
@@ -32,8 +33,8 @@ namespace CyneVex
         private bool IsGenerateOrders;
         private bool IsExitAfterRun;
         private bool IsSuppressMessages;
-        private Dictionary<string, StockDataStructList> StockDataCacheDictionary = new Dictionary<string, StockDataStructList>();
-        private Dictionary<string, DividendsList> StockDataDividendsCacheDictionary = new Dictionary<string, DividendsList>();
+        private Dictionary<string, Dictionary<string, List<StockDataStruct>>> StockDataCacheDictionary = new Dictionary<string, Dictionary<string, List<StockDataStruct>>>();
+        private Dictionary<string, Dictionary<string, List<StockDataStruct>>> StockDataDividendsCacheDictionary = new Dictionary<string, Dictionary<string, List<StockDataStruct>>>();
         private ConcurrentDictionary<int, string> AllStocksSymbols = new ConcurrentDictionary<int, string>();
         private ConcurrentDictionary<int, string> AllStocksSymbolsOLD = new ConcurrentDictionary<int, string>();
         private ConcurrentDictionary<int, string> AllFuturesSymbols = new ConcurrentDictionary<int, string>();
@@ -88,7 +89,7 @@ namespace CyneVex
             {
                 _ellaRelAPIavailable = false;
             }
-            AllFuturesSymbols = new ConcurrentDictionary<int, string>((StockDataAccess.ReadMetaData(true) ?? new List<CyneVex.Models.Instrument>())
+            AllFuturesSymbols = new ConcurrentDictionary<int, string>((StockDataAccess.ReadMetaData(true) ?? new List<Instrument>())
                 .Select((i, idx) => new KeyValuePair<int, string>(idx, i.Symbol)));
 
             string suitePath = null;
