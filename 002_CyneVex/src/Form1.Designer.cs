@@ -585,7 +585,7 @@ namespace CyneVex
             this.listAllResults.HideSelection = false;
             this.listAllResults.MultiSelect = false;
             this.listAllResults.Columns.Add("Result", 150);
-            this.listAllResults.Columns.Add("Status", 60);
+            this.listAllResults.Columns.Add("CAGR / MDD", 90);
             this.listAllResults.SelectedIndexChanged += new EventHandler(this.listAllResults_SelectedIndexChanged);
             this.listAllResults.Resize += new EventHandler(this.listAllResults_Resize);
             this.flowResultsButtons.AutoSize = true;
@@ -1068,7 +1068,6 @@ namespace CyneVex
             this.listTrades.HideSelection = false;
             this.listTrades.MultiSelect = false;
             this.listTrades.ContextMenuStrip = this.contextMenuStripTradesList;
-            this.listTrades.Columns.AddRange(new ColumnHeader[] { new ColumnHeader { Text = "#" }, new ColumnHeader { Text = "System" }, new ColumnHeader { Text = "Direction" }, new ColumnHeader { Text = "Ticker" }, new ColumnHeader { Text = "Entry Date" }, new ColumnHeader { Text = "Entry Price" }, new ColumnHeader { Text = "Shares" }, new ColumnHeader { Text = "Exit Price" }, new ColumnHeader { Text = "P&L" }, new ColumnHeader { Text = "P&L %" }, new ColumnHeader { Text = "Bars" }, new ColumnHeader { Text = "Exit Reason" }, new ColumnHeader { Text = "Exit Date" } });
             this.listTrades.SelectedIndexChanged += new EventHandler(this.listTrades_SelectedIndexChanged);
             this.listTrades.ColumnClick += new ColumnClickEventHandler(this.listTrades_ColumnClick);
             this.contextMenuStripTradesList.Items.AddRange(new ToolStripItem[] { this.goToEntryToolStripMenuItem, this.goToEndToolStripMenuItem, this.toolStripDebugTrades });

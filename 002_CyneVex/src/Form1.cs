@@ -47,7 +47,7 @@ namespace CyneVex
         private IsFormClosedClass isFormClosedClass = new IsFormClosedClass();
         private ListViewColumnSorter lvwColumnSorter = new ListViewColumnSorter();
         private ListViewColumnSorter lvwViewResultsColumnSorter = new ListViewColumnSorter();
-        private OrdersScreen ordersManager;
+        private object ordersManager;
         private System.Windows.Forms.Timer coalesceTimer;
 
         /// <summary>
