@@ -655,7 +655,6 @@ namespace CyneVex
             this.lvSuiteSuiteCombos.SelectedIndexChanged += new EventHandler(this.lvSuiteSuiteCombos_SelectedIndexChanged);
             this.lvSuiteSuiteCombos.ItemChecked += new ItemCheckedEventHandler(this.lvSuiteSuiteCombos_ItemChecked);
             this.panelSuiteCenter.Dock = DockStyle.Fill;
-            this.panelSuiteCenter.AutoScroll = true;
             this.panelSuiteCenter.Controls.Add(this.groupSuiteComboSystems);
             this.panelSuiteCenter.Controls.Add(this.tableSuiteParams);
             this.tabSuite.Controls.Add(this.panelSuiteCenter);
