@@ -46,9 +46,10 @@ public class Suite
     [JsonIgnore] public bool RobustnessSuiteCombo { get; set; }
     [JsonIgnore] public object FormSystemScreenManager { get; set; }
     [JsonIgnore] public object SystemHandler { get; set; }
-    [JsonIgnore] public object signal { get; set; }
-    [JsonIgnore] public object IBClientObject { get; set; }
+    [JsonIgnore] public IBApi.EReaderMonitorSignal signal { get; set; }
+    [JsonIgnore] public IBApi.IBClient IBClientObject { get; set; }
     [JsonIgnore] public IsFormClosedClass isFormClosedClass { get; set; }
+    /// <summary>The form's e-mail settings (CyneVex.Helpers.SendEmails): the order files are mailed with them.</summary>
     [JsonIgnore] public object SendEmailsSettings { get; set; }
     /// <summary>The form's price cache: data hash -> bars by symbol.</summary>
     [JsonIgnore] public Dictionary<string, Dictionary<string, List<StockDataStruct>>> StockDataCacheDictionary { get; set; }
@@ -94,24 +95,39 @@ public class Suite
         var watch = Stopwatch.StartNew();
         RunDateTime = DateTime.Now;
         UIHelperInstance.CurrentSuite = this;
-        Systems = BuildSystems();
-        if (RenderingSystems == null || RenderingSystems.Count == 0) RenderingSystems = Systems;
-
-        LoadData();
-        Backtest();
-
-        IsCancelled = !IsRunEnabled;
-        IsCompleted = !IsCancelled;
-        ElapsedSeconds = watch.Elapsed.TotalSeconds;
-        UIHelperInstance.RenderResults(true, true, true, true);
-        if (IsGenerateOrders && IsCompleted)
+        try
         {
-            string file = OrdersWriter.Write(this, Path.Combine(StockDataAccess.BaseFolder, "Orders"));
-            Log("Orders written to " + file);
+            Systems = BuildSystems();
+            if (RenderingSystems == null || RenderingSystems.Count == 0) RenderingSystems = Systems;
+
+            LoadData();
+            Backtest();
+
+            IsCancelled = !IsRunEnabled;
+            IsCompleted = !IsCancelled;
+            ElapsedSeconds = watch.Elapsed.TotalSeconds;
+            UIHelperInstance.RenderResults(true, true, true, true);
+            if (IsGenerateOrders && IsCompleted)
+            {
+                string file = OrdersWriter.Write(this, Path.Combine(StockDataAccess.BaseFolder, "Orders"));
+                CyneVex.Helpers.Log.Instance.AddToLog("Orders written to " + file);
+                // The e-mail settings of the form, when they name a recipient, get the order files.
+                if (SendEmailsSettings is CyneVex.Helpers.SendEmails mail && !string.IsNullOrEmpty(mail.ToEmail))
+                    mail.SendEmailTo("CyneVex orders: " + Path.GetFileNameWithoutExtension(file), File.ReadAllText(file), true,
+                        new List<string> { file, Path.ChangeExtension(file, ".json") });
+            }
+            if (IsCompleted && SuiteSettings.GlobalSettings.IsSaveResultAfterRun)
+                SaveResults(Path.Combine(ResultFolder, "suiteResults"), this, UIHelperInstance.NextResultID ?? 0);
         }
-        if (IsCompleted && SuiteSettings.GlobalSettings.IsSaveResultAfterRun)
-            SaveResults(Path.Combine(ResultFolder, "suiteResults"), this, UIHelperInstance.NextResultID ?? 0);
-        UIHelperInstance.RunFinished();
+        catch (Exception ex)
+        {
+            CyneVex.Helpers.Log.Instance.AddToLog("Backtest failed: " + ex);
+            throw;
+        }
+        finally
+        {
+            UIHelperInstance.RunFinished();
+        }
         if (IsExitAfterRun) UIHelperInstance.ExitApplication();
     }
 
@@ -182,7 +198,8 @@ public class Suite
             sda.ReadStockData(symbols[i], TypeOf(symbols[i]), SuiteSettings, MaxLookBack, NDUPriceConstruction, IsAllowEllaRel, IsUseNewIC, ResultFolder);
             onProgressChange?.Invoke(i + 1, symbols.Count);
         }
-        if (StockDataCacheDictionary != null) StockDataCacheDictionary[sda.DataHash] = sda.TestDataStruct;
+        // A load cut short by Cancel is not kept for later runs.
+        if (StockDataCacheDictionary != null && IsRunEnabled) StockDataCacheDictionary[sda.DataHash] = sda.TestDataStruct;
         var firsts = sda.TestDataStruct.Values.Where(b => b.Count > 0).Select(b => b[0].recordDateTime).ToList();
         sda.SmallestStartDate = firsts.Count > 0 ? firsts.Min() : sda.StartDate;
     }
@@ -267,7 +284,7 @@ public class Suite
         foreach (var p in sys.OpenPositions.Where(p => p.isExitTriggered).ToList())
         {
             if (!data[p.Symbol].Index.TryGetValue(date, out int j)) continue;
-            p.CurrentPrice = data[p.Symbol].Bars[j].openPrice;
+            p.CurrentPrice = Slipped(data[p.Symbol].Bars[j].openPrice, rules, !sys.IsLong);
             p.ApplyCommission(rules.CommissionPerTrade, rules.CommissionPerShare);
             sys.Cash += p.PositionValue;
             p.ExitDateInd = dateInd;
@@ -279,7 +296,7 @@ public class Suite
         foreach (var order in sys.PendingEntries)
         {
             if (!data[order.Symbol].Index.TryGetValue(date, out int j)) continue;
-            float open = data[order.Symbol].Bars[j].openPrice;
+            float open = Slipped(data[order.Symbol].Bars[j].openPrice, rules, sys.IsLong);
             int shares = Math.Min(order.Quantity, (int)Math.Floor(sys.Cash / open));
             if (shares <= 0) continue;
             float sign = sys.IsLong ? 1 : -1;
@@ -311,6 +328,7 @@ public class Suite
 
         // The close: prices, stops, targets, timed and average exits.
         double exposure = 0;
+        var closedToday = new List<Position>();
         foreach (var p in sys.OpenPositions)
         {
             var bars = data[p.Symbol];
@@ -322,6 +340,20 @@ public class Suite
                 p.CurrentLowPrice = bar.lowPrice;
                 p.LifeDuration++;
                 p.PositionPreviousNotionalValue = p.PositionValue;
+                if (!p.isExitTriggered && rules.StopType == StopType.DuringDay && p.EntryStopPrice != 0
+                    && (sys.IsLong ? bar.lowPrice <= p.EntryStopPrice : bar.highPrice >= p.EntryStopPrice))
+                {
+                    // Filled during the bar: at the stop, or at the open when the bar opened through it.
+                    p.CurrentPrice = sys.IsLong ? Math.Min(bar.openPrice, p.EntryStopPrice) : Math.Max(bar.openPrice, p.EntryStopPrice);
+                    p.ExitRulesList.Add(" Stop during the day: $" + p.EntryStopPrice.ToString("f2") + ";");
+                    p.ApplyCommission(rules.CommissionPerTrade, rules.CommissionPerShare);
+                    sys.Cash += p.PositionValue;
+                    p.ExitDateInd = dateInd;
+                    p.ClosePosition();
+                    closedToday.Add(p);
+                    trades++;
+                    continue;
+                }
                 if (!p.isExitTriggered)
                 {
                     bool exit = p.IsStopTriggered;
@@ -341,6 +373,7 @@ public class Suite
             }
             exposure += Math.Abs((double)p.CurrentPrice * p.Shares);
         }
+        sys.OpenPositions.RemoveAll(closedToday.Contains);
         double equity = sys.Cash + sys.OpenPositions.Sum(p => p.PositionValue);
         sys.Equity.Add(equity);
         sys.DailyExposure.Add(equity > 0 ? 100 * exposure / equity : 0);
@@ -353,6 +386,7 @@ public class Suite
         var candidates = new List<SuiteOrder>();
         foreach (var symbol in sys.Symbols)
         {
+            if (rules.TradingDates.Count > 0 && !rules.TradingDates.Any(r => date >= r.StartDate.Date && date <= r.EndDate.Date)) break;
             if (held.Contains(symbol) || !data.TryGetValue(symbol, out var bars) || !bars.Index.TryGetValue(date, out int j) || j == 0) continue;
             var sma = bars.Average(rules.EntrySMADays);
             if (float.IsNaN(sma[j]) || float.IsNaN(sma[j - 1])) continue;
@@ -363,12 +397,14 @@ public class Suite
         }
         sys.DailyCandidates.Add(candidates.Count);
         int slots = rules.MaxPositions - sys.OpenPositions.Count(p => !p.isExitTriggered);
-        foreach (var c in candidates.OrderByDescending(c => c.Rank).ThenBy(c => c.Symbol).Take(Math.Max(0, slots)))
+        foreach (var c in candidates.OrderByDescending(c => c.Rank).ThenBy(c => c.Symbol).Take(Math.Max(0, Math.Min(slots, rules.MaxEntryOrders))))
         {
             c.Quantity = rules.Shares(equity, c.Price);
             if (c.Quantity > 0) sys.PendingEntries.Add(c);
         }
     }
+
+    private static float Slipped(float price, SystemRules rules, bool isBuy) => price * (1 + (isBuy ? 1 : -1) * rules.SlippageOpenPercent / 100);
 
     /// <summary>Lets go of the controls and the price data of a result that is being removed.</summary>
     public void ClearUIHelper()
@@ -428,10 +464,5 @@ public class Suite
         JsonConvert.PopulateObject(json, suite, jsonSettings);
         suite.JsonInitialize();
         return suite;
-    }
-
-    private static void Log(string message)
-    {
-        Console.WriteLine(message);
     }
 }
