@@ -13,6 +13,7 @@ using CyneVex.backend;
 using CyneVex.Wizard;
 using CyneVex.util;
 using CyneVex.Helpers;
+using CyneVex.Managers;
 using CyneVex.Models;
 
 namespace CyneVex

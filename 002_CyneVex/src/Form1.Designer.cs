@@ -542,13 +542,10 @@ namespace CyneVex
             this.panel4.Controls.AddRange(new Control[] { this.runTestButton, this.btnRunOrders, this.btnCancel, this.progressFileLoad, this.progressLabel, this.labExecutionTime, this.labPhantomCount, this.btnCheckForUpdate, this.lbVersion, this.lbNewVersion });
 
             this.tabMainTabControl.Dock = DockStyle.Fill;
-            this.tabMainTabControl.DrawMode = TabDrawMode.OwnerDrawFixed;
             this.tabMainTabControl.Controls.Add(this.tabResearchBacktest);
             this.tabMainTabControl.Controls.Add(this.tabLiveTrading);
-            this.tabResearchBacktest.Name = "tabResearchBacktest";
             this.tabResearchBacktest.Text = "Research & Backtest";
             this.tabResearchBacktest.Controls.Add(this.splitContainer4);
-            this.tabLiveTrading.Name = "tabLiveTrading";
             this.tabLiveTrading.Text = "Live Trading";
             this.btwQTXBacktester.Text = "Back to Research && Backtest";
             this.btwQTXBacktester.AutoSize = true;
@@ -606,26 +603,18 @@ namespace CyneVex
             this.listFullResultsRecord.Click += new EventHandler(this.listFullResultsRecord_Click);
 
             this.tabControl.Dock = DockStyle.Fill;
-            this.tabControl.DrawMode = TabDrawMode.OwnerDrawFixed;
             this.tabControl.Controls.AddRange(new Control[] { this.tabSuite, this.tabAddEditSystem, this.tabMonteCarlo, this.tabViewResults, this.tabResultTrades, this.tabCharts, this.tabOrders });
             this.tabControl.Selected += new TabControlEventHandler(this.tabControl_Selected);
             this.tabControl.SelectedIndexChanged += new EventHandler(this.tabControl_SelectedIndexChanged);
-            this.tabSuite.Name = "tabSuite";
             this.tabSuite.Text = "Suite";
-            this.tabAddEditSystem.Name = "tabAddEditSystem";
             this.tabAddEditSystem.Text = "Add/Edit System";
-            this.tabMonteCarlo.Name = "tabMonteCarlo";
             this.tabMonteCarlo.Text = "Monte Carlo & Robustness";
-            this.tabViewResults.Name = "tabViewResults";
             this.tabViewResults.Text = "View Results";
             this.tabViewResults.AutoScroll = true;
             this.tabViewResults.Click += new EventHandler(this.tabViewResults_Click);
-            this.tabResultTrades.Name = "tabResultTrades";
             this.tabResultTrades.Text = "Trades";
             this.tabResultTrades.Click += new EventHandler(this.tabResultTrades_Click);
-            this.tabCharts.Name = "tabCharts";
             this.tabCharts.Text = "Charts";
-            this.tabOrders.Name = "tabOrders";
             this.tabOrders.Text = "Orders";
 
             // Suite tab: toolbar, systems list, suite parameters and suite combos.
@@ -827,7 +816,6 @@ namespace CyneVex
             this.tableAddEditSystem.Controls.Add(this.lbPhantomAdvancedSettings, 2, 6);
             this.tableAddEditSystem.Controls.Add(this.panelPhantomAdvanced, 1, 7);
             this.tableAddEditSystem.Controls.Add(this.btnSetSystemCalendar, 1, 8);
-            this.textSystemName.Name = "textSystemName";
             this.textSystemName.Width = 300;
             this.textSystemName.TextChanged += new EventHandler(this.textSystemName_TextChanged);
             this.textSystemName.Leave += new EventHandler(this.textKeltnerDays_Leave);
@@ -1202,6 +1190,11 @@ namespace CyneVex
                 pic.BorderStyle = BorderStyle.FixedSingle;
             }
 
+            foreach (var field in typeof(Form1).GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic))
+            {
+                if (field.GetValue(this) is Control control) control.Name = field.Name;
+                else if (field.GetValue(this) is ToolStripItem item) item.Name = field.Name;
+            }
             this.AutoScaleMode = AutoScaleMode.Font;
             this.ClientSize = new Size(1400, 900);
             this.Controls.Add(this.tabMainTabControl);

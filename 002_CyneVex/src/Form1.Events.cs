@@ -1,3 +1,4 @@
+using CyneVex.Helpers;
 using CyneVex.Properties;
 using AutoUpdaterDotNET;
 using System.Net.Http;

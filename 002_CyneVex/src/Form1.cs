@@ -8,6 +8,7 @@ using AutoUpdaterDotNET;
 using CyneVex.backend;
 using CyneVex.Helpers;
 using CyneVex.Indicators;
+using CyneVex.Managers;
 using CyneVex.Models;
 using IBApi;
 
