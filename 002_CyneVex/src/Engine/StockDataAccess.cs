@@ -131,14 +131,14 @@ namespace CyneVex
         }
 
         /// <summary>
-        /// The single call point of the database (Norgate/EllaRel) price path. The "CyneVex on
-        /// EllaRel data" issue reads the bars through NorgateManager here; until then it gives null
-        /// and the CSV files are read.
+        /// The single call point of the database (Norgate/EllaRel) price path: the bars
+        /// NorgateManager reads with the price construction (an AdjustmentType name); null, and so
+        /// the CSV file, when the database does not hold the symbol.
         /// </summary>
         private List<StockDataStruct> ReadStockDataFromDatabase(string ticker, InstrumentType instrumentType, DateTime start, DateTime end,
             string nduPriceConstruction, bool isUseNewIC)
         {
-            return null;
+            return backend.NorgateManager.AnalyzeStock(ticker, start, end, (EllaRel.DataAccess.AdjustmentType)Enum.Parse(typeof(EllaRel.DataAccess.AdjustmentType), nduPriceConstruction))?.Bars;
         }
 
         public static List<StockDataStruct> ReadCSVFile(string path)
