@@ -1,8 +1,6 @@
 using NLog.Config;
 using EllaRel;
-using EllaRel.Calendars;
 using CyneVex.Helpers;
-using CyneVex.Helpers.Settings;
 using CyneVex.Managers;
 using CyneVex.ui;
 using CyneVex.util;

@@ -7,7 +7,6 @@ using System.Net.Http;
 using System.Reflection;
 using System.Threading.Tasks;
 using System.Windows.Forms;
-using EllaRel.Maintenance;
 using EllaRel.DataAccess;
 using CyneVex.Indicators;
 using Newtonsoft.Json;

@@ -8,7 +8,6 @@ using OxyPlot.Legends;
 using OxyPlot.Series;
 using CyneVex.backend;
 using CyneVex.Models;
-using Skin;
 using CyneVex.Indicators;
 using SkinFramework;
 using System;

@@ -19,7 +19,6 @@ using NLog.Layouts;
 using CyneVex.AddSuiteLab;
 using CyneVex.Extensions;
 using CyneVex.Helpers;
-using CyneVex.Licensing;
 using CyneVex.Managers;
 using CyneVex.Models;
 using CyneVex.util;
