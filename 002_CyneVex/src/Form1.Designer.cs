@@ -64,8 +64,8 @@ namespace CyneVex
             this.splitContainer4 = new SplitContainer();
             this.splitContainer3 = new SplitContainer();
             this.panAllResultsSystemParams = new Panel();
-            this.panelSuiteCenter = new Panel();
-            this.panelAddEditSystem = new Panel();
+            this.panelSuiteCenter = new FlowLayoutPanel();
+            this.panelAddEditSystem = new FlowLayoutPanel();
             this.panelPhantomAdvanced = new Panel();
             this.panel256 = new Panel();
             this.panRunRubustnessIV = new Panel();
@@ -541,26 +541,30 @@ namespace CyneVex
             this.lbNewVersion.Click += new EventHandler(this.btnCheckForUpdate_Click);
             this.panel4.Controls.AddRange(new Control[] { this.runTestButton, this.btnRunOrders, this.btnCancel, this.progressFileLoad, this.progressLabel, this.labExecutionTime, this.labPhantomCount, this.btnCheckForUpdate, this.lbVersion, this.lbNewVersion });
 
+            this.tabMainTabControl.Size = new Size(1400, 840);
             this.tabMainTabControl.Dock = DockStyle.Fill;
             this.tabMainTabControl.Controls.Add(this.tabResearchBacktest);
             this.tabMainTabControl.Controls.Add(this.tabLiveTrading);
-            this.tabResearchBacktest.Text = "Research & Backtest";
+            this.tabResearchBacktest.Text = "Research and Backtest";
+            this.tabResearchBacktest.Size = new Size(1392, 814);
             this.tabResearchBacktest.Controls.Add(this.splitContainer4);
             this.tabLiveTrading.Text = "Live Trading";
-            this.btwQTXBacktester.Text = "Back to Research && Backtest";
+            this.btwQTXBacktester.Text = "Back to Research and Backtest";
             this.btwQTXBacktester.AutoSize = true;
             this.btwQTXBacktester.Location = new Point(12, 12);
             this.btwQTXBacktester.Click += new EventHandler(this.btwQTXBacktester_Click);
             this.tabLiveTrading.Controls.Add(this.btwQTXBacktester);
 
-            this.splitContainer4.Dock = DockStyle.Fill;
-            this.splitContainer4.Size = new Size(1380, 800);
-            this.splitContainer4.SplitterDistance = 1050;
+            this.splitContainer4.Size = new Size(1380, 808);
+            this.splitContainer4.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left;
+            this.splitContainer4.SplitterDistance = 990;
+            this.splitContainer4.FixedPanel = FixedPanel.Panel2;
             this.splitContainer4.Panel1.Controls.Add(this.tabControl);
             this.splitContainer4.Panel2.Controls.Add(this.panAllResultsSystemParams);
             this.splitContainer4.Panel1.Resize += new EventHandler(this.splitContainer4_Panel1_Resize);
             this.splitContainer4.Panel2.Resize += new EventHandler(this.splitContainer4_Panel2_Resize);
 
+            this.panAllResultsSystemParams.Size = new Size(380, 760);
             this.panAllResultsSystemParams.Dock = DockStyle.Fill;
             this.panAllResultsSystemParams.AutoScroll = true;
             this.panAllResultsSystemParams.Controls.Add(this.tableAllResultsSystemParams);
@@ -608,7 +612,7 @@ namespace CyneVex
             this.tabControl.SelectedIndexChanged += new EventHandler(this.tabControl_SelectedIndexChanged);
             this.tabSuite.Text = "Suite";
             this.tabAddEditSystem.Text = "Add/Edit System";
-            this.tabMonteCarlo.Text = "Monte Carlo & Robustness";
+            this.tabMonteCarlo.Text = "Monte Carlo and Robustness";
             this.tabViewResults.Text = "View Results";
             this.tabViewResults.AutoScroll = true;
             this.tabViewResults.Click += new EventHandler(this.tabViewResults_Click);
@@ -623,29 +627,31 @@ namespace CyneVex
             this.flowSuiteToolbar.Controls.AddRange(new Control[] { this.picSuiteOpen, this.picSuiteSave, this.picSaveSavedSuite, this.picSuiteRunSystem, this.picSuiteAddSystem, this.picSuiteCopySystem, this.picSuiteImportSystem, this.picSuiteExportSystem, this.picSuiteDeleteSystem, this.picSortSystems, this.picLockUnlockSystemList, this.picEditSystem });
             this.picEditSystem.Tag = this.textSystemName;
             this.lvSystems.Dock = DockStyle.Left;
-            this.lvSystems.Width = 300;
+            this.lvSystems.Width = 240;
             this.lvSystems.View = View.Details;
             this.lvSystems.FullRowSelect = true;
             this.lvSystems.HideSelection = false;
             this.lvSystems.MultiSelect = false;
-            this.lvSystems.Columns.Add("System", 240);
+            this.lvSystems.Columns.Add("System", 190);
             this.lvSystems.Columns.Add("Lock", 40);
             this.lvSystems.SelectedIndexChanged += new EventHandler(this.lvSystems_SelectedIndexChanged);
             this.lvSuiteSuiteCombos.Dock = DockStyle.Right;
-            this.lvSuiteSuiteCombos.Width = 280;
+            this.lvSuiteSuiteCombos.Width = 220;
             this.lvSuiteSuiteCombos.View = View.Details;
             this.lvSuiteSuiteCombos.CheckBoxes = true;
             this.lvSuiteSuiteCombos.FullRowSelect = true;
             this.lvSuiteSuiteCombos.HideSelection = false;
             this.lvSuiteSuiteCombos.MultiSelect = false;
-            this.lvSuiteSuiteCombos.Columns.Add("Suite Combo", 150);
+            this.lvSuiteSuiteCombos.Columns.Add("Suite Combo", 110);
             this.lvSuiteSuiteCombos.Columns.Add("Allocation", 70);
             this.lvSuiteSuiteCombos.Columns.Add("", 40);
             this.lvSuiteSuiteCombos.SelectedIndexChanged += new EventHandler(this.lvSuiteSuiteCombos_SelectedIndexChanged);
             this.lvSuiteSuiteCombos.ItemChecked += new ItemCheckedEventHandler(this.lvSuiteSuiteCombos_ItemChecked);
             this.panelSuiteCenter.Dock = DockStyle.Fill;
-            this.panelSuiteCenter.Controls.Add(this.groupSuiteComboSystems);
+            this.panelSuiteCenter.FlowDirection = FlowDirection.TopDown;
+            this.panelSuiteCenter.WrapContents = false;
             this.panelSuiteCenter.Controls.Add(this.tableSuiteParams);
+            this.panelSuiteCenter.Controls.Add(this.groupSuiteComboSystems);
             this.tabSuite.Controls.Add(this.panelSuiteCenter);
             this.tabSuite.Controls.Add(this.lvSuiteSuiteCombos);
             this.tabSuite.Controls.Add(this.lvSystems);
@@ -710,10 +716,10 @@ namespace CyneVex
             this.textDefaultInterestTo.Width = 60;
             this.textDefaultInterestTo.Visible = false;
             this.textDefaultInterestTo.Leave += new EventHandler(this.textSuiteGlobalParams_Leave);
-            this.textFuturesAdjustedPath.Width = 300;
+            this.textFuturesAdjustedPath.Width = 220;
             this.textFuturesAdjustedPath.Leave += new EventHandler(this.textSuiteGlobalParams_Leave);
             this.picSelectAdjustedFuturesPath.Click += new EventHandler(this.picSelectAdjustedFuturesPath_Click);
-            this.textFuturesUnAdjustedPath.Width = 300;
+            this.textFuturesUnAdjustedPath.Width = 220;
             this.textFuturesUnAdjustedPath.Leave += new EventHandler(this.textSuiteGlobalParams_Leave);
             this.picSelectUnAdjustedFuturesPath.Click += new EventHandler(this.picSelectUnAdjustedFuturesPath_Click);
             this.textUpgradeServerPath.Width = 200;
@@ -724,8 +730,8 @@ namespace CyneVex
             this.comLiveOrdersMode.SelectedIndexChanged += new EventHandler(this.comLiveOrdersMode_SelectedIndexChanged);
 
             this.groupSuiteComboSystems.Text = "Suite Combos";
+            this.groupSuiteComboSystems.Size = new Size(700, 420);
             this.groupSuiteComboSystems.Dock = DockStyle.Fill;
-            this.groupSuiteComboSystems.MinimumSize = new Size(600, 300);
             this.groupSuiteComboSystems.Controls.Add(this.tableSuiteAllSystems);
             this.groupSuiteComboSystems.Controls.Add(this.lvSuiteCombos);
             this.groupSuiteComboSystems.Controls.Add(this.flowComboButtons);
@@ -790,8 +796,10 @@ namespace CyneVex
             this.lbLockUnlockSystem.Click += new EventHandler(this.btnLockUnlockSystem);
             this.panelAddEditSystem.Dock = DockStyle.Fill;
             this.panelAddEditSystem.AutoScroll = true;
-            this.panelAddEditSystem.Controls.Add(this.groupBox18);
+            this.panelAddEditSystem.FlowDirection = FlowDirection.TopDown;
+            this.panelAddEditSystem.WrapContents = false;
             this.panelAddEditSystem.Controls.Add(this.tableAddEditSystem);
+            this.panelAddEditSystem.Controls.Add(this.groupBox18);
             this.tabAddEditSystem.Controls.Add(this.panelAddEditSystem);
             this.tabAddEditSystem.Controls.Add(this.flowSystemToolbar);
 
@@ -853,8 +861,8 @@ namespace CyneVex
             this.btnSetSystemCalendar.Click += new EventHandler(this.btnSetSystemCalendar_Click);
 
             this.groupBox18.Text = "Settings Help";
+            this.groupBox18.Size = new Size(840, 450);
             this.groupBox18.Dock = DockStyle.Fill;
-            this.groupBox18.MinimumSize = new Size(600, 300);
             this.groupBox18.Controls.Add(this.flowHelpSystem);
             this.groupBox18.Controls.Add(this.panel256);
             this.panel256.Dock = DockStyle.Top;
@@ -1069,6 +1077,8 @@ namespace CyneVex
             this.comChartType.DropDownStyle = ComboBoxStyle.DropDownList;
             this.comChartType.Items.AddRange(new object[] { "Candlestick", "Bar chart", "Bar chart just High and Low", "Heikin-Ashi" });
             this.comChartType.SelectedIndexChanged += new EventHandler(this.ComChartType_SelectedIndexChanged);
+            this.tableLayoutPanel3.Location = new Point(0, 25);
+            this.tableLayoutPanel3.Size = new Size(600, 600);
             this.tableLayoutPanel3.Dock = DockStyle.Fill;
             this.tableLayoutPanel3.ColumnCount = 1;
             this.tableLayoutPanel3.RowCount = 1;
@@ -1262,8 +1272,8 @@ namespace CyneVex
         internal SplitContainer splitContainer4;
         internal SplitContainer splitContainer3;
         internal Panel panAllResultsSystemParams;
-        internal Panel panelSuiteCenter;
-        internal Panel panelAddEditSystem;
+        internal FlowLayoutPanel panelSuiteCenter;
+        internal FlowLayoutPanel panelAddEditSystem;
         internal Panel panelPhantomAdvanced;
         internal Panel panel256;
         internal Panel panRunRubustnessIV;

@@ -70,7 +70,7 @@ namespace CyneVex
             SetSkin();
             lvTestResults.ListViewItemSorter = lvwViewResultsColumnSorter;
 
-            currentSoftwareVersion = Assembly.GetEntryAssembly()?.GetCustomAttribute<AssemblyFileVersionAttribute>()?.Version;
+            currentSoftwareVersion = Assembly.GetEntryAssembly()?.GetCustomAttribute<AssemblyFileVersionAttribute>()?.Version ?? "0.0.0.0";
             lbVersion.Text = "Version " + currentSoftwareVersion;
 
             // Symbol dictionaries (asset id -> symbol) come from the Norgate database when it can
