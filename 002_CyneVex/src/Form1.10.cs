@@ -19,7 +19,6 @@ using OxyPlot.WindowsForms;
 using CyneVex;
 using CyneVex.StartEndDate;
 using CyneVex.ui;
-using CyneVex.Utility;
 using CyneVex.util;
 using System.Net.NetworkInformation;
 using System.Net.Sockets;

@@ -10,14 +10,12 @@ using System.Windows.Forms;
 using System.Net.Http;
 using CyneVex.Helpers;
 using CyneVex.Managers;
-using CyneVex.UIModel;
 using OxyPlot;
 using OxyPlot.Axes;
 using OxyPlot.Series;
 using OxyPlot.WindowsForms;
 using Data = System.Collections.Generic.Dictionary<string, double[]>;
 using LineSeries = OxyPlot.Series.LineSeries;
-using CyneVex.Utility;
 using CyneVex.Models;
 
 namespace CyneVex

@@ -4,7 +4,6 @@ using OxyPlot.Series;
 using CyneVex.backend;
 using CyneVex.Helpers;
 using CyneVex.Managers;
-using CyneVex.UIModel;
 using CyneVex.util;
 using BrireTec;
 using System;

@@ -60,7 +60,7 @@ namespace CyneVex
         {
             InitializeComponent();
             form = this;
-            settingsManager = new SettingsManager();
+            settingsManager = new SettingsManager { UIHelperClass = new UIHelperClass(this) };
             screenManager = new ScreenManager(this);
 
             KeyPreview = true;
