@@ -3,7 +3,7 @@ using NLog;
 using NLog.Targets;
 using EllaRel.DataAccess;
 using CyneVex.backend;
-using SysaLio.Indicators;
+using CyneVex.Indicators;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -15,7 +15,6 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 using static CyneVex.backend.GlobalUtilities;
 using static CyneVex.backend.NorgateManager;
-using static CyneVex.backend.TaxDataManager;
 using GlobalUtilities = CyneVex.backend.GlobalUtilities;
 using NDU = EllaRel.DataAccess;
 
