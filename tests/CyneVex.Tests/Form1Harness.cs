@@ -51,7 +51,7 @@ namespace CyneVex.Tests
             settings.GlobalSettings.StartDate = new DateTime(2020, 1, 1);
             settings.GlobalSettings.EndDate = new DateTime(2020, 12, 31);
             for (int i = 0; i < systems.Length; i++)
-                settings.Systems.Add(new SystemSettings { SystemID = i + 1, SystemName = systems[i], SystemEnabled = true });
+                settings.Systems.Add(new SystemSettings { SystemID = i + 1, SystemName = systems[i] });
             string path = Path.Combine(Folder, "SavedSuites", name + ".config");
             new SettingsManager().SaveSettings(path, settings);
             return path;
