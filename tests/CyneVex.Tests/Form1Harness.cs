@@ -26,14 +26,36 @@ namespace CyneVex.Tests
 
         public Form1Harness(params string[] args) : this(false, args) { }
 
-        public Form1Harness(bool firstRun, params string[] args)
+        public Form1Harness(bool firstRun, params string[] args) : this(firstRun)
         {
+            Start(args);
+        }
+
+        /// <summary>Started on a new suite file SavedSuites\mine.config with systems of those names (quiet).</summary>
+        public static Form1Harness WithSuite(params string[] systems)
+        {
+            var program = new Form1Harness(false);
+            program.Start("--suite", program.WriteSuite("mine", systems), "--quiet");
+            return program;
+        }
+
+        private Form1Harness(bool firstRun)
+        {
+            // The licence level the program reads is set by the test (a TMSElite user): the manager
+            // is made without its constructor, whose login the stand-in licence server refuses.
+            FieldInfo instance = typeof(License.LicenseManagerQX).GetField("instance", BindingFlags.Static | BindingFlags.NonPublic);
+            if (instance.GetValue(null) == null)
+            {
+                var licence = (License.LicenseManagerQX)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(License.LicenseManagerQX));
+                licence.CurrentLincenseLevel = Indicators.LicenseTypes.TMSElite;
+                instance.SetValue(null, licence);
+            }
+            File.Delete(SettingsManager.LastWorkableSuiteFile);
             Folder = Path.Combine(Path.GetTempPath(), "cynevex-form1-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Path.Combine(Folder, "SavedSuites"));
             Environment.CurrentDirectory = Folder;
             if (!firstRun)
                 Directory.CreateDirectory(FirstRunFolder);
-            Start(args);
         }
 
         /// <summary>Starts the program again (after Close), e.g. for a second start.</summary>
@@ -66,17 +88,31 @@ namespace CyneVex.Tests
             return (T)typeof(Form1).GetField(name, Any).GetValue(Form);
         }
 
-        /// <summary>Clicks a control or menu item by its field name, through its wiring.</summary>
+        /// <summary>Clicks a control or menu item by its field name, through its wiring (also on a hidden tab).</summary>
         public void Click(string name)
         {
             object target = typeof(Form1).GetField(name, Any).GetValue(Form);
             switch (target)
             {
                 case ToolStripItem item: item.PerformClick(); break;
-                case Button button: button.PerformClick(); break;
                 case Control control: typeof(Control).GetMethod("OnClick", Any).Invoke(control, new object[] { EventArgs.Empty }); break;
             }
             Application.DoEvents();
+        }
+
+        /// <summary>Clicks the item of that text on the drop-down menu that is open (e.g. after Add system).</summary>
+        public static void ClickMenu(string text)
+        {
+            var strips = (System.Collections.Generic.List<WeakReference>)typeof(ToolStripManager).GetField("toolstrips", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+            strips.Select(r => r.Target).OfType<ToolStripDropDown>().Where(d => d.Visible)
+                .SelectMany(d => d.Items.Cast<ToolStripItem>()).First(i => i.Text == text).PerformClick();
+            Application.DoEvents();
+        }
+
+        /// <summary>Clicks the button of a dialog that has that name or text.</summary>
+        public static void Press(Form dialog, string button)
+        {
+            Find<Button>(dialog).First(b => b.Name == button || b.Text.Replace("&", "") == button).PerformClick();
         }
 
         /// <summary>Presses a key with modifiers (Keys.Control | Keys.S) on the window.</summary>
@@ -104,21 +140,35 @@ namespace CyneVex.Tests
         /// <summary>As OnDialog&lt;T&gt;, for the forms that match (e.g. a file dialog by its caption).</summary>
         public static IDisposable OnDialog(Func<Form, bool> match, Action<Form> step)
         {
-            var timer = new Timer { Interval = 50 };
-            timer.Tick += (s, e) =>
+            return new DialogAnswer(match, step);
+        }
+
+        /// <summary>A failing step closes its dialog; Dispose throws what it threw.</summary>
+        private sealed class DialogAnswer : IDisposable
+        {
+            private readonly Timer timer = new Timer { Interval = 50 };
+            private Exception error;
+
+            public DialogAnswer(Func<Form, bool> match, Action<Form> step)
             {
-                foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
+                timer.Tick += (s, e) =>
                 {
-                    if (form.Visible && form.Modal && match(form))
+                    foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
                     {
+                        if (!form.Visible || !form.Modal || !match(form)) continue;
                         timer.Stop();
-                        try { step(form); }
-                        finally { timer.Start(); }
+                        try { step(form); timer.Start(); }
+                        catch (Exception ex) { error = error ?? ex; form.Close(); }
                     }
-                }
-            };
-            timer.Start();
-            return timer;
+                };
+                timer.Start();
+            }
+
+            public void Dispose()
+            {
+                timer.Dispose();
+                if (error != null) throw new Exception("In the dialog: " + error.Message, error);
+            }
         }
 
         /// <summary>

@@ -32,10 +32,9 @@ namespace CyneVex.Tests
         [Fact]
         public void CtrlSAppliesTheEditsAndWritesTheFileOnlyWithAutosave()
         {
-            using (var program = new Form1Harness())
+            using (var program = Form1Harness.WithSuite("Alpha"))
             {
-                string path = program.WriteSuite("mine", "Alpha");
-                program.Start("--suite", path, "--quiet");
+                string path = Path.Combine(program.Folder, "SavedSuites", "mine.config");
                 program.Get<TextBox>("textSystemName").Text = "Renamed";
                 program.Get<ComboBox>("comAutosaveConfig").Text = "No";
                 program.Key(Keys.Control | Keys.S);
@@ -51,9 +50,8 @@ namespace CyneVex.Tests
         [Fact]
         public void SaveAsWritesTheSuiteToTheChosenFileAndWorksWithIt()
         {
-            using (var program = new Form1Harness())
+            using (var program = Form1Harness.WithSuite("Alpha"))
             {
-                program.Start("--suite", program.WriteSuite("mine", "Alpha"), "--quiet");
                 string copy = Path.Combine(program.Folder, "SavedSuites", "copy.config");
                 using (Form1Harness.OnFileDialog(copy))
                     program.Click("picSaveSavedSuite");
