@@ -169,6 +169,8 @@ namespace CyneVex.Tests
                     ComboBox sets = program.Get<ComboBox>("comSystemStockSetList");
                     if (!sets.Items.Contains("form1-test.set")) sets.Items.Add("form1-test.set");
                     sets.SelectedItem = "form1-test.set";
+                    program.Get<TextBox>("textStockPath").Text = Path.Combine(program.Folder, "Data");
+                    using (new ModalAnswer("Yes"))
                     using (Form1Harness.OnDialog<DialogStockSelector>(d =>
                     {
                         Drive.Get<TextBox>(d, "txtStockName").Text = "MSFT";
