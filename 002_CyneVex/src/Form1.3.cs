@@ -190,7 +190,7 @@ namespace CyneVex
             {
                 Directory.CreateDirectory(saveToDirectory);
             }
-            var currentSuiteName = currentSuitePath.Split('\\').Last();
+            var currentSuiteName = currentSuitePath.Split('\\', '/').Last();
             if (File.Exists(currentSuitePath))
             {
                 if (Directory.Exists(backupDirectory) == false)

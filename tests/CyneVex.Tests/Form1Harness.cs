@@ -52,7 +52,9 @@ namespace CyneVex.Tests
             }
             File.Delete(SettingsManager.LastWorkableSuiteFile);
             Folder = Path.Combine(Path.GetTempPath(), "cynevex-form1-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(Path.Combine(Folder, "SavedSuites"));
+            // Mono maps the code's backslashes in file paths but not in Directory.CreateDirectory,
+            // so the folders the code makes ("SavedSuites\\Backup\\") are made here.
+            Directory.CreateDirectory(Path.Combine(Folder, "SavedSuites", "Backup"));
             Environment.CurrentDirectory = Folder;
             if (!firstRun)
                 Directory.CreateDirectory(FirstRunFolder);
