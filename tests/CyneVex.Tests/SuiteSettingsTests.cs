@@ -103,6 +103,16 @@ namespace CyneVex.Tests
         }
 
         [Fact]
+        public void EmailSettingsAreSavedWhereTheEmailDialogReadsThem()
+        {
+            SettingsManager.SaveEmailsSettings(new CyneVex.Helpers.SendEmails { SmtpServer = "127.0.0.1", SmtpPort = 2525, ToEmail = "me@example.invalid" });
+            CyneVex.Helpers.SendEmails read = CyneVex.Helpers.EmailConfiguration.LoadSettings();
+            File.Delete(CyneVex.Helpers.EmailConfiguration.SettingsFile);
+            Assert.Equal(2525, read.SmtpPort);
+            Assert.Equal("me@example.invalid", read.ToEmail);
+        }
+
+        [Fact]
         public void MonteCarloStatisticsOfAnEquityCurve()
         {
             var curve = Enumerable.Range(0, 250).Select(i => 100f + i).ToList();

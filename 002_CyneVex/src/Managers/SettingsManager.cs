@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Text.Json;
 using System.Windows.Forms;
+using CyneVex.Helpers;
 using CyneVex.Indicators;
 
 namespace CyneVex.Managers
@@ -159,6 +160,12 @@ namespace CyneVex.Managers
         public void SaveSystemAsTemplate(SystemSettings system, string path)
         {
             File.WriteAllText(path, JsonSerializer.Serialize(system, jsonOptions));
+        }
+
+        /// <summary>The e-mail settings, kept where EmailConfiguration reads them (EmailSettings.xml).</summary>
+        public static void SaveEmailsSettings(SendEmails settings)
+        {
+            EmailConfiguration.SaveSettings(settings);
         }
 
         /// <summary>
