@@ -87,3 +87,15 @@ namespace CyneVex.Tests
         }
     }
 }
+
+namespace CyneVex.Tests
+{
+    /// <summary>
+    /// The suite, wizard and dialog tests share files beside the program and run modal windows:
+    /// they run one at a time and apart from the other tests.
+    /// </summary>
+    [Xunit.CollectionDefinition("Suites", DisableParallelization = true)]
+    public class SuitesCollection
+    {
+    }
+}

@@ -21,6 +21,9 @@ namespace CyneVex.Managers
 
         public Settings CurrentSettings { get; set; }
 
+        /// <summary>Binds the main window's suite and system tabs to CurrentSettings; the window sets it.</summary>
+        public UIHelperClass UIHelperClass { get; set; }
+
         /// <summary>The file beside the program that keeps the path of the last suite worked with.</summary>
         public static string LastWorkableSuiteFile
         {
