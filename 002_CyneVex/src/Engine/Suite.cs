@@ -176,7 +176,16 @@ public class Suite
             }
         }
         else
+        {
             chosen = settings.Systems.Where(s => s.SystemEnabled && s.StepID == 0).Select(s => Tuple.Create(s, s.PercentEquity)).ToList();
+            // The combos set to run in the suite add their systems at the combo's allocation.
+            foreach (var suiteCombo in (settings.SuiteCombinations ?? new List<SuiteCombo>()).Where(c => c.isRunInSuite))
+                foreach (var member in suiteCombo.SystemsToRun)
+                {
+                    var system = settings.Systems.FirstOrDefault(s => s.SystemID == member.SystemID);
+                    if (system != null) chosen.Add(Tuple.Create(system, member.PercentEquity * suiteCombo.ComboAllocation / 100f));
+                }
+        }
 
         var list = new List<SystemManager>();
         foreach (var c in chosen)
