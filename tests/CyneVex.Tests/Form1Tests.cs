@@ -77,7 +77,10 @@ namespace CyneVex.Tests
         }
 
         /// <summary>Runs the program's window with the arguments until it closes (at most a minute).</summary>
-        private static Form1 Run(params string[] args)
+        private static Form1 Run(params string[] args) => Run(null, args);
+
+        /// <summary>As Run; once the window is shown, the step runs on the window's thread (then it closes).</summary>
+        private static Form1 Run(Action<Form1> shown, params string[] args)
         {
             Form1 form = null;
             Exception failure = null;
@@ -85,7 +88,12 @@ namespace CyneVex.Tests
             {
                 try
                 {
+                    // Mono posts every WinForms await continuation to the first UI thread of the
+                    // process; this window's awaits must come back to this thread, as on .NET.
+                    WindowsFormsSynchronizationContext.AutoInstall = false;
                     form = new Form1(args);
+                    SynchronizationContext.SetSynchronizationContext(new FormContext(form));
+                    if (shown != null) form.Shown += (s, e) => form.BeginInvoke(new Action(() => { try { shown(form); } catch (Exception ex) { form.Tag = ex; } finally { form.Close(); } }));
                     using (var limit = new System.Windows.Forms.Timer { Interval = 60000 })
                     {
                         limit.Tick += (s, e) => form.Close();
@@ -97,12 +105,26 @@ namespace CyneVex.Tests
                 {
                     failure = ex;
                 }
+                finally
+                {
+                    WindowsFormsSynchronizationContext.AutoInstall = true;
+                }
             });
             thread.SetApartmentState(ApartmentState.STA);
             thread.Start();
             thread.Join();
             if (failure != null) throw new Exception(failure.ToString());
+            if (form.Tag is Exception stepFailure) throw new Exception(stepFailure.ToString());
             return form;
+        }
+
+        private sealed class FormContext : SynchronizationContext
+        {
+            private readonly Control control;
+            public FormContext(Control control) { this.control = control; }
+            public override void Post(SendOrPostCallback d, object state) => control.BeginInvoke(d, state);
+            public override void Send(SendOrPostCallback d, object state) => control.Invoke(d, state);
+            public override SynchronizationContext CreateCopy() => this;
         }
 
         [Fact]
@@ -117,6 +139,53 @@ namespace CyneVex.Tests
             var list = JsonConvert.DeserializeObject<CyneVex.Helpers.SuiteLiveOrdersList>(File.ReadAllText(json));
             var exit = Assert.Single(Assert.Single(list.LiveOrders).Orders);
             Assert.Equal(("AAA", 833), (exit.Symbol, exit.Quantity));
+        }
+    
+
+        [Fact]
+        public void ControlSSavesTheEditsWhenAutosaveIsOn()
+        {
+            Run(form =>
+            {
+                form.textStartDate.Text = "2020-01-10";
+                form.comAutosaveConfig.Text = "Yes";
+                typeof(Form1).GetMethod("ShortcutKeys_KeyDown", Any).Invoke(form, new object[] { form, new KeyEventArgs(Keys.Control | Keys.S) });
+            }, "--suite", suitePath, "--quiet");
+
+            Assert.Equal(new DateTime(2020, 1, 10), new SettingsManager().ReadSettings(suitePath).GlobalSettings.StartDate);
+        }
+
+        [Fact]
+        public void StartChecksTheUpdateServerOfTheSuiteAndShowsANewerVersion()
+        {
+            var settings = new SettingsManager().ReadSettings(suitePath);
+            using (var server = new System.Net.HttpListener())
+            {
+                int port = 8000 + new Random().Next(1000);
+                server.Prefixes.Add("http://127.0.0.1:" + port + "/");
+                server.Start();
+                server.BeginGetContext(result =>
+                {
+                    var context = server.EndGetContext(result);
+                    var xml = System.Text.Encoding.UTF8.GetBytes("<item><version>99.0.0.0</version><url>http://127.0.0.1/CyneVex.zip</url></item>");
+                    context.Response.OutputStream.Write(xml, 0, xml.Length);
+                    context.Response.Close();
+                }, null);
+                settings.GlobalSettings.UpgradeServerPath = "127.0.0.1:" + port;
+                new SettingsManager().SaveSettings(suitePath, settings);
+
+                bool shown = false;
+                Run(form =>
+                {
+                    for (int i = 0; i < 100 && !form.lbNewVersion.Visible; i++)
+                    {
+                        Application.DoEvents();
+                        Thread.Sleep(50);
+                    }
+                    shown = form.lbNewVersion.Visible;
+                }, "--suite", suitePath, "--quiet");
+                Assert.True(shown);
+            }
         }
     }
 }
