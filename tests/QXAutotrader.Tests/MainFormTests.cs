@@ -106,6 +106,8 @@ namespace QXAutotrader.Tests
                 Assert.Equal("Config 2 Copy", copy.Name);
                 Assert.Equal(3, SavedConfigs().Count);
                 Assert.Equal(copy.Id, MainPersistedData.GetMainPersistedConfigById(copy.Id).Id);
+                // Saved with a backslash path, read with Path.Combine: with MONO_IOMAP=all one file
+                Assert.Contains(copy.Id.ToString(), File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "mainpersisteddata.dat")));
 
                 grid.Rows[0].Selected = true;
                 Assert.Equal("Config 1", Get<MainConfig>(form, "mainConfig").Name);
