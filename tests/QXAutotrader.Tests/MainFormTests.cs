@@ -26,6 +26,9 @@ namespace QXAutotrader.Tests
 
         private static string ConfigFile => Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "mainConfig.config");
 
+        // MainPersistedData's folder: the directory name of the base directory
+        private static string PersistedDataFile => Path.Combine(Path.GetDirectoryName(AppDomain.CurrentDomain.BaseDirectory), "mainpersisteddata.dat");
+
         private static void OpenLicenceGate()
         {
             Type manager = typeof(LicenseManagerQX);
@@ -49,7 +52,7 @@ namespace QXAutotrader.Tests
                 {
                     OpenLicenceGate();
                     File.Delete(ConfigFile);
-                    File.Delete(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "mainpersisteddata.dat"));
+                    File.Delete(PersistedDataFile);
                     MainPersistedData.mainPersistantConfigs = new List<MainPersistedData>();
 
                     using (var form = new MainForm())
@@ -107,7 +110,7 @@ namespace QXAutotrader.Tests
                 Assert.Equal(3, SavedConfigs().Count);
                 Assert.Equal(copy.Id, MainPersistedData.GetMainPersistedConfigById(copy.Id).Id);
                 // Saved with a backslash path, read with Path.Combine: with MONO_IOMAP=all one file
-                Assert.Contains(copy.Id.ToString(), File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "mainpersisteddata.dat")));
+                Assert.Contains(copy.Id.ToString(), File.ReadAllText(PersistedDataFile));
 
                 grid.Rows[0].Selected = true;
                 Assert.Equal("Config 1", Get<MainConfig>(form, "mainConfig").Name);
