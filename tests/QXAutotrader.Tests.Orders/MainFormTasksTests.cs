@@ -240,6 +240,17 @@ namespace QXAutotrader.Tests.Orders
         }
 
         [Fact]
+        public void PingTwsFindsTheTwsPort()
+        {
+            WithForm((form, tws, folder) =>
+            {
+                Assert.True((bool)Call(form, "checkTWSPort"));
+                tws.Dispose();
+                Assert.False((bool)Call(form, "checkTWSPort"));
+            });
+        }
+
+        [Fact]
         public void OrdersAndLogsAreMailed()
         {
             WithForm((form, tws, folder) =>

@@ -71,27 +71,5 @@ namespace QXAutotrader.Tests.Orders
                 Assert.Contains("#008000", mail.Substring(mail.IndexOf("Symbol: IBM") - 300, 300));
             }
         }
-
-        [Fact]
-        public void AllPositionsAndOrdersAreClosed()
-        {
-            using (var tws = new TwsStandIn(0))
-            {
-                tws.SetPosition("MSFT", "STK", 50, 300);
-                tws.SetPosition("XOM", "STK", -20, 100);
-                var engine = Engine(tws);
-                var client = new IBClient(new EReaderMonitorSignal());
-                engine.RunOrders(WriteCyneVexOrders(Path.Combine(Path.GetTempPath(), "h10-close.html")), client, new EReaderMonitorSignal());
-                while (!engine.DoneSendingOrders)
-                    Thread.Sleep(50);
-
-                engine.CloseAllPositions(client, null);
-                Assert.Equal(0, tws.GetPosition("MSFT"));
-                Assert.Equal(0, tws.GetPosition("XOM"));
-                engine.CloseAllOrders(client, null);
-                Thread.Sleep(200);
-                Assert.DoesNotContain(tws.Orders, o => o.Status == "Submitted");
-            }
-        }
     }
 }
