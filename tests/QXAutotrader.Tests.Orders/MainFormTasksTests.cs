@@ -94,10 +94,9 @@ namespace QXAutotrader.Tests.Orders
                     File.Delete(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "mainConfig.config"));
                     File.Delete(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "mainpersisteddata.dat"));
                     MainPersistedData.mainPersistantConfigs = new List<MainPersistedData>();
-                    // One scheduler serves the process: it forgets the windows of earlier tests.
-                    typeof(TradingScheduler).GetField("onStatusChange", Any).SetValue(TradingScheduler.Instance, null);
-                    if (TradingScheduler.Instance.schedulerTask?.IsCompleted == true)
-                        TradingScheduler.Instance.schedulerTask = null;
+                    // One scheduler serves the process: it forgets the windows of earlier tests (and runs again
+                    // if one of them ended it).
+                    typeof(TradingScheduler).GetField("onStatusChange", Any).SetValue(TradingScheduler.Instance, (TradingScheduler.StatusChangeEvent)((s, st) => { }));
                     using (var tws = new TwsStandIn(0))
                     using (var form = new MainForm())
                     using (var answering = new System.Windows.Forms.Timer { Interval = 200 })
@@ -109,6 +108,11 @@ namespace QXAutotrader.Tests.Orders
                         };
                         answering.Start();
                         form.Show();
+                        if (TradingScheduler.Instance.schedulerTask.IsCompleted)
+                        {
+                            TradingScheduler.Instance.schedulerTask = null;
+                            TradingScheduler.Instance.RunScheduler();
+                        }
                         MainConfig config = form.mainConfig;
                         config.QXPath = exe;
                         config.QXSuiteToRun = "Alpha";
