@@ -8,7 +8,7 @@ namespace CyneVex
         public DateTime StartDate { get; set; }
         public DateTime EndDate { get; set; }
         public string UpgradeServerPath { get; set; }
-        public ViewResultsTableFieldsConfig ViewResultsMainTableFieldsConfig { get; set; }
+        public ViewResultsTableFieldsConfig ViewResultsMainTableFieldsConfig { get; set; } = new ViewResultsTableFieldsConfig();
         public bool IsSaveSystemSettingsAfterRun { get; set; }
         public bool IsSaveSuiteConfigAfterRun { get; set; }
         public bool IsSaveResultAfterRun { get; set; }
