@@ -127,6 +127,38 @@ namespace CyneVex.Tests
             }
         }
 
+        [Fact]
+        public void About_ShowsTheVersion()
+        {
+            using (var about = new CyneVex.About.About("1.2.3.4"))
+            {
+                Assert.Equal("Version 1.2.3.4", about.Controls.Find("lbVersion", true)[0].Text);
+            }
+        }
+
+        [Fact]
+        public void ExclusionList_SavesTheSymbolsAndShowsThemAgain()
+        {
+            File.Delete(CyneVex.ExclusionList.ExclusionList.ListFile);
+            try
+            {
+                var list = new CyneVex.ExclusionList.ExclusionList();
+                list.Shown += (s, e) =>
+                {
+                    list.Controls.Find("textSymbols", true)[0].Text = "goog\r\n\r\nNWS\r\nGOOG";
+                    list.Controls.OfType<Button>().Single().PerformClick();
+                };
+                list.ShowDialog();
+
+                Assert.Equal(new[] { "GOOG", "NWS" }, File.ReadAllLines(CyneVex.ExclusionList.ExclusionList.ListFile));
+                Assert.Equal(new[] { "GOOG", "NWS" }, ((TextBox)new CyneVex.ExclusionList.ExclusionList().Controls.Find("textSymbols", true)[0]).Lines);
+            }
+            finally
+            {
+                File.Delete(CyneVex.ExclusionList.ExclusionList.ListFile);
+            }
+        }
+
         private static UpdateInfoEventArgs CheckForUpdate(string url)
         {
             UpdateInfoEventArgs found = null;

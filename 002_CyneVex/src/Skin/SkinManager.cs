@@ -25,7 +25,10 @@ namespace SkinFramework
 
         public static void tabMainTabControl_DrawItem(object sender, DrawItemEventArgs e)
         {
-            DrawTab((TabControl)sender, e, new Font(e.Font, FontStyle.Bold));
+            using (var bold = new Font(e.Font, FontStyle.Bold))
+            {
+                DrawTab((TabControl)sender, e, bold);
+            }
         }
 
         public static void tabControl_DrawItem(object sender, DrawItemEventArgs e)
