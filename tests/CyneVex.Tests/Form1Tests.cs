@@ -7,6 +7,7 @@ using System.Reflection;
 using System.Runtime.Serialization;
 using System.Threading;
 using System.Windows.Forms;
+using AutoUpdaterDotNET;
 using CyneVex.Indicators;
 using CyneVex.License;
 using CyneVex.Managers;
@@ -82,38 +83,27 @@ namespace CyneVex.Tests
         /// <summary>As Run; once the window is shown, the step runs on the window's thread (then it closes).</summary>
         private static Form1 Run(Action<Form1> shown, params string[] args)
         {
-            Form1 form = null;
-            Exception failure = null;
-            var thread = new Thread(() =>
+            // On this thread, as the other window tests. Mono posts WinForms await continuations to
+            // the thread that first made a window; this window's awaits come back here, as on .NET.
+            var previous = SynchronizationContext.Current;
+            var form = new Form1(args);
+            SynchronizationContext.SetSynchronizationContext(new FormContext(form));
+            try
             {
-                try
+                if (shown != null) form.Shown += (s, e) => form.BeginInvoke(new Action(() => { try { shown(form); } catch (Exception ex) { form.Tag = ex; } finally { form.Close(); } }));
+                using (var limit = new System.Windows.Forms.Timer { Interval = 60000 })
                 {
-                    // Mono posts every WinForms await continuation to the first UI thread of the
-                    // process; this window's awaits must come back to this thread, as on .NET.
-                    WindowsFormsSynchronizationContext.AutoInstall = false;
-                    form = new Form1(args);
-                    SynchronizationContext.SetSynchronizationContext(new FormContext(form));
-                    if (shown != null) form.Shown += (s, e) => form.BeginInvoke(new Action(() => { try { shown(form); } catch (Exception ex) { form.Tag = ex; } finally { form.Close(); } }));
-                    using (var limit = new System.Windows.Forms.Timer { Interval = 60000 })
-                    {
-                        limit.Tick += (s, e) => form.Close();
-                        limit.Start();
-                        Application.Run(form);
-                    }
+                    limit.Tick += (s, e) => form.Close();
+                    limit.Start();
+                    Application.Run(form);
                 }
-                catch (Exception ex)
-                {
-                    failure = ex;
-                }
-                finally
-                {
-                    WindowsFormsSynchronizationContext.AutoInstall = true;
-                }
-            });
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
-            thread.Join();
-            if (failure != null) throw new Exception(failure.ToString());
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(previous);
+                // The window subscribed to the updater's static event for the program's lifetime.
+                AutoUpdater.CheckForUpdateEvent -= (CheckForUpdateEventHandler)Delegate.CreateDelegate(typeof(CheckForUpdateEventHandler), form, "AutoUpdaterOnCheckForUpdateEvent");
+            }
             if (form.Tag is Exception stepFailure) throw new Exception(stepFailure.ToString());
             return form;
         }
