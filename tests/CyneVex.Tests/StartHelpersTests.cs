@@ -16,6 +16,7 @@ using Xunit;
 namespace CyneVex.Tests
 {
     /// <summary>The dialogs and the update check Form1 starts, driven as Form1 drives them.</summary>
+    [Collection("Suites")]
     public class StartHelpersTests
     {
         private static Settings Suite()

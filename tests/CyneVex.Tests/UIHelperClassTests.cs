@@ -6,6 +6,7 @@ using Xunit;
 namespace CyneVex.Tests
 {
     /// <summary>The suite and system tabs as Form1 drives them through UIHelperClass.</summary>
+    [Collection("Suites")]
     public class UIHelperClassTests
     {
         private static (Form form, UIHelperClass helper, SettingsManager manager) Screen()
