@@ -71,5 +71,35 @@ namespace QXAutotrader.Tests.Orders
                 Assert.Contains("#008000", mail.Substring(mail.IndexOf("Symbol: IBM") - 300, 300));
             }
         }
+
+        [Fact]
+        public void CrossRelatedOrdersWaitForTheMarket()
+        {
+            var orders = new SuiteLiveOrdersList { LiveOrders = {
+                new LiveOrdersList { SystemName = "S1", Orders = { new CyneVex.Models.Order { Symbol = "AAPL", Quantity = 10, OrderDirection = Direction.Long, EntryOrderType = EntryOrderType.Limit, EntryPrice = 100 } } },
+                new LiveOrdersList { SystemName = "S2", Orders = { new CyneVex.Models.Order { Symbol = "AAPL", Quantity = 5, OrderDirection = Direction.Short, EntryOrderType = EntryOrderType.Limit, EntryPrice = 110 } } } } };
+            using (var tws = new TwsStandIn(0))
+            {
+                var engine = Engine(tws);
+                engine.IsAllowCheckCrossRelatedOrders = true;
+                engine.configID = Guid.NewGuid();
+                engine.onGetCrossRelatedDelayAfterOpen = () => 5;
+                Guid checkedConfig = Guid.Empty;
+                engine._setSuccessfullCrossOrderCheck = id => checkedConfig = id;
+                var client = new IBClient(new EReaderMonitorSignal());
+                engine.RunOrders(orders, client, new EReaderMonitorSignal());
+                while (!engine.DoneSendingOrders)
+                    Thread.Sleep(50);
+                TaskManager.StopTimer("Test");
+                Assert.Equal("BUY", Assert.Single(tws.Orders).Action);
+                Assert.Contains("cross related", File.ReadAllText(engine.LastReportFile));
+
+                // Once the market has been open for the delay, they are sent.
+                engine.onGetCrossRelatedDelayAfterOpen = () => -1440;
+                engine.TradeCrossRelatedOrdersOnMarket(client, null, "Test");
+                Assert.Equal("SELL 5 MKT S2", $"{tws.Orders[1].Action} {tws.Orders[1].Quantity} {tws.Orders[1].OrderType} {tws.Orders[1].OrderRef}");
+                Assert.Equal(engine.configID, checkedConfig);
+            }
+        }
     }
 }
