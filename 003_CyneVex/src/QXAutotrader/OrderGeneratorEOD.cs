@@ -135,7 +135,7 @@ namespace QXAutotrader
                 {
                     resetFailedRunning?.Invoke();
                     if (onCheckSelectedConfig != null)
-                        await onCheckSelectedConfig(configID);
+                        await onCheckSelectedConfig(configID).ConfigureAwait(false);
                     _setRunStatusRunning?.Invoke("Sending orders to TWS");
 
                     state = await ConnectAsync(client, signal, token);
@@ -327,7 +327,7 @@ namespace QXAutotrader
             bool connected = client.ClientSocket.IsConnected() || client.Connect(IBHost, IBPort, IBClientID, 3, 2000, token);
             if (!connected && !token.IsCancellationRequested && OnRestartTWS != null)
             {
-                await OnRestartTWS();
+                await OnRestartTWS().ConfigureAwait(false);
                 OnRefreshIBClient?.Invoke(client, signal);
                 connected = client.Connect(IBHost, IBPort, IBClientID, 3, 2000, token);
             }
