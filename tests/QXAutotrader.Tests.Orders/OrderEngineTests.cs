@@ -42,7 +42,8 @@ namespace QXAutotrader.Tests.Orders
             {
                 IBHost = "127.0.0.1", IBPort = tws.Port, IBClientID = 3, IBAccount = tws.Account, IBAuthorizeLiveTrading = true, IBAutoTransmit = true,
                 IBAutoSubmitOrders = SumbitOrdersFor.Stocks, isAllowStoringPositions = true, _mainConfigName = "Test",
-                _generateCompareReport = (a, q) => compare.GenerateCompareReport(a, q)
+                _generateCompareReport = (a, q) => compare.GenerateCompareReport(a, q),
+                _generateCompareFile = (a, q) => compare.GenerateCompareFile(a, q)
             };
         }
 
@@ -69,6 +70,8 @@ namespace QXAutotrader.Tests.Orders
                 string mail = smtp.Messages[0].Replace("=\r\n", "").Replace("=3D", "=");
                 Assert.Contains("#008000", mail.Substring(mail.IndexOf("Symbol: AAPL") - 300, 300));
                 Assert.Contains("#008000", mail.Substring(mail.IndexOf("Symbol: IBM") - 300, 300));
+                // The side-by-side compare page goes with it.
+                Assert.Contains("Orders-Compare-", mail);
             }
         }
 
