@@ -8,12 +8,6 @@ using System.Windows.Forms;
 using BrireTec;
 using System.Diagnostics;
 using System.Drawing.Imaging;
-using CyneVex.Models.Enums;
-using CyneVexData;
-using SysaLio;
-using QXCommon;
-using EllaRel.DataAccess.API;
-using AspectSync;
 using AutoUpdaterDotNET;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -23,33 +17,14 @@ using OxyPlot.Axes;
 using OxyPlot.Series;
 using OxyPlot.WindowsForms;
 using CyneVex;
-using CyneVex.Forms;
-using CyneVex.Monitor;
-using CyneVex.Monitor.Data;
-using CyneVex.MonteCarlo;
 using CyneVex.StartEndDate;
 using CyneVex.ui;
-using CyneVex.UIManagement;
-using CyneVex.Utility;
-using CyneVex.Utility.Robustness;
 using CyneVex.util;
-using SQXCommon;
-using SQXCommon.License;
-using SQXCommon.Net;
-using SQXDownloadNode.SQ_Common;
-using SQXDownloadNode.SQ_UI;
-using SQXLicensing;
-using SQXLicensing.Entity;
-using SQXLicensing.Service;
-using SQXLicensing.Util;
-using SQXSecurityCenter;
-using SQXSecurityCenter.Configuration;
 using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using System.Reflection;
 using Point = System.Drawing.Point;
 using CyneVex.Managers;
-using CyneVex.Finders;
 
 namespace CyneVex
 {
@@ -278,7 +253,7 @@ namespace CyneVex
             }
 
             // Pro, ProPlus and Premium all count as premium for the stock selector.
-            bool isPremium = screenManager.LicenseManagerQX.CurrentLincenseLevel == SysaLio.Indicators.LicenseTypes.Premium || screenManager.LicenseManagerQX.CurrentLincenseLevel == SysaLio.Indicators.LicenseTypes.ProPlus || screenManager.LicenseManagerQX.CurrentLincenseLevel == SysaLio.Indicators.LicenseTypes.Pro;
+            bool isPremium = screenManager.LicenseManagerQX.CurrentLincenseLevel == CyneVex.Indicators.LicenseTypes.Premium || screenManager.LicenseManagerQX.CurrentLincenseLevel == CyneVex.Indicators.LicenseTypes.ProPlus || screenManager.LicenseManagerQX.CurrentLincenseLevel == CyneVex.Indicators.LicenseTypes.Pro;
 
             var dialog = new DialogStockSelector(stockSetsPath, isPremium)
             {

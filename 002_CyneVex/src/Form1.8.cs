@@ -1,5 +1,4 @@
 using AutoUpdaterDotNET;
-using CSharpAPI;
 using Newtonsoft.Json;
 using NLog;
 using EllaRel.DataAccess;
@@ -8,9 +7,8 @@ using OxyPlot.Axes;
 using OxyPlot.Legends;
 using OxyPlot.Series;
 using CyneVex.backend;
-using Skin;
-using SysaLio.Indicators;
-using BrireTec.Indicators;
+using CyneVex.Models;
+using CyneVex.Indicators;
 using SkinFramework;
 using System;
 using System.Collections.Concurrent;
