@@ -25,6 +25,10 @@ namespace CyneVex.Helpers
     /// One system's part of the orders: the next-day orders (BUY for a Long entry or a Short exit,
     /// SELL otherwise; price = EntryPrice for limit and stop orders) and the positions the system
     /// holds (CalcPosition.Type "Long"/"Short", Shares positive).
+    /// The order sender (QXAutotrader's OrderGeneratorEOD) reads of each Order: BrokerSymbol (else
+    /// Symbol), Quantity, OrderDirection, IsExitOrder or EntryOrExitType, EntryOrderType (entries) or
+    /// ExitOrderType (exits), EntryPrice (else ProfitTargetPrice for limit, StopPrice for stop exits),
+    /// instrumentType and DeliveryMonth (futures, yyyyMM).
     /// </summary>
     public class LiveOrdersList
     {
