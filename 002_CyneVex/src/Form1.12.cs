@@ -8,22 +8,14 @@ using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using System.Net.Http;
-using CyneVex.Analysis;
-using CyneVex.Controls;
 using CyneVex.Helpers;
 using CyneVex.Managers;
-using CyneVex.Plot.Element;
-using CyneVex.UIModel;
 using OxyPlot;
 using OxyPlot.Axes;
 using OxyPlot.Series;
 using OxyPlot.WindowsForms;
-using CyneVex.Plot3D;
-using Calculate = CyneVex.Calculation.Calculate;
-using tt = CSharpAPI.tt;
 using Data = System.Collections.Generic.Dictionary<string, double[]>;
 using LineSeries = OxyPlot.Series.LineSeries;
-using CyneVex.Utility;
 using CyneVex.Models;
 
 namespace CyneVex

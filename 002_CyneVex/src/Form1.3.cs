@@ -8,16 +8,9 @@ using OxyPlot.Annotations;
 using OxyPlot.Axes;
 using OxyPlot.Series;
 using OxyPlot.WindowsForms;
-using CyneVex.DataAccess.Caching;
-using CyneVex.DataAccess.Trades;
-using CyneVex.Http;
-using CyneVex.IO;
 using CyneVex.Managers;
-using CyneVex.ReportCards.ReportCards;
-using CyneVex.UIModel;
 using CyneVex.util;
-using CyneVex.Utility;
-using SysaLio.Indicators;
+using CyneVex.Indicators;
 using SkinFramework;
 using System;
 using System.Collections.Concurrent;
@@ -189,9 +182,6 @@ namespace CyneVex
             }
         }
 
-        private async void AutoCheckNewVersion()
-        {
-        }
         private void btnCheckForUpdate_Click(object sender, EventArgs e)
         {
             // Show save file dialog
@@ -622,6 +612,8 @@ namespace CyneVex
             nameToListOfStocksDict.TryAdd(IndexOnlyEnum.FinancialCurrencyVolatility, new List<string>());
             nameToListOfStocksDict.TryAdd(IndexOnlyEnum.Metals, new List<string>());
             nameToListOfStocksDict.TryAdd(IndexOnlyEnum.MetalsVolatility, new List<string>());
+            foreach (IndexOnlyEnum index in Enum.GetValues(typeof(IndexOnlyEnum))) // every index WriteIndexStockSets reads
+                nameToListOfStocksDict.TryAdd(index, new List<string>());
             return nameToListOfStocksDict;
         }
     }
