@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Text.Json;
 using System.Windows.Forms;
+using CyneVex.Helpers;
 using CyneVex.Indicators;
 
 namespace CyneVex.Managers
@@ -61,7 +62,7 @@ namespace CyneVex.Managers
                 return settings;
             }
             bool anyToRun = settings.Systems.Any(s => s.RunOnlyThisSystem || (s.SystemEnabled && s.StepID == 0))
-                || (settings.SuiteCombinations != null && settings.SuiteCombinations.Any(c => c.isRunningThisCombo));
+                || (settings.SuiteCombinations != null && settings.SuiteCombinations.Any(c => c.isRunningThisCombo || (c.isRunInSuite && c.SystemsToRun.Count > 0)));
             if (!anyToRun)
             {
                 SetError("No system is enabled to run");
@@ -162,6 +163,12 @@ namespace CyneVex.Managers
         public void SaveSystemAsTemplate(SystemSettings system, string path)
         {
             File.WriteAllText(path, JsonSerializer.Serialize(system, jsonOptions));
+        }
+
+        /// <summary>The e-mail settings, kept where EmailConfiguration reads them (EmailSettings.xml).</summary>
+        public static void SaveEmailsSettings(SendEmails settings)
+        {
+            EmailConfiguration.SaveSettings(settings);
         }
 
         /// <summary>
