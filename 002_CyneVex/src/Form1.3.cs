@@ -483,7 +483,7 @@ namespace CyneVex
 
         private string getCurrentPath(string pathToAdd)
         {
-            return Path.GetDirectoryName(Assembly.GetExecutingAssembly().CodeBase).Substring(6) + pathToAdd;
+            return backend.GlobalUtilities.getCurrentPath(pathToAdd);
         }
 
         private void UpdateProgressBarForStockGeneration(int counterIn, out int counter,
