@@ -7,6 +7,8 @@ using System.Windows.Forms;
 using CyneVex.backend;
 using CyneVex.Indicators;
 using CyneVex.License;
+using CyneVex.Managers;
+using CyneVex.Models;
 using EllaRel.DataAccess;
 using Xunit;
 
@@ -50,10 +52,12 @@ namespace CyneVex.Tests
             typeof(LicenseManagerQX).GetField("currentLicenseLevel", Static).SetValue(null, level);
         }
 
-        // Clicks the menu item and waits, as the form shows it, for the run button to come back.
-        string Run(string menuItem)
+        // Clicks the menu item (or presses the key) and waits, as the form shows it, for the run
+        // button to come back.
+        string Run(string menuItem, Keys key = Keys.None)
         {
-            program.Click(menuItem);
+            if (menuItem != null) program.Click(menuItem);
+            else program.Key(key);
             var run = program.Get<Button>("runTestButton");
             for (DateTime until = DateTime.Now.AddSeconds(30); !run.Enabled && DateTime.Now < until; System.Threading.Thread.Sleep(10))
                 Application.DoEvents();
@@ -129,6 +133,30 @@ namespace CyneVex.Tests
             Run("generateLowDollarValueStockSetToolStripMenuItem");
 
             Assert.Equal(new[] { "PENY" }, Set("All US Penny stocks 1993_NEW.set"));
+        }
+
+        [Fact]
+        public void BacktestRun_PricesFromTheDatabase()
+        {
+            Directory.CreateDirectory(Sets);
+            File.WriteAllLines(Sets + "database.set", new[] { "AAPL" });
+            var settings = new Settings();
+            settings.GlobalSettings.StartDate = new DateTime(2024, 1, 2);
+            settings.GlobalSettings.EndDate = new DateTime(2024, 1, 5);
+            settings.Systems.Add(new SystemSettings { SystemID = 1, SystemName = "S1", SystemSetPath = "database.set", SystemEnabled = true, PercentEquity = 100 });
+            string path = Path.Combine(program.Folder, "SavedSuites", "database.config");
+            new SettingsManager().SaveSettings(path, settings);
+            program.Form.Close();
+            using (new ModalAnswer("OK")) // the enabled system moved into the MySelectedSystems combo
+                program.Start("--suite", path, "--quiet");
+            program.Get<ComboBox>("comIsAllowNDU").SelectedItem = "Yes";
+
+            Run(null, Keys.F10);
+
+            var suite = program.Get<Suite>("suite");
+            Assert.True(suite.IsCompleted);
+            Assert.True(suite.IsAllowEllaRel);
+            Assert.Equal(new float[] { 16, 17, 18, 19 }, suite.stockDataAccessPublic.TestDataStruct["AAPL"].Where(b => b.recordDateTime >= settings.GlobalSettings.StartDate).Select(b => b.closePrice));
         }
     }
 }
