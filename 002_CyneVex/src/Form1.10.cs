@@ -355,6 +355,7 @@ namespace CyneVex
             suite.UIHelperInstance.PlotViewFull = plotDD;
             suite.UIHelperInstance.PlotDailyOrders = plotDailyOrders;
             suite.UIHelperInstance.PlotDailyTrades = plotDailyTrades;
+            suite.UIHelperInstance.PlotDailyPositions = plotDailyPositions;
             suite.UIHelperInstance.PlotLinearViewBySystem = plotLinearAll;
             suite.UIHelperInstance.PlotLinearViewFull = plotLinearCombined;
             suite.UIHelperInstance.PlotTotalOvernightExposure = plotTotalOvernightExposure;
@@ -424,86 +425,6 @@ namespace CyneVex
             // IsExitAfterRun and RobustnessSuiteComboOn are copied into the suite when this method
             // runs. The form fields must already hold the wanted values by then, and later changes
             // to them do not reach this suite.
-            suite.IsExitAfterRun = IsExitAfterRun;
-            suite.RobustnessSuiteCombo = RobustnessSuiteComboOn;
-
-            suite.StockDataCacheDictionary = StockDataCacheDictionary;
-            suite.StockDataDividendsCacheDictionary = StockDataDividendsCacheDictionary;
-
-            suite.IsAllowEllaRel = comIsAllowNDU.Text == "Yes" && _ellaRelAPIavailable;
-            suite.IsUseNewIC = false;
-            suite.FormSystemScreenManager = screenManager;
-
-            suite.UIHelperInstance.ListViewTestResults = lvTestResults;
-            suite.UIHelperInstance.MainForm = this;
-            suite.UIHelperInstance.ListViewTrades = listTrades;
-            suite.UIHelperInstance.PlotViewBySystem = plotView1;
-            suite.UIHelperInstance.PlotViewBySuiteCombos = plotLogSuiteCombos;
-            suite.UIHelperInstance.PlotViewFull = plotDD;
-            suite.UIHelperInstance.PlotDailyOrders = plotDailyOrders;
-            suite.UIHelperInstance.PlotDailyTrades = plotDailyTrades;
-            suite.UIHelperInstance.PlotDailyPositions = plotDailyPositions;
-            suite.UIHelperInstance.PlotLinearViewBySystem = plotLinearAll;
-            suite.UIHelperInstance.PlotLinearViewFull = plotLinearCombined;
-            suite.UIHelperInstance.PlotTotalOvernightExposure = plotTotalOvernightExposure;
-            suite.UIHelperInstance.PlotTotalExposure = plotTotalExposure;
-            suite.UIHelperInstance.PlotFuturesDailyExposure = plotFuturesTotalExposure;
-            suite.UIHelperInstance.PlotFuturesOvernightExposure = plotFuturesOvernightExposure;
-            suite.UIHelperInstance.ProgressBar = progressFileLoad;
-            suite.UIHelperInstance.ProgressLabel = progressLabel;
-            suite.UIHelperInstance.ExecutionTimeLabel = labExecutionTime;
-            suite.UIHelperInstance.MainTabControl = tabControl;
-            suite.UIHelperInstance.RunTestButton = runTestButton;
-            suite.UIHelperInstance.RunSystemButton = picSuiteRunSystem;
-            suite.UIHelperInstance.CancelTestButton = btnCancel;
-            suite.UIHelperInstance.ListViewSuiteSystems = lvSystems;
-            suite.UIHelperInstance.ListViewYearlySummary = lvYearlySummary;
-            suite.UIHelperInstance.ListViewMonthlyPerformance = lvMonthlyPerformance;
-            suite.UIHelperInstance.ListViewLastOrders = lvLastGeneratedOrders;
-            suite.UIHelperInstance.ListViewFullTestResults = listFullResultsRecord;
-            suite.UIHelperInstance.ComShowAllOrSomeExposures = comShowAllOrSomeExposures;
-            suite.UIHelperInstance.BoxListShowBySuiteComboEquities = chBoxListBySuiteCombos;
-            suite.UIHelperInstance.LabelShowHideBySuiteComboEquities = labelShowHideBySuiteComboEquities;
-            suite.UIHelperInstance.StatsPanel = panelShowHideStats;
-            suite.UIHelperInstance.StatsPanelListView = listViewStatsForSuite;
-            suite.UIHelperInstance.ComShowAllOrSomeRollingReturns = comShowAllOrSomeRollingReturns;
-            suite.UIHelperInstance.ComShowAllOrSomeRollingCAGR = comShowAllOrSomeRollingCAGR;
-            suite.UIHelperInstance.ComShowCorrelationBy = comShowCorrelationBy;
-            suite.UIHelperInstance.ComShowBenchmark = comShowBenchmark;
-            suite.UIHelperInstance.ComShowHideDrawDown = comShowHideDrawDown;
-            suite.UIHelperInstance.ComShowHideBenchmarkDrawDown = comShowHideBenchmarkDrawDown;
-            suite.UIHelperInstance.ComSharpeSortino = comSharpeSortino;
-            suite.UIHelperInstance.TableAddEditSystem = tableAddEditSystem;
-            suite.UIHelperInstance.saveSystemSettings = saveSystemSettingsToolStripMenuItem.Checked;
-            suite.UIHelperInstance.TableResultsView = tableViewResults;
-            suite.UIHelperInstance.ListViewAllResults = listAllResults;
-            suite.UIHelperInstance.AllResultsList = viewResultsList;
-            suite.UIHelperInstance.NextResultID = nextResultsID;
-            suite.UIHelperInstance.CurrentSuite = suite;
-            suite.UIHelperInstance.PlotRollingRerturns = plotRollingReturns;
-            suite.UIHelperInstance.PlotSharpe = plotDailySharpeRatio;
-            suite.UIHelperInstance.PlotHV100 = plotHV100;
-            suite.UIHelperInstance.PlotRollingCandidatesSuiteCount = plotRollingCandidatesSuiteCount;
-            suite.UIHelperInstance.PlotDailyCAGR = plotDailyCAGR;
-            suite.UIHelperInstance.CorrelationMatrixLV = lvCorrelationMatrix;
-            suite.UIHelperInstance.OrdersScreen = ordersManager;
-            suite.UIHelperInstance.ResultsMonteCarloModel.AutostartOnBacktest = comMonteCarloAutostart;
-            suite.UIHelperInstance.ResultsMonteCarloModel.ListViewResults = lvMonteCarloStatistics;
-            suite.UIHelperInstance.ResultsMonteCarloModel.NumberOfEquityCurves = textMonteCarloNumerOfEquities;
-            suite.UIHelperInstance.ResultsMonteCarloModel.NumberOfIterations = textMonteCarloIterations;
-            suite.UIHelperInstance.ResultsMonteCarloModel.SampleGrouping = textMonteCarloDuration;
-            suite.UIHelperInstance.ResultsMonteCarloModel.TypeOfSimulation = comMonteCarloTypeOfSimulation;
-            suite.UIHelperInstance.ResultsMonteCarloModel.SimulationOn = comMonteCarloSimulationOn;
-            suite.UIHelperInstance.ResultsMonteCarloModel.RunSimulationButton = btnRunMonteCarloSimulation;
-            suite.UIHelperInstance.ResultsMonteCarloModel.SetDefaults();
-            suite.UIHelperInstance.RobustnessIVPercentage = textRobustnessIVPercentage;
-            suite.UIHelperInstance.RobustnessIVFatTailsFromBottom = chRobustnessIVRemoveFromBottom;
-            suite.UIHelperInstance.LabelRobustnessIV_SelectedOptions = labRobustnessIV_SelectedOptions;
-            suite.UIHelperInstance.PanelRobustnessIV = panRunRubustnessIV;
-            suite.UIHelperInstance.RobustnessIV_Sensitivity = trackBarRobustnessIV_Sensitivity;
-            suite.UIHelperInstance.RobustnesssIV_CAGR_MDD = lbAdjustedCAGR_MDD;
-            suite.UIHelperInstance.EnableRobustnessTests = chEnableRobustnessTests;
-            suite.UIHelperInstance.PlotMonteCarlo = plotViewMonteCarlo;
             suite.IsExitAfterRun = IsExitAfterRun;
             suite.RobustnessSuiteCombo = RobustnessSuiteComboOn;
 
