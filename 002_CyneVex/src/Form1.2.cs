@@ -276,7 +276,7 @@ namespace CyneVex
             //Initialize our UI helper
             initSuiteHelpers(suite);
             // The order files name the suite they came from (QXOrders matches on it).
-            suite.SuitePath = Path.GetFullPath(currentSuitePath);
+            suite.SuitePath = currentSuitePath;
 
             //We must pass this asynchronously as well
             suite.onProgressChange = (cur, total) =>

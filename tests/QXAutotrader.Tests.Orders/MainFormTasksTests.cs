@@ -74,7 +74,7 @@ namespace QXAutotrader.Tests.Orders
         /// its command line and writes the order file of the suite it is given, after <paramref name="delay"/>
         /// seconds) and sends to the TWS stand-in.
         /// </summary>
-        private static void WithForm(Action<MainForm, TwsStandIn, string> test, int delay = 0)
+        private static void WithForm(Action<MainForm, TwsStandIn, string> test, int delay = 0, string cyneVex = null)
         {
             string folder = Path.Combine(Path.GetTempPath(), "h10-cynevex-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
@@ -114,7 +114,7 @@ namespace QXAutotrader.Tests.Orders
                             TradingScheduler.Instance.RunScheduler();
                         }
                         MainConfig config = form.mainConfig;
-                        config.QXPath = exe;
+                        config.QXPath = cyneVex ?? exe;
                         config.QXSuiteToRun = "Alpha";
                         config.IBIP = "127.0.0.1";
                         config.IBClientPort = tws.Port;
@@ -153,6 +153,64 @@ namespace QXAutotrader.Tests.Orders
                 Assert.True(Persisted(form).TasksStatuses[0].IsCompleted && !Persisted(form).TasksStatuses[0].IsError);
                 Assert.EndsWith("Alpha_1.html", form.mainConfig.lastGeneratedOrderFile);
             });
+        }
+
+        /// <summary>
+        /// The built CyneVex.exe with its assemblies in a program folder of its own (started through CyneVexLauncher.exe,
+        /// which opens CyneVex's licence gate in that process), with the suite
+        /// SavedSuites/Alpha.config (one long system on Stock Sets/one.set) and the bars of AAA under Data: flat at
+        /// 10, a close of 12 on 2020-01-16 buys 833 shares at the next open (12), the close of 9 on 2020-02-03, the
+        /// suite's last day, falls under the average, so the next day's order is to sell the 833 shares at the open.
+        /// </summary>
+        private static string CopyCyneVex()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "h10e-cynevex-" + Guid.NewGuid().ToString("N"));
+            foreach (string sub in new[] { "SavedSuites", "Stock Sets", Path.Combine("Data", "US") })
+                Directory.CreateDirectory(Path.Combine(folder, sub));
+            foreach (string file in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory))
+                File.Copy(file, Path.Combine(folder, Path.GetFileName(file)));
+            File.WriteAllLines(Path.Combine(folder, "Stock Sets", "one.set"), new[] { "AAA" });
+            var bars = new List<string> { "Date,Open,High,Low,Close,Volume" };
+            for (var d = new DateTime(2019, 9, 2); d <= new DateTime(2020, 2, 3); d = d.AddDays(1))
+                if (d.DayOfWeek != DayOfWeek.Saturday && d.DayOfWeek != DayOfWeek.Sunday)
+                {
+                    int open = d <= new DateTime(2020, 1, 16) ? 10 : d < new DateTime(2020, 2, 3) ? 12 : 13;
+                    int close = d < new DateTime(2020, 1, 16) ? 10 : d == new DateTime(2020, 1, 16) ? 12 : d < new DateTime(2020, 2, 3) ? 13 : 9;
+                    bars.Add($"{d:yyyy-MM-dd},{open},{Math.Max(open, close)},{Math.Min(open, close)},{close},1000");
+                }
+            File.WriteAllLines(Path.Combine(folder, "Data", "US", "AAA.csv"), bars);
+            var settings = new CyneVex.Settings { Systems = new List<CyneVex.SystemSettings>(), SuiteCombinations = new List<CyneVex.SuiteCombo>() };
+            settings.GlobalSettings.StartDate = new DateTime(2020, 1, 1);
+            settings.GlobalSettings.EndDate = new DateTime(2020, 2, 3);
+            // The system runs as the suite combo marked to run (an enabled system would be moved into a combo that
+            // is not marked, and then nothing runs).
+            settings.Systems.Add(new CyneVex.SystemSettings { SystemID = 1, SystemName = "S1", SystemSetPath = "one.set", PercentEquity = 100, Direction = Direction.Long });
+            settings.SuiteCombinations.Add(new CyneVex.SuiteCombo { SuiteID = 1, Name = "Run", isRunInSuite = true, isRunningThisCombo = true, ComboAllocation = 100,
+                SystemsToRun = new List<CyneVex.SystemCombo> { new CyneVex.SystemCombo { SystemID = 1, PercentEquity = 100 } } });
+            new CyneVex.Managers.SettingsManager().SaveSettings(Path.Combine(folder, "SavedSuites", "Alpha.config"), settings);
+            // An installed CyneVex: its first-run folder exists, so no first-run box asks for an e-mail.
+            Directory.CreateDirectory(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "CyneVexfolder", "Data"));
+            return Path.Combine(folder, "CyneVexLauncher.exe");
+        }
+
+        [Fact]
+        public void Task1RunsCyneVexWhoseOrdersAreLoadedAndSentToTws()
+        {
+            string cyneVex = CopyCyneVex();
+            WithForm((form, tws, folder) =>
+            {
+                PumpWhile(() => Call(form, "btnRunQXandGenerateOrders_Click", null, null));
+                Assert.True(Persisted(form).TasksStatuses[0].IsCompleted && !Persisted(form).TasksStatuses[0].IsError, form.mainConfig.failedRunning);
+
+                Call(form, "btnLoadLastQXOrders_Click", null, null, false);
+                var orders = Get<QXAutotrader_net47.Models.QXOrders>(form, "qxOrders");
+                Assert.Equal(new DateTime(2020, 2, 3), orders.LastOrdersListDateTime);
+
+                PumpWhile(() => Call(form, "btnSendLastOrdersToTWS_Click", null, null, false));
+                var sent = Assert.Single(tws.Orders);
+                Assert.Equal("AAA SELL 833 MKT OPG", $"{sent.Symbol} {sent.Action} {sent.Quantity} {sent.OrderType} {sent.Tif}");
+            }, cyneVex: cyneVex);
+            Directory.Delete(Path.GetDirectoryName(cyneVex), true);
         }
 
         [Fact]

@@ -28,8 +28,8 @@ namespace CyneVex
             Directory.CreateDirectory(folder);
             // The suite file: the one the form handed over, else the last suite worked with.
             string suitePath = suite.SuitePath ?? new SettingsManager().LoadLastWorkableSuite();
-            if (!string.IsNullOrEmpty(suitePath)) suite.SuitePath = Path.GetFullPath(suitePath);
-            string suiteName = string.IsNullOrEmpty(suite.SuitePath) ? "Suite" : Path.GetFileNameWithoutExtension(suite.SuitePath);
+            suite.SuitePath = suitePath;
+            string suiteName = string.IsNullOrEmpty(suite.SuitePath) ? "Suite" : Path.GetFileNameWithoutExtension(suite.SuitePath.Replace('\\', '/'));
             string baseName = suiteName + "_" + DateTime.Now.ToString("yyyyMMdd_HHmmss", inv);
             DateTime lastBar = suite.Dates.Count > 0 ? suite.Dates.Last() : DateTime.MinValue;
             double equity = suite.Equity.Count > 0 ? suite.Equity.Last() : suite.StartingEquity;
