@@ -197,20 +197,26 @@ namespace QXAutotrader.Tests.Orders
         public void Task1RunsCyneVexWhoseOrdersAreLoadedAndSentToTws()
         {
             string cyneVex = CopyCyneVex();
-            WithForm((form, tws, folder) =>
+            try
             {
-                PumpWhile(() => Call(form, "btnRunQXandGenerateOrders_Click", null, null));
-                Assert.True(Persisted(form).TasksStatuses[0].IsCompleted && !Persisted(form).TasksStatuses[0].IsError, form.mainConfig.failedRunning);
+                WithForm((form, tws, folder) =>
+                {
+                    PumpWhile(() => Call(form, "btnRunQXandGenerateOrders_Click", null, null));
+                    Assert.True(Persisted(form).TasksStatuses[0].IsCompleted && !Persisted(form).TasksStatuses[0].IsError, form.mainConfig.failedRunning);
 
-                Call(form, "btnLoadLastQXOrders_Click", null, null, false);
-                var orders = Get<QXAutotrader_net47.Models.QXOrders>(form, "qxOrders");
-                Assert.Equal(new DateTime(2020, 2, 3), orders.LastOrdersListDateTime);
+                    Call(form, "btnLoadLastQXOrders_Click", null, null, false);
+                    var orders = Get<QXAutotrader_net47.Models.QXOrders>(form, "qxOrders");
+                    Assert.Equal(new DateTime(2020, 2, 3), orders.LastOrdersListDateTime);
 
-                PumpWhile(() => Call(form, "btnSendLastOrdersToTWS_Click", null, null, false));
-                var sent = Assert.Single(tws.Orders);
-                Assert.Equal("AAA SELL 833 MKT OPG", $"{sent.Symbol} {sent.Action} {sent.Quantity} {sent.OrderType} {sent.Tif}");
-            }, cyneVex: cyneVex);
-            Directory.Delete(Path.GetDirectoryName(cyneVex), true);
+                    PumpWhile(() => Call(form, "btnSendLastOrdersToTWS_Click", null, null, false));
+                    var sent = Assert.Single(tws.Orders);
+                    Assert.Equal("AAA SELL 833 MKT OPG", $"{sent.Symbol} {sent.Action} {sent.Quantity} {sent.OrderType} {sent.Tif}");
+                }, cyneVex: cyneVex);
+            }
+            finally
+            {
+                Directory.Delete(Path.GetDirectoryName(cyneVex), true);
+            }
         }
 
         [Fact]
