@@ -101,7 +101,7 @@ namespace CyneVex
                     case "--suite": if (i + 1 < args.Length) suitePath = args[++i]; break;
                     case "--orders": IsGenerateOrders = true; break;
                     case "--exit": IsExitAfterRun = true; break;
-                    case "--quiet": IsSuppressMessages = true; break;
+                    case "--quiet": IsSuppressMessages = SettingsManager.IsSuppressMessages = true; break;
                 }
             }
             suitePath = suitePath ?? settingsManager.LoadLastWorkableSuite();
@@ -111,7 +111,8 @@ namespace CyneVex
             }
             if (IsGenerateOrders)
             {
-                Shown += (s, e) => RunOrders_Click(null, null);
+                // With --exit the program also closes when the run does not start (its run button stays enabled).
+                Shown += (s, e) => { RunOrders_Click(null, null); if (IsExitAfterRun && runTestButton.Enabled) Close(); };
             }
 
             Load += Form1_Load;

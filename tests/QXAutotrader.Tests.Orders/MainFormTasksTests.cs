@@ -220,6 +220,29 @@ namespace QXAutotrader.Tests.Orders
         }
 
         [Fact]
+        public void Task1FailsWhenCyneVexCannotRunTheSuite()
+        {
+            string cyneVex = CopyCyneVex();
+            try
+            {
+                WithForm((form, tws, folder) =>
+                {
+                    // A suite with nothing to run: CyneVex, run quietly, logs the error instead of waiting on a box, and
+                    // closes.
+                    new CyneVex.Managers.SettingsManager().SaveSettings(Path.Combine(Path.GetDirectoryName(cyneVex), "SavedSuites", "Empty.config"), new CyneVex.Settings());
+                    form.mainConfig.QXSuiteToRun = "Empty";
+                    PumpWhile(() => Call(form, "btnRunQXandGenerateOrders_Click", null, null));
+                    Assert.True(Persisted(form).TasksStatuses[0].IsError);
+                    Assert.Contains("CyneVex wrote no orders of today for the suite 'Empty'", form.mainConfig.failedRunning);
+                }, cyneVex: cyneVex);
+            }
+            finally
+            {
+                Directory.Delete(Path.GetDirectoryName(cyneVex), true);
+            }
+        }
+
+        [Fact]
         public void LastOrdersAreLoadedOnlyForTheProfilesSuite()
         {
             WithForm((form, tws, folder) =>

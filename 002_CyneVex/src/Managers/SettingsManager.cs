@@ -78,10 +78,16 @@ namespace CyneVex.Managers
             return settings;
         }
 
+        /// <summary>Set for command-line runs with --quiet: the check errors go to the log, not to a box.</summary>
+        public static bool IsSuppressMessages { get; set; }
+
         private static void SetError(string message)
         {
             ErrorCheck.GlobalError = true;
-            MessageBox.Show(message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+            if (IsSuppressMessages)
+                CyneVex.Helpers.Log.Instance.AddToLog(message);
+            else
+                MessageBox.Show(message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
         }
 
         public void SaveSettings(string path, Settings settings)
