@@ -355,7 +355,6 @@ namespace CyneVex
             suite.UIHelperInstance.PlotViewFull = plotDD;
             suite.UIHelperInstance.PlotDailyOrders = plotDailyOrders;
             suite.UIHelperInstance.PlotDailyTrades = plotDailyTrades;
-            suite.UIHelperInstance.PlotDailyPositions = plotDailyPositions;
             suite.UIHelperInstance.PlotLinearViewBySystem = plotLinearAll;
             suite.UIHelperInstance.PlotLinearViewFull = plotLinearCombined;
             suite.UIHelperInstance.PlotTotalOvernightExposure = plotTotalOvernightExposure;
@@ -427,6 +426,8 @@ namespace CyneVex
             // to them do not reach this suite.
             suite.IsExitAfterRun = IsExitAfterRun;
             suite.RobustnessSuiteCombo = RobustnessSuiteComboOn;
+
+            suite.UIHelperInstance.PlotDailyPositions = plotDailyPositions;
 
             // These three controls are wired only here, after the rest of the wiring.
             suite.UIHelperInstance.ComShowAllOrSomeDailyPositions = comShowAllOrSomeDailyPositions;

@@ -108,8 +108,9 @@ private void button11_Click(object sender, EventArgs e)
     {
         Suite newSuite = new Suite(AllStocksSymbols, AllStocksSymbolsOLD, AllFuturesSymbols, AllNonFuturesSymbols);
 
-        newSuite.SuiteSettings = settingsManager.LoadSettings(runAt100Percent);
+        // The same wiring as a new run; the settings are a run copy of the loaded suite.
         initSuiteHelpers(newSuite);
+        newSuite.SuiteSettings = settingsManager.LoadSettings(runAt100Percent);
 
 
 
