@@ -677,10 +677,13 @@ namespace CyneVex
             // Writes to currentSuitePath, so callers must set that path before calling.
             settingsManager.SaveSettings(currentSuitePath, settings);
 
-            CenteredMessageBox.Show(
-                "Your currently selected systems using the old check box functionality were transferred over to the MySelectedSystems Suite Combo.\n\n" +
-                "The suite has been automatically saved for your convenience.",
-                "Systems Transferred", MessageBoxButtons.OK, MessageBoxIcon.Information);
+            if (!IsSuppressMessages)
+            {
+                CenteredMessageBox.Show(
+                    "Your currently selected systems using the old check box functionality were transferred over to the MySelectedSystems Suite Combo.\n\n" +
+                    "The suite has been automatically saved for your convenience.",
+                    "Systems Transferred", MessageBoxButtons.OK, MessageBoxIcon.Information);
+            }
         }
         //..< SystemUsedSelection  //BACKGROUND, cLICK on systems and read the OBJECT and populate fields
         private void lvSystems_SelectedIndexChanged(object sender, EventArgs e)

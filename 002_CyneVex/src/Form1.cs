@@ -101,7 +101,7 @@ namespace CyneVex
                     case "--suite": if (i + 1 < args.Length) suitePath = args[++i]; break;
                     case "--orders": IsGenerateOrders = true; break;
                     case "--exit": IsExitAfterRun = true; break;
-                    case "--quiet": IsSuppressMessages = SettingsManager.IsSuppressMessages = true; break;
+                    case "--quiet": IsSuppressMessages = settingsManager.IsSuppressMessages = true; break;
                 }
             }
             suitePath = suitePath ?? settingsManager.LoadLastWorkableSuite();

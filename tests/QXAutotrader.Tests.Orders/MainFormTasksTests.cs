@@ -182,11 +182,7 @@ namespace QXAutotrader.Tests.Orders
             var settings = new CyneVex.Settings { Systems = new List<CyneVex.SystemSettings>(), SuiteCombinations = new List<CyneVex.SuiteCombo>() };
             settings.GlobalSettings.StartDate = new DateTime(2020, 1, 1);
             settings.GlobalSettings.EndDate = new DateTime(2020, 2, 3);
-            // The system runs as the suite combo marked to run (an enabled system would be moved into a combo that
-            // is not marked, and then nothing runs).
-            settings.Systems.Add(new CyneVex.SystemSettings { SystemID = 1, SystemName = "S1", SystemSetPath = "one.set", PercentEquity = 100, Direction = Direction.Long });
-            settings.SuiteCombinations.Add(new CyneVex.SuiteCombo { SuiteID = 1, Name = "Run", isRunInSuite = true, isRunningThisCombo = true, ComboAllocation = 100,
-                SystemsToRun = new List<CyneVex.SystemCombo> { new CyneVex.SystemCombo { SystemID = 1, PercentEquity = 100 } } });
+            settings.Systems.Add(new CyneVex.SystemSettings { SystemID = 1, SystemName = "S1", SystemSetPath = "one.set", SystemEnabled = true, PercentEquity = 100, Direction = Direction.Long });
             new CyneVex.Managers.SettingsManager().SaveSettings(Path.Combine(folder, "SavedSuites", "Alpha.config"), settings);
             // An installed CyneVex: its first-run folder exists, so no first-run box asks for an e-mail.
             Directory.CreateDirectory(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "CyneVexfolder", "Data"));

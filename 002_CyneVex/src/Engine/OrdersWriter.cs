@@ -26,7 +26,8 @@ namespace CyneVex
         public static string Write(Suite suite, string folder)
         {
             Directory.CreateDirectory(folder);
-            // The suite file: the one the form handed over, else the last suite worked with.
+            // The suite file: the one the form handed over, else the last suite worked with, as written
+            // there (QXOrders looks for that text, e.g. the --suite argument QXAutotrader passed).
             string suitePath = suite.SuitePath ?? new SettingsManager().LoadLastWorkableSuite();
             suite.SuitePath = suitePath;
             string suiteName = string.IsNullOrEmpty(suite.SuitePath) ? "Suite" : Path.GetFileNameWithoutExtension(suite.SuitePath.Replace('\\', '/'));

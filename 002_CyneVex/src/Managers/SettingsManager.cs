@@ -79,9 +79,9 @@ namespace CyneVex.Managers
         }
 
         /// <summary>Set for command-line runs with --quiet: the check errors go to the log, not to a box.</summary>
-        public static bool IsSuppressMessages { get; set; }
+        public bool IsSuppressMessages { get; set; }
 
-        private static void SetError(string message)
+        private void SetError(string message)
         {
             ErrorCheck.GlobalError = true;
             if (IsSuppressMessages)
