@@ -3,13 +3,16 @@ using System.Collections.Generic;
 
 namespace EllaRel.DataAccess
 {
-	public class AssetInfo
+	/// <summary>
+	/// The asset list fields that AssetInfo and AssetInfoAdv share; they differ in the type of
+	/// Classification.
+	/// </summary>
+	public abstract class AssetInfoBase
 	{
 		public int AssetId;
 		public string Code;
 		public string IssuerName;
 		public string Description;
-		public int Classification;
 		public DateTime FirstQuoted;
 		public Database DB;
 		public string ICB;
@@ -17,13 +20,12 @@ namespace EllaRel.DataAccess
 		public int StatusId;
 		public string ExchangeName { get; set; }
 
-		public AssetInfo(int assetId, string code, string issuerName, string description, int classification, DateTime firstQuoted, Database db, string icb, int assetTypeId, int statusId)
+		protected AssetInfoBase(int assetId, string code, string issuerName, string description, DateTime firstQuoted, Database db, string icb, int assetTypeId, int statusId)
 		{
 			AssetId = assetId;
 			Code = code;
 			IssuerName = issuerName;
 			Description = description;
-			Classification = classification;
 			FirstQuoted = firstQuoted;
 			DB = db;
 			ICB = icb;
@@ -32,34 +34,27 @@ namespace EllaRel.DataAccess
 		}
 	}
 
-	public class AssetInfoAdv
+	public class AssetInfo : AssetInfoBase
 	{
-		public int AssetId;
-		public string Code;
-		public string IssuerName;
-		public string Description;
+		public int Classification;
+
+		public AssetInfo(int assetId, string code, string issuerName, string description, int classification, DateTime firstQuoted, Database db, string icb, int assetTypeId, int statusId)
+			: base(assetId, code, issuerName, description, firstQuoted, db, icb, assetTypeId, statusId)
+		{
+			Classification = classification;
+		}
+	}
+
+	public class AssetInfoAdv : AssetInfoBase
+	{
 		public long? Classification;
-		public DateTime FirstQuoted;
-		public Database DB;
-		public string ICB;
-		public int AssetTypeId;
-		public int StatusId;
 		public string Comments;
 		public string Metadata;
-		public string ExchangeName { get; set; }
 
 		public AssetInfoAdv(int assetId, string code, string issuerName, string description, long? classification, DateTime firstQuoted, Database db, string icb, int assetTypeId, int statusId, string comments, string metadata)
+			: base(assetId, code, issuerName, description, firstQuoted, db, icb, assetTypeId, statusId)
 		{
-			AssetId = assetId;
-			Code = code;
-			IssuerName = issuerName;
-			Description = description;
 			Classification = classification;
-			FirstQuoted = firstQuoted;
-			DB = db;
-			ICB = icb;
-			AssetTypeId = assetTypeId;
-			StatusId = statusId;
 			Comments = comments;
 			Metadata = metadata;
 		}

@@ -13,25 +13,36 @@ namespace EllaRel.DataAccess
 		}
 
 		/// <summary>
-		/// The dilution index, kept sorted by asset id. File layout, like the asset index: an Int32
-		/// entry count, then per entry assetId, DilutionsPopulated, a block count and that many
-		/// marshalled RecBlockIndex records.
+		/// A per-asset block index (dilutions, index membership), kept sorted by asset id. File
+		/// layout, like the asset index: an Int32 entry count, then per entry assetId, its populated
+		/// count, a block count and that many marshalled RecBlockIndex records.
 		/// </summary>
-		internal class ListDilutionIndex : List<RecDilutionIndex>
+		internal abstract class ListAssetBloxIndex<T> : List<T> where T : class
 		{
 			internal event ListAssetIndex.ProgressIncrementedEventHandler ProgressIncremented;
 
-			DilutionComparer dc = new DilutionComparer();
-			string fileextension = ".dilutions.index.cobra";
+			IComparer<T> comparer;
+			string fileextension;
 
-			public int FindDilutionIndex(RecDilutionIndex findRec)
+			protected ListAssetBloxIndex(string fileextension)
 			{
-				return BinarySearch(findRec, dc);
+				this.fileextension = fileextension;
+				comparer = Comparer<T>.Create((x, y) => AssetId(x).CompareTo(AssetId(y)));
 			}
 
-			public RecDilutionIndex FindDilutionObject(RecDilutionIndex findRec)
+			protected abstract T NewEntry(int assetId, int populated);
+			protected abstract int AssetId(T rec);
+			protected abstract int Populated(T rec);
+			protected abstract ListBlockIndex Blox(T rec);
+
+			protected int FindEntryIndex(T findRec)
 			{
-				int matchIndex = BinarySearch(findRec, dc);
+				return BinarySearch(findRec, comparer);
+			}
+
+			protected T FindEntry(T findRec)
+			{
+				int matchIndex = BinarySearch(findRec, comparer);
 				if (matchIndex < 0) return null;
 				return this[matchIndex];
 			}
@@ -44,9 +55,9 @@ namespace EllaRel.DataAccess
 					int allrecs = br.ReadInt32();
 					for (int i = 0; i < allrecs; i++)
 					{
-						RecDilutionIndex rec = new RecDilutionIndex(br.ReadInt32());
-						rec.DilutionsPopulated = br.ReadInt32();
-						ReadBlox(br, rec.Blox);
+						int assetId = br.ReadInt32();
+						T rec = NewEntry(assetId, br.ReadInt32());
+						ReadBlox(br, Blox(rec));
 						Add(rec);
 					}
 				}
@@ -62,83 +73,41 @@ namespace EllaRel.DataAccess
 				using (BinaryWriter bw = new BinaryWriter(new FileStream(path + fileextension + journalName, FileMode.Create, FileAccess.Write, FileShare.None, 65535, FileOptions.WriteThrough)))
 				{
 					bw.Write(Count);
-					foreach (RecDilutionIndex rec in this)
+					foreach (T rec in this)
 					{
-						bw.Write(rec.assetId);
-						bw.Write(rec.DilutionsPopulated);
-						WriteBlox(bw, rec.Blox);
+						bw.Write(AssetId(rec));
+						bw.Write(Populated(rec));
+						WriteBlox(bw, Blox(rec));
 						if (ProgressIncremented != null) ProgressIncremented();
 					}
 				}
 			}
 		}
 
-		/// <summary>
-		/// The index-membership index, kept sorted by asset id; same file layout as the dilution
-		/// index, with IchPopulated in place of DilutionsPopulated.
-		/// </summary>
-		internal class ListICHIndex : List<RecICHIndex>
+		internal class ListDilutionIndex : ListAssetBloxIndex<RecDilutionIndex>
 		{
-			internal event ListAssetIndex.ProgressIncrementedEventHandler ProgressIncremented;
+			public ListDilutionIndex() : base(".dilutions.index.cobra") { }
 
-			ICHComparer ic = new ICHComparer();
-			string fileextension = ".ich.index.cobra";
+			public int FindDilutionIndex(RecDilutionIndex findRec) { return FindEntryIndex(findRec); }
+			public RecDilutionIndex FindDilutionObject(RecDilutionIndex findRec) { return FindEntry(findRec); }
 
-			public int FindICHIndex(RecICHIndex findRec)
-			{
-				return BinarySearch(findRec, ic);
-			}
+			protected override RecDilutionIndex NewEntry(int assetId, int populated) { return new RecDilutionIndex(assetId) { DilutionsPopulated = populated }; }
+			protected override int AssetId(RecDilutionIndex rec) { return rec.assetId; }
+			protected override int Populated(RecDilutionIndex rec) { return rec.DilutionsPopulated; }
+			protected override ListBlockIndex Blox(RecDilutionIndex rec) { return rec.Blox; }
+		}
 
-			public RecICHIndex FindICHObject(RecICHIndex findRec)
-			{
-				int matchIndex = BinarySearch(findRec, ic);
-				if (matchIndex < 0) return null;
-				return this[matchIndex];
-			}
+		internal class ListICHIndex : ListAssetBloxIndex<RecICHIndex>
+		{
+			public ListICHIndex() : base(".ich.index.cobra") { }
 
-			public void Load(string path)
-			{
-				using (BinaryReader br = new BinaryReader(new FileStream(path + fileextension, FileMode.Open, FileAccess.Read, FileShare.Read)))
-				{
-					Clear();
-					int allrecs = br.ReadInt32();
-					for (int i = 0; i < allrecs; i++)
-					{
-						RecICHIndex rec = new RecICHIndex(br.ReadInt32());
-						rec.IchPopulated = br.ReadInt32();
-						ReadBlox(br, rec.Blox);
-						Add(rec);
-					}
-				}
-			}
+			public int FindICHIndex(RecICHIndex findRec) { return FindEntryIndex(findRec); }
+			public RecICHIndex FindICHObject(RecICHIndex findRec) { return FindEntry(findRec); }
 
-			public void Save(string path)
-			{
-				Save(path, "");
-			}
-
-			public void Save(string path, string journalName)
-			{
-				using (BinaryWriter bw = new BinaryWriter(new FileStream(path + fileextension + journalName, FileMode.Create, FileAccess.Write, FileShare.None, 65535, FileOptions.WriteThrough)))
-				{
-					bw.Write(Count);
-					foreach (RecICHIndex rec in this)
-					{
-						bw.Write(rec.assetId);
-						bw.Write(rec.IchPopulated);
-						WriteBlox(bw, rec.Blox);
-						if (ProgressIncremented != null) ProgressIncremented();
-					}
-				}
-			}
-
-			class ICHComparer : IComparer<RecICHIndex>
-			{
-				public int Compare(RecICHIndex x, RecICHIndex y)
-				{
-					return x.assetId.CompareTo(y.assetId);
-				}
-			}
+			protected override RecICHIndex NewEntry(int assetId, int populated) { return new RecICHIndex(assetId) { IchPopulated = populated }; }
+			protected override int AssetId(RecICHIndex rec) { return rec.assetId; }
+			protected override int Populated(RecICHIndex rec) { return rec.IchPopulated; }
+			protected override ListBlockIndex Blox(RecICHIndex rec) { return rec.Blox; }
 		}
 
 		static void ReadBlox(BinaryReader br, ListBlockIndex blox)
