@@ -74,7 +74,7 @@ namespace QXAutotrader.Tests.Orders
         /// its command line and writes the order file of the suite it is given, after <paramref name="delay"/>
         /// seconds) and sends to the TWS stand-in.
         /// </summary>
-        private static void WithForm(Action<MainForm, TwsStandIn, string> test, int delay = 0)
+        private static void WithForm(Action<MainForm, TwsStandIn, string> test, int delay = 0, string cyneVex = null)
         {
             string folder = Path.Combine(Path.GetTempPath(), "h10-cynevex-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
@@ -94,10 +94,9 @@ namespace QXAutotrader.Tests.Orders
                     File.Delete(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "mainConfig.config"));
                     File.Delete(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "mainpersisteddata.dat"));
                     MainPersistedData.mainPersistantConfigs = new List<MainPersistedData>();
-                    // One scheduler serves the process: it forgets the windows of earlier tests.
-                    typeof(TradingScheduler).GetField("onStatusChange", Any).SetValue(TradingScheduler.Instance, null);
-                    if (TradingScheduler.Instance.schedulerTask?.IsCompleted == true)
-                        TradingScheduler.Instance.schedulerTask = null;
+                    // One scheduler serves the process: it forgets the windows of earlier tests (and runs again
+                    // if one of them ended it).
+                    typeof(TradingScheduler).GetField("onStatusChange", Any).SetValue(TradingScheduler.Instance, (TradingScheduler.StatusChangeEvent)((s, st) => { }));
                     using (var tws = new TwsStandIn(0))
                     using (var form = new MainForm())
                     using (var answering = new System.Windows.Forms.Timer { Interval = 200 })
@@ -109,8 +108,13 @@ namespace QXAutotrader.Tests.Orders
                         };
                         answering.Start();
                         form.Show();
+                        if (TradingScheduler.Instance.schedulerTask.IsCompleted)
+                        {
+                            TradingScheduler.Instance.schedulerTask = null;
+                            TradingScheduler.Instance.RunScheduler();
+                        }
                         MainConfig config = form.mainConfig;
-                        config.QXPath = exe;
+                        config.QXPath = cyneVex ?? exe;
                         config.QXSuiteToRun = "Alpha";
                         config.IBIP = "127.0.0.1";
                         config.IBClientPort = tws.Port;
@@ -149,6 +153,89 @@ namespace QXAutotrader.Tests.Orders
                 Assert.True(Persisted(form).TasksStatuses[0].IsCompleted && !Persisted(form).TasksStatuses[0].IsError);
                 Assert.EndsWith("Alpha_1.html", form.mainConfig.lastGeneratedOrderFile);
             });
+        }
+
+        /// <summary>
+        /// The built CyneVex.exe with its assemblies in a program folder of its own (started through CyneVexLauncher.exe,
+        /// which opens CyneVex's licence gate in that process), with the suite
+        /// SavedSuites/Alpha.config (one long system on Stock Sets/one.set) and the bars of AAA under Data: flat at
+        /// 10, a close of 12 on 2020-01-16 buys 833 shares at the next open (12), the close of 9 on 2020-02-03, the
+        /// suite's last day, falls under the average, so the next day's order is to sell the 833 shares at the open.
+        /// </summary>
+        private static string CopyCyneVex()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "h10e-cynevex-" + Guid.NewGuid().ToString("N"));
+            foreach (string sub in new[] { "SavedSuites", "Stock Sets", Path.Combine("Data", "US") })
+                Directory.CreateDirectory(Path.Combine(folder, sub));
+            foreach (string file in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory))
+                File.Copy(file, Path.Combine(folder, Path.GetFileName(file)));
+            File.WriteAllLines(Path.Combine(folder, "Stock Sets", "one.set"), new[] { "AAA" });
+            var bars = new List<string> { "Date,Open,High,Low,Close,Volume" };
+            for (var d = new DateTime(2019, 9, 2); d <= new DateTime(2020, 2, 3); d = d.AddDays(1))
+                if (d.DayOfWeek != DayOfWeek.Saturday && d.DayOfWeek != DayOfWeek.Sunday)
+                {
+                    int open = d <= new DateTime(2020, 1, 16) ? 10 : d < new DateTime(2020, 2, 3) ? 12 : 13;
+                    int close = d < new DateTime(2020, 1, 16) ? 10 : d == new DateTime(2020, 1, 16) ? 12 : d < new DateTime(2020, 2, 3) ? 13 : 9;
+                    bars.Add($"{d:yyyy-MM-dd},{open},{Math.Max(open, close)},{Math.Min(open, close)},{close},1000");
+                }
+            File.WriteAllLines(Path.Combine(folder, "Data", "US", "AAA.csv"), bars);
+            var settings = new CyneVex.Settings { Systems = new List<CyneVex.SystemSettings>(), SuiteCombinations = new List<CyneVex.SuiteCombo>() };
+            settings.GlobalSettings.StartDate = new DateTime(2020, 1, 1);
+            settings.GlobalSettings.EndDate = new DateTime(2020, 2, 3);
+            settings.Systems.Add(new CyneVex.SystemSettings { SystemID = 1, SystemName = "S1", SystemSetPath = "one.set", SystemEnabled = true, PercentEquity = 100, Direction = Direction.Long });
+            new CyneVex.Managers.SettingsManager().SaveSettings(Path.Combine(folder, "SavedSuites", "Alpha.config"), settings);
+            // An installed CyneVex: its first-run folder exists, so no first-run box asks for an e-mail.
+            Directory.CreateDirectory(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "CyneVexfolder", "Data"));
+            return Path.Combine(folder, "CyneVexLauncher.exe");
+        }
+
+        [Fact]
+        public void Task1RunsCyneVexWhoseOrdersAreLoadedAndSentToTws()
+        {
+            string cyneVex = CopyCyneVex();
+            try
+            {
+                WithForm((form, tws, folder) =>
+                {
+                    PumpWhile(() => Call(form, "btnRunQXandGenerateOrders_Click", null, null));
+                    Assert.True(Persisted(form).TasksStatuses[0].IsCompleted && !Persisted(form).TasksStatuses[0].IsError, form.mainConfig.failedRunning);
+
+                    Call(form, "btnLoadLastQXOrders_Click", null, null, false);
+                    var orders = Get<QXAutotrader_net47.Models.QXOrders>(form, "qxOrders");
+                    Assert.Equal(new DateTime(2020, 2, 3), orders.LastOrdersListDateTime);
+
+                    PumpWhile(() => Call(form, "btnSendLastOrdersToTWS_Click", null, null, false));
+                    var sent = Assert.Single(tws.Orders);
+                    Assert.Equal("AAA SELL 833 MKT OPG", $"{sent.Symbol} {sent.Action} {sent.Quantity} {sent.OrderType} {sent.Tif}");
+                }, cyneVex: cyneVex);
+            }
+            finally
+            {
+                Directory.Delete(Path.GetDirectoryName(cyneVex), true);
+            }
+        }
+
+        [Fact]
+        public void Task1FailsWhenCyneVexCannotRunTheSuite()
+        {
+            string cyneVex = CopyCyneVex();
+            try
+            {
+                WithForm((form, tws, folder) =>
+                {
+                    // A suite with nothing to run: CyneVex, run quietly, logs the error instead of waiting on a box, and
+                    // closes.
+                    new CyneVex.Managers.SettingsManager().SaveSettings(Path.Combine(Path.GetDirectoryName(cyneVex), "SavedSuites", "Empty.config"), new CyneVex.Settings());
+                    form.mainConfig.QXSuiteToRun = "Empty";
+                    PumpWhile(() => Call(form, "btnRunQXandGenerateOrders_Click", null, null));
+                    Assert.True(Persisted(form).TasksStatuses[0].IsError);
+                    Assert.Contains("CyneVex wrote no orders of today for the suite 'Empty'", form.mainConfig.failedRunning);
+                }, cyneVex: cyneVex);
+            }
+            finally
+            {
+                Directory.Delete(Path.GetDirectoryName(cyneVex), true);
+            }
         }
 
         [Fact]
@@ -236,6 +323,17 @@ namespace QXAutotrader.Tests.Orders
                 Call(form, "closeAllOpenIBPositionsToolStripMenuItem_Click", null, EventArgs.Empty);
                 PumpUntil(() => tws.GetPosition("MSFT") == 0);
                 Assert.Equal("SELL 50 MKT Filled", $"{tws.Orders[0].Action} {tws.Orders[0].Quantity} {tws.Orders[0].OrderType} {tws.Orders[0].Status}");
+            });
+        }
+
+        [Fact]
+        public void PingTwsFindsTheTwsPort()
+        {
+            WithForm((form, tws, folder) =>
+            {
+                Assert.True((bool)Call(form, "checkTWSPort"));
+                tws.Dispose();
+                Assert.False((bool)Call(form, "checkTWSPort"));
             });
         }
 

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Text.Json;
 using System.Windows.Forms;
+using CyneVex.Helpers;
 using CyneVex.Indicators;
 
 namespace CyneVex.Managers
@@ -61,7 +62,7 @@ namespace CyneVex.Managers
                 return settings;
             }
             bool anyToRun = settings.Systems.Any(s => s.RunOnlyThisSystem || (s.SystemEnabled && s.StepID == 0))
-                || (settings.SuiteCombinations != null && settings.SuiteCombinations.Any(c => c.isRunningThisCombo));
+                || (settings.SuiteCombinations != null && settings.SuiteCombinations.Any(c => c.isRunningThisCombo || (c.isRunInSuite && c.SystemsToRun.Count > 0)));
             if (!anyToRun)
             {
                 SetError("No system is enabled to run");
@@ -77,10 +78,16 @@ namespace CyneVex.Managers
             return settings;
         }
 
-        private static void SetError(string message)
+        /// <summary>Set for command-line runs with --quiet: the check errors go to the log, not to a box.</summary>
+        public bool IsSuppressMessages { get; set; }
+
+        private void SetError(string message)
         {
             ErrorCheck.GlobalError = true;
-            MessageBox.Show(message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+            if (IsSuppressMessages)
+                CyneVex.Helpers.Log.Instance.AddToLog(message);
+            else
+                MessageBox.Show(message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
         }
 
         public void SaveSettings(string path, Settings settings)
@@ -162,6 +169,12 @@ namespace CyneVex.Managers
         public void SaveSystemAsTemplate(SystemSettings system, string path)
         {
             File.WriteAllText(path, JsonSerializer.Serialize(system, jsonOptions));
+        }
+
+        /// <summary>The e-mail settings, kept where EmailConfiguration reads them (EmailSettings.xml).</summary>
+        public static void SaveEmailsSettings(SendEmails settings)
+        {
+            EmailConfiguration.SaveSettings(settings);
         }
 
         /// <summary>
