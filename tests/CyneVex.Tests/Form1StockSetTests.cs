@@ -138,8 +138,8 @@ namespace CyneVex.Tests
         [Fact]
         public void BacktestRun_PricesFromTheDatabase()
         {
-            Directory.CreateDirectory(Sets);
-            File.WriteAllLines(Sets + "database.set", new[] { "AAPL" });
+            string sets = Directory.CreateDirectory(Path.Combine(StockDataAccess.BaseFolder, "Stock Sets")).FullName;
+            File.WriteAllLines(Path.Combine(sets, "database.set"), new[] { "AAPL" });
             var settings = new Settings();
             settings.GlobalSettings.StartDate = new DateTime(2024, 1, 2);
             settings.GlobalSettings.EndDate = new DateTime(2024, 1, 5);
