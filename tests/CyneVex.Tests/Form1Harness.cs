@@ -63,6 +63,8 @@ namespace CyneVex.Tests
         /// <summary>Starts the program again (after Close), e.g. for a second start.</summary>
         public void Start(params string[] args)
         {
+            // Only this window hears the update check (windows of earlier tests stay subscribed).
+            typeof(AutoUpdaterDotNET.AutoUpdater).GetField("CheckForUpdateEvent", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
             Form = new Form1(args);
             Form.Show();
             Application.DoEvents();

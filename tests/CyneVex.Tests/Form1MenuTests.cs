@@ -128,11 +128,10 @@ namespace CyneVex.Tests
                     program.Key(Keys.Control | Keys.Shift | Keys.S);
                 Assert.Contains("Gamma", File.ReadAllText(copy));
 
-                using (var boxes = new ModalAnswer("OK"))
-                {
-                    program.Key(Keys.F10);
-                    Assert.Equal(new[] { "Error" }, boxes.Captions);
-                }
+                // F10 runs the suite: with no system to run (--quiet) the check stops it before it starts.
+                program.Key(Keys.F10);
+                Assert.True(Managers.ErrorCheck.GlobalError);
+                Assert.True(program.Get<Button>("runTestButton").Enabled);
             }
         }
     }
