@@ -13,6 +13,7 @@ namespace CyneVex.Tests
         public void FirstStartAsksForTheEmailThenShowsTheWindowAndTheNextStartDoesNot()
         {
             string aside = Form1Harness.FirstRunFolder + ".aside";
+            if (Directory.Exists(aside)) Directory.Delete(aside, true);
             if (Directory.Exists(Form1Harness.FirstRunFolder)) Directory.Move(Form1Harness.FirstRunFolder, aside);
             try
             {
