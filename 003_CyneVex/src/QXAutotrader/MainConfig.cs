@@ -157,13 +157,16 @@ namespace QXAutotrader
         /// </summary>
         public static void SaveMainConfig(string filePathToSaveTo, MainConfig config)
         {
-            int index = GetConfigIndexById(config.Id);
-            if (index != -1)
-                mainConfigs[index] = config;
-            else
-                mainConfigs.Add(config);
+            lock (mainConfigs)
+            {
+                int index = GetConfigIndexById(config.Id);
+                if (index != -1)
+                    mainConfigs[index] = config;
+                else
+                    mainConfigs.Add(config);
 
-            SaveAllConfigs(filePathToSaveTo);
+                SaveAllConfigs(filePathToSaveTo);
+            }
         }
 
         public static void SaveAllConfigs(string filePathToSaveTo)
