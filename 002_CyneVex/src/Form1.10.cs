@@ -5,7 +5,6 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
-using BrireTec;
 using System.Diagnostics;
 using System.Drawing.Imaging;
 using AutoUpdaterDotNET;

@@ -5,8 +5,7 @@ using CyneVex.Managers;
 using CyneVex.ui;
 using CyneVex.util;
 using SkinFramework;
-using BrireTec;
-using BrireTec.ui;
+using CyneVex.ui;
 using AutoUpdaterDotNET;
 using System;
 using System.Collections.Concurrent;
@@ -161,7 +160,7 @@ namespace CyneVex
 
             // The editor opens modeless and nothing tracks it, so each click opens another window
             // on the chosen file.
-            BrireTec.ui.FuturesMetaDataManager futureSettings = new BrireTec.ui.FuturesMetaDataManager(fileName, false);
+            CyneVex.ui.FuturesMetaDataManager futureSettings = new CyneVex.ui.FuturesMetaDataManager(fileName, false);
             futureSettings.Show();
         }
 

@@ -5,7 +5,6 @@ using CyneVex.backend;
 using CyneVex.Helpers;
 using CyneVex.Managers;
 using CyneVex.util;
-using BrireTec;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

@@ -24,7 +24,6 @@ using CyneVex.Models;
 using CyneVex.util;
 using CyneVex;
 using CyneVex.Indicators;
-using BrireTec;
 using SkinFramework;
 using OxyPlot;
 using OxyPlot.Annotations;

@@ -2,7 +2,7 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 
-namespace BrireTec.ui
+namespace CyneVex.ui
 {
     /// <summary>
     /// Edits a futures metadata CSV file (MetaData\*.csv: a header line, then one instrument a line,

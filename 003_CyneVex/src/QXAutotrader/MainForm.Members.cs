@@ -274,7 +274,7 @@ namespace QXAutotrader
                 dlg.Filter = "CSV files (*.csv)|*.csv|All files (*.*)|*.*";
                 dlg.Title = "Select FuturesMeta file";
                 if (dlg.ShowDialog(this) == DialogResult.OK)
-                    new BrireTec.ui.FuturesMetaDataManager(dlg.FileName, false).Show();
+                    new CyneVex.ui.FuturesMetaDataManager(dlg.FileName, false).Show();
             }
         }
 
