@@ -156,7 +156,8 @@ public class Suite
     /// <summary>
     /// The systems this run takes, with their share of equity: those marked RunOnlyThisSystem;
     /// else the systems of a combo marked isRunningThisCombo at their combo percentages (times the
-    /// combo's own allocation with isRunningThisComboOwnAllocation); else the enabled systems.
+    /// combo's own allocation with isRunningThisComboOwnAllocation); else the enabled systems and
+    /// those of the combos marked isRunInSuite (times the combo's allocation).
     /// </summary>
     internal List<SystemManager> BuildSystems()
     {
@@ -176,7 +177,16 @@ public class Suite
             }
         }
         else
+        {
             chosen = settings.Systems.Where(s => s.SystemEnabled && s.StepID == 0).Select(s => Tuple.Create(s, s.PercentEquity)).ToList();
+            // The combos set to run in the suite, each at its suite allocation.
+            foreach (var inSuite in (settings.SuiteCombinations ?? new List<SuiteCombo>()).Where(c => c.isRunInSuite))
+                foreach (var member in inSuite.SystemsToRun)
+                {
+                    var system = settings.Systems.FirstOrDefault(s => s.SystemID == member.SystemID);
+                    if (system != null) chosen.Add(Tuple.Create(system, member.PercentEquity * inSuite.ComboAllocation / 100f));
+                }
+        }
 
         var list = new List<SystemManager>();
         foreach (var c in chosen)

@@ -61,7 +61,7 @@ namespace CyneVex.Managers
                 return settings;
             }
             bool anyToRun = settings.Systems.Any(s => s.RunOnlyThisSystem || (s.SystemEnabled && s.StepID == 0))
-                || (settings.SuiteCombinations != null && settings.SuiteCombinations.Any(c => c.isRunningThisCombo));
+                || (settings.SuiteCombinations != null && settings.SuiteCombinations.Any(c => c.isRunningThisCombo || (c.isRunInSuite && c.SystemsToRun.Count > 0)));
             if (!anyToRun)
             {
                 SetError("No system is enabled to run");
