@@ -236,9 +236,9 @@ namespace CyneVex.Tests
             program.Click("btnRunMonteCarloSimulation");
             Assert.NotEmpty(program.Get<ListView>("lvMonteCarloStatistics").Items);
             Assert.NotEmpty(program.Get<OxyPlot.WindowsForms.PlotView>("plotViewMonteCarlo").Model.Series);
-            // The one closed trade (AAA, -2499) taken out: CAGR of 100000 -> 100177 in the quarter.
-            Assert.StartsWith("Adjusted CAGR: ", program.Get<Label>("lbAdjustedCAGR_MDD").Text);
-            Assert.Contains("MDD: 0.00 %", program.Get<Label>("lbAdjustedCAGR_MDD").Text);
+            // The one closed trade (AAA, -2499) taken out from its exit on: 100000 -> 100177 over the 90 days
+            // (0.72 % a year); the drawdown before that exit stays (100833 -> 97501: 3.30 %).
+            Assert.Equal("Adjusted CAGR: 0.72 %  MDD: 3.30 %", program.Get<Label>("lbAdjustedCAGR_MDD").Text);
         }
     }
 }
