@@ -42,7 +42,8 @@ namespace QXAutotrader.Tests.Orders
             {
                 IBHost = "127.0.0.1", IBPort = tws.Port, IBClientID = 3, IBAccount = tws.Account, IBAuthorizeLiveTrading = true, IBAutoTransmit = true,
                 IBAutoSubmitOrders = SumbitOrdersFor.Stocks, isAllowStoringPositions = true, _mainConfigName = "Test",
-                _generateCompareReport = (a, q) => compare.GenerateCompareReport(a, q)
+                _generateCompareReport = (a, q) => compare.GenerateCompareReport(a, q),
+                _generateCompareFile = (a, q) => compare.GenerateCompareFile(a, q)
             };
         }
 
@@ -69,28 +70,38 @@ namespace QXAutotrader.Tests.Orders
                 string mail = smtp.Messages[0].Replace("=\r\n", "").Replace("=3D", "=");
                 Assert.Contains("#008000", mail.Substring(mail.IndexOf("Symbol: AAPL") - 300, 300));
                 Assert.Contains("#008000", mail.Substring(mail.IndexOf("Symbol: IBM") - 300, 300));
+                // The side-by-side compare page goes with it.
+                Assert.Contains("Orders-Compare-", mail);
             }
         }
 
         [Fact]
-        public void AllPositionsAndOrdersAreClosed()
+        public void CrossRelatedOrdersWaitForTheMarket()
         {
+            var orders = new SuiteLiveOrdersList { LiveOrders = {
+                new LiveOrdersList { SystemName = "S1", Orders = { new CyneVex.Models.Order { Symbol = "AAPL", Quantity = 10, OrderDirection = Direction.Long, EntryOrderType = EntryOrderType.Limit, EntryPrice = 100 } } },
+                new LiveOrdersList { SystemName = "S2", Orders = { new CyneVex.Models.Order { Symbol = "AAPL", Quantity = 5, OrderDirection = Direction.Short, EntryOrderType = EntryOrderType.Limit, EntryPrice = 110 } } } } };
             using (var tws = new TwsStandIn(0))
             {
-                tws.SetPosition("MSFT", "STK", 50, 300);
-                tws.SetPosition("XOM", "STK", -20, 100);
                 var engine = Engine(tws);
+                engine.IsAllowCheckCrossRelatedOrders = true;
+                engine.configID = Guid.NewGuid();
+                engine.onGetCrossRelatedDelayAfterOpen = () => 5;
+                Guid checkedConfig = Guid.Empty;
+                engine._setSuccessfullCrossOrderCheck = id => checkedConfig = id;
                 var client = new IBClient(new EReaderMonitorSignal());
-                engine.RunOrders(WriteCyneVexOrders(Path.Combine(Path.GetTempPath(), "h10-close.html")), client, new EReaderMonitorSignal());
+                engine.RunOrders(orders, client, new EReaderMonitorSignal());
                 while (!engine.DoneSendingOrders)
                     Thread.Sleep(50);
+                TaskManager.StopTimer("Test");
+                Assert.Equal("BUY", Assert.Single(tws.Orders).Action);
+                Assert.Contains("cross related", File.ReadAllText(engine.LastReportFile));
 
-                engine.CloseAllPositions(client, null);
-                Assert.Equal(0, tws.GetPosition("MSFT"));
-                Assert.Equal(0, tws.GetPosition("XOM"));
-                engine.CloseAllOrders(client, null);
-                Thread.Sleep(200);
-                Assert.DoesNotContain(tws.Orders, o => o.Status == "Submitted");
+                // Once the market has been open for the delay, they are sent.
+                engine.onGetCrossRelatedDelayAfterOpen = () => -1440;
+                engine.TradeCrossRelatedOrdersOnMarket(client, null, "Test");
+                Assert.Equal("SELL 5 MKT S2", $"{tws.Orders[1].Action} {tws.Orders[1].Quantity} {tws.Orders[1].OrderType} {tws.Orders[1].OrderRef}");
+                Assert.Equal(engine.configID, checkedConfig);
             }
         }
     }
