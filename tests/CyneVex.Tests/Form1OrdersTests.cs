@@ -61,16 +61,24 @@ namespace CyneVex.Tests
         [Fact]
         public void GenerateOrdersFromTheCommandLineAndExit()
         {
-            program.Form.Close();
-            program.Start("--suite", suitePath, "--orders", "--exit", "--quiet");
-            var until = DateTime.Now.AddSeconds(60);
-            while (!program.Form.IsDisposed && DateTime.Now < until)
+            try
             {
-                Application.DoEvents();
-                System.Threading.Thread.Sleep(10);
+                LicenseManagerQX.Instance.CurrentLincenseLevel = LicenseTypes.Pro;
+                program.Form.Close();
+                program.Start("--suite", suitePath, "--orders", "--exit", "--quiet");
+                var until = DateTime.Now.AddSeconds(60);
+                while (!program.Form.IsDisposed && DateTime.Now < until)
+                {
+                    Application.DoEvents();
+                    System.Threading.Thread.Sleep(10);
+                }
+                Assert.True(program.Form.IsDisposed, "the program did not close after the run");
+                AssertOrderFiles();
             }
-            Assert.True(program.Form.IsDisposed, "the program did not close after the run");
-            AssertOrderFiles();
+            finally
+            {
+                LicenseManagerQX.Instance.CurrentLincenseLevel = LicenseTypes.NA;
+            }
         }
     }
 }
