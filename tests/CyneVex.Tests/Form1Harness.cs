@@ -39,17 +39,21 @@ namespace CyneVex.Tests
             return program;
         }
 
+        /// <summary>The licence level the server would have given (the stand-in refuses every login); NA forgets it.</summary>
+        public static void Licence(Indicators.LicenseTypes level)
+        {
+            const BindingFlags Static = BindingFlags.Static | BindingFlags.NonPublic;
+            typeof(License.LicenseManagerQX).GetField("instance", Static).SetValue(null, level == Indicators.LicenseTypes.NA ? null
+                : System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(License.LicenseManagerQX)));
+            typeof(License.LicenseManagerQX).GetField("currentLicenseLevel", Static).SetValue(null, level);
+        }
+
         private Form1Harness(bool firstRun)
         {
             // The licence level the program reads is set by the test (a TMSElite user): the manager
             // is made without its constructor, whose login the stand-in licence server refuses.
-            FieldInfo instance = typeof(License.LicenseManagerQX).GetField("instance", BindingFlags.Static | BindingFlags.NonPublic);
-            if (instance.GetValue(null) == null)
-            {
-                var licence = (License.LicenseManagerQX)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(License.LicenseManagerQX));
-                licence.CurrentLincenseLevel = Indicators.LicenseTypes.TMSElite;
-                instance.SetValue(null, licence);
-            }
+            if (typeof(License.LicenseManagerQX).GetField("instance", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null) == null)
+                Licence(Indicators.LicenseTypes.TMSElite);
             File.Delete(SettingsManager.LastWorkableSuiteFile);
             Folder = Path.Combine(Path.GetTempPath(), "cynevex-form1-" + Guid.NewGuid().ToString("N"));
             // Mono maps the code's backslashes in file paths but not in Directory.CreateDirectory,

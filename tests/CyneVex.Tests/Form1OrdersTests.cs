@@ -20,14 +20,6 @@ namespace CyneVex.Tests
     {
         public Form1OrdersTests() : base(new DateTime(2020, 2, 3)) { }
 
-        /// <summary>The licence level the server would have given (the stand-in refuses every login); NA forgets it.</summary>
-        private static void Licence(LicenseTypes level)
-        {
-            const System.Reflection.BindingFlags Static = System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic;
-            typeof(LicenseManagerQX).GetField("instance", Static).SetValue(null, level == LicenseTypes.NA ? null
-                : System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(LicenseManagerQX)));
-            typeof(LicenseManagerQX).GetField("currentLicenseLevel", Static).SetValue(null, level);
-        }
 
         /// <summary>The order file pair QXAutotrader finds for this suite today: the exit of AAA in both.</summary>
         private void AssertOrderFiles()
@@ -46,7 +38,7 @@ namespace CyneVex.Tests
         {
             try
             {
-                Licence(LicenseTypes.Student);
+                Form1Harness.Licence(LicenseTypes.Student);
                 using (var box = new ModalAnswer("OK"))
                 {
                     program.Key(Keys.F7);
@@ -55,7 +47,7 @@ namespace CyneVex.Tests
                 }
                 Assert.Empty(program.Get<ListView>("listAllResults").Items);
 
-                Licence(LicenseTypes.Pro);
+                Form1Harness.Licence(LicenseTypes.Pro);
                 Press(Keys.F7);
                 var order = program.Get<ListView>("lvLastGeneratedOrders").Items.Cast<ListViewItem>().Single();
                 Assert.Equal(new[] { "S1", "Long Exit", "833", "AAA" }, order.SubItems.Cast<ListViewItem.ListViewSubItem>().Take(4).Select(c => c.Text));
@@ -63,7 +55,7 @@ namespace CyneVex.Tests
             }
             finally
             {
-                Licence(LicenseTypes.NA);
+                Form1Harness.Licence(LicenseTypes.NA);
             }
         }
 
@@ -72,7 +64,7 @@ namespace CyneVex.Tests
         {
             try
             {
-                Licence(LicenseTypes.Pro);
+                Form1Harness.Licence(LicenseTypes.Pro);
                 program.Form.Close();
                 program.Start("--suite", suitePath, "--orders", "--exit", "--quiet");
                 var until = DateTime.Now.AddSeconds(60);
@@ -86,7 +78,7 @@ namespace CyneVex.Tests
             }
             finally
             {
-                Licence(LicenseTypes.NA);
+                Form1Harness.Licence(LicenseTypes.NA);
             }
         }
     }

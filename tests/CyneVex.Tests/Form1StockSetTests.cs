@@ -32,7 +32,7 @@ namespace CyneVex.Tests
             NorgateManager.DatabaseFolder = us.Folder;
             foreach (string dir in new[] { Sets, Members })
                 if (Directory.Exists(dir)) Directory.Delete(dir, true);
-            Licence(LicenseTypes.TMSElite);
+            Form1Harness.Licence(LicenseTypes.TMSElite);
             program = new Form1Harness();
         }
 
@@ -41,16 +41,9 @@ namespace CyneVex.Tests
             program.Dispose();
             APIHelper.LastUpdate = 0;
             typeof(LicenseManagerQX).GetField("instance", Static).SetValue(null, null);
-            Licence(LicenseTypes.NA);
+            Form1Harness.Licence(LicenseTypes.NA);
         }
 
-        // The licence level the server would have given (the stand-in refuses every login).
-        static void Licence(LicenseTypes level)
-        {
-            if (level != LicenseTypes.NA)
-                typeof(LicenseManagerQX).GetField("instance", Static).SetValue(null, FormatterServices.GetUninitializedObject(typeof(LicenseManagerQX)));
-            typeof(LicenseManagerQX).GetField("currentLicenseLevel", Static).SetValue(null, level);
-        }
 
         // Clicks the menu item (or presses the key) and waits, as the form shows it, for the run
         // button to come back.
@@ -83,7 +76,7 @@ namespace CyneVex.Tests
         [Fact]
         public void GenerateAll_PennySetsOnlyAboveTheProLicence()
         {
-            Licence(LicenseTypes.Pro);
+            Form1Harness.Licence(LicenseTypes.Pro);
             Run("generateAllStockSetsAndICFilesToolStripMenuItem");
 
             Assert.True(File.Exists(Sets + "All US stocks 1993.set"));

@@ -65,9 +65,7 @@ namespace CyneVex.Tests
             madeFirstRunFolder = !Directory.Exists(firstRunFolder);
             Directory.CreateDirectory(firstRunFolder);
 
-            Type manager = typeof(LicenseManagerQX);
-            manager.GetField("currentLicenseLevel", Any).SetValue(null, LicenseTypes.Quantum);
-            manager.GetField("instance", Any).SetValue(null, FormatterServices.GetUninitializedObject(manager));
+            Form1Harness.Licence(LicenseTypes.Quantum);
         }
 
         public void Dispose()
