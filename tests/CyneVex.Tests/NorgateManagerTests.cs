@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Data.SQLite;
 using System.IO;
 using System.Linq;
-using System.Xml.Serialization;
 using CyneVex.backend;
 using CyneVex.Indicators;
 using CyneVex.Models;
@@ -173,27 +172,15 @@ namespace CyneVex.Tests
         {
             string dir = Path.Combine(Path.GetTempPath(), "norgate-" + Guid.NewGuid().ToString("N")) + "/";
             Directory.CreateDirectory(dir);
-            string stem = dir + "us";
-            new DBBase.ListAssetIndex().Save(stem);
-            new DBBase.ListDilutionIndex().Save(stem);
-            new DBBase.ListICHIndex().Save(stem);
-            new DBBase.ListBlockIndex(DbNameList.Price).Save(stem);
-            new DBBase.ListBlockIndex(DbNameList.Dilutions).Save(stem);
-            new DBBase.ListBlockIndex(DbNameList.ICH).Save(stem);
-            foreach (string part in new[] { ".price", ".dilutions", ".ich" })
-                File.WriteAllBytes(stem + part + ".data.cobra", new byte[0]);
-            using (var fs = File.Create(stem + ".databaseinfo.cobra"))
-                new XmlSerializer(typeof(CobraDatabaseInfo)).Serialize(fs, new CobraDatabaseInfo { SchemaVersion = 13 });
-            File.WriteAllBytes(dir + "core.ngdb", new byte[0]);
+            EllaRel.Tests.TestDatabase.CreateEmpty(dir, "us");
 
-            var w = new DBBase(dir, "us");
-            w.loadCobraAllIndexes(false);
+            var prices = new List<(int, DBBase.RecPrice)>();
             void Bars(int assetId, DateTime from, int days, float close, float volume, float step)
             {
                 for (DateTime day = from; days > 0; day = day.AddDays(1))
                 {
                     if (day.DayOfWeek == DayOfWeek.Saturday || day.DayOfWeek == DayOfWeek.Sunday) continue;
-                    w.WritePriceRecToJournal(assetId, new DBBase.RecPrice { Jd = new CobraDateTimeRecordstatus(day, true, 1), Op = close, Hi = close, Lo = close, Cl = close, Vo = volume, A2 = close }, DateTime.UtcNow.Ticks);
+                    prices.Add((assetId, new DBBase.RecPrice { Jd = new CobraDateTimeRecordstatus(day, true, 1), Op = close, Hi = close, Lo = close, Cl = close, Vo = volume, A2 = close }));
                     close += step;
                     days--;
                 }
@@ -203,55 +190,30 @@ namespace CyneVex.Tests
             Bars(3, Day(2023, 12, 25), 10, 50, 1000000, 0);
             Bars(4, Day(2023, 12, 25), 10, 20, 200000, 0);
             RecICH Spx(int id, DateTime start, DateTime end) => new RecICH { IchId = id, IndexAssetId = 392, StartDate = new CobraDateTimeRecordstatus(start, true, 1), EndDate = new CobraDateTimeRecordstatus(end, true, 1) };
-            w.WriteICHRecToJournal(1, Spx(1, Day(2024, 1, 3), Day(2024, 1, 10)), DateTime.UtcNow.Ticks);
-            w.WriteICHRecToJournal(2, Spx(2, Day(2024, 1, 8), Day(2024, 1, 12)), DateTime.UtcNow.Ticks);
-            w.WritePriceJournalToDisk();
-            w.WriteDilutionJournalToDisk();
-            w.WriteICHJournalToDisk();
-            w.TotalRecords();
-            w.CommitPriceIndex();
-            w.CommitDilutionIndex();
-            w.CommitICHIndex();
-            FileStream data = null;
-            w.OpenPriceDatabase(FileAccess.ReadWrite, ref data);
-            w.CommitPriceData(ref data);
-            w.ClosePriceDatabase(ref data);
-            data = null;
-            w.OpenICHDatabase(FileAccess.ReadWrite, ref data);
-            if (data != null) w.CommitICHData(ref data);
-            w.CloseICHDatabase(ref data);
-
-            using (var con = new SQLiteConnection("Data Source=" + dir + "core_us.ngdb;version=3"))
-            {
-                con.Open();
-                foreach (string sql in new[]
-                {
-                    "CREATE TABLE asset(assetid INTEGER, code TEXT, issuerid INTEGER, exchid INTEGER, description TEXT, abbrdesc TEXT, firstquoted INTEGER, statuscodeid INTEGER, recordstatus INTEGER, pcode INTEGER, currency TEXT, assettypeid INTEGER, assetsubtype1id INTEGER, assetsubtype2id INTEGER)",
-                    "CREATE TABLE issuer(issuerid INTEGER, issuername TEXT, issuerabbrname TEXT, icb TEXT)",
-                    "CREATE TABLE exchange(exchid INTEGER, institutionname TEXT)",
-                    "CREATE TABLE assetclassification(assetid INTEGER, classificationschemeid INTEGER, classificationid TEXT, recordstatus INTEGER)",
-                    "CREATE TABLE classification(classificationschemeid INTEGER, classificationid TEXT, classificationname TEXT, description TEXT)",
-                    "CREATE TABLE assettype(assettypeid INTEGER, detailtable TEXT)",
-                    "CREATE TABLE assetbasetype(assetbasetypeid INTEGER, description TEXT, recordstatus INTEGER)",
-                    "CREATE TABLE assetsubtype1(assetsubtype1id INTEGER, description TEXT, recordstatus INTEGER)",
-                    "CREATE TABLE assetsubtype2(assetsubtype2id INTEGER, description TEXT, recordstatus INTEGER)",
-                    "CREATE TABLE assetsubtype3(assetsubtype3id INTEGER, description TEXT, recordstatus INTEGER)",
-                    "CREATE TABLE listingtype(listingtypeid INTEGER, description TEXT, recordstatus INTEGER)",
-                    "INSERT INTO asset VALUES(1,'AAPL',1,1,'Apple Inc','Apple',45285,1,1,1,'USD',1,1,NULL)",
-                    "INSERT INTO asset VALUES(2,'PENY',2,2,'Penny Corp','Penny',45299,1,1,1,'USD',1,1,NULL)",
-                    "INSERT INTO asset VALUES(3,'SPY',3,1,'SPDR S&P 500','SPDR',45285,1,1,1,'USD',2,2,1)",
-                    "INSERT INTO asset VALUES(4,'HIDN',4,1,'Hidden Inc','Hidden',45285,1,1,2,'USD',1,1,NULL)",
-                    "INSERT INTO issuer VALUES(1,'Apple','Apple','1'),(2,'Penny','Penny','2'),(3,'SPDR','SPDR','3'),(4,'Hidden','Hidden','4')",
-                    "INSERT INTO exchange VALUES(1,'NASDAQ'),(2,'NYSE')",
-                    "INSERT INTO assetclassification VALUES(1,1,'45202030',1),(2,1,'35201010',1),(4,1,'45202030',1)",
-                    "INSERT INTO classification VALUES(1,'45202030','Technology Hardware',NULL),(1,'35201010','Biotechnology',NULL)",
-                    "INSERT INTO assettype VALUES(1,'assetequitydetail'),(2,'assetequitydetail')",
-                    "INSERT INTO assetsubtype1 VALUES(1,'Equity',1),(2,'Exchange Traded Product',1)",
-                    "INSERT INTO assetsubtype2 VALUES(1,'ETF',1)",
-                })
-                    using (var cmd = new SQLiteCommand(sql, con))
-                        cmd.ExecuteNonQuery();
-            }
+            EllaRel.Tests.TestDatabase.Update(dir, "us", prices, null, new[] { (1, Spx(1, Day(2024, 1, 3), Day(2024, 1, 10))), (2, Spx(2, Day(2024, 1, 8), Day(2024, 1, 12))) });
+            EllaRel.Tests.TestDatabase.Sql(dir, "us",
+                "CREATE TABLE asset(assetid INTEGER, code TEXT, issuerid INTEGER, exchid INTEGER, description TEXT, abbrdesc TEXT, firstquoted INTEGER, statuscodeid INTEGER, recordstatus INTEGER, pcode INTEGER, currency TEXT, assettypeid INTEGER, assetsubtype1id INTEGER, assetsubtype2id INTEGER)",
+                "CREATE TABLE issuer(issuerid INTEGER, issuername TEXT, issuerabbrname TEXT, icb TEXT)",
+                "CREATE TABLE exchange(exchid INTEGER, institutionname TEXT)",
+                "CREATE TABLE assetclassification(assetid INTEGER, classificationschemeid INTEGER, classificationid TEXT, recordstatus INTEGER)",
+                "CREATE TABLE classification(classificationschemeid INTEGER, classificationid TEXT, classificationname TEXT, description TEXT)",
+                "CREATE TABLE assettype(assettypeid INTEGER, detailtable TEXT)",
+                "CREATE TABLE assetbasetype(assetbasetypeid INTEGER, description TEXT, recordstatus INTEGER)",
+                "CREATE TABLE assetsubtype1(assetsubtype1id INTEGER, description TEXT, recordstatus INTEGER)",
+                "CREATE TABLE assetsubtype2(assetsubtype2id INTEGER, description TEXT, recordstatus INTEGER)",
+                "CREATE TABLE assetsubtype3(assetsubtype3id INTEGER, description TEXT, recordstatus INTEGER)",
+                "CREATE TABLE listingtype(listingtypeid INTEGER, description TEXT, recordstatus INTEGER)",
+                "INSERT INTO asset VALUES(1,'AAPL',1,1,'Apple Inc','Apple',45285,1,1,1,'USD',1,1,NULL)",
+                "INSERT INTO asset VALUES(2,'PENY',2,2,'Penny Corp','Penny',45299,1,1,1,'USD',1,1,NULL)",
+                "INSERT INTO asset VALUES(3,'SPY',3,1,'SPDR S&P 500','SPDR',45285,1,1,1,'USD',2,2,1)",
+                "INSERT INTO asset VALUES(4,'HIDN',4,1,'Hidden Inc','Hidden',45285,1,1,2,'USD',1,1,NULL)",
+                "INSERT INTO issuer VALUES(1,'Apple','Apple','1'),(2,'Penny','Penny','2'),(3,'SPDR','SPDR','3'),(4,'Hidden','Hidden','4')",
+                "INSERT INTO exchange VALUES(1,'NASDAQ'),(2,'NYSE')",
+                "INSERT INTO assetclassification VALUES(1,1,'45202030',1),(2,1,'35201010',1),(4,1,'45202030',1)",
+                "INSERT INTO classification VALUES(1,'45202030','Technology Hardware',NULL),(1,'35201010','Biotechnology',NULL)",
+                "INSERT INTO assettype VALUES(1,'assetequitydetail'),(2,'assetequitydetail')",
+                "INSERT INTO assetsubtype1 VALUES(1,'Equity',1),(2,'Exchange Traded Product',1)",
+                "INSERT INTO assetsubtype2 VALUES(1,'ETF',1)");
             return dir;
         }
     }
