@@ -29,7 +29,7 @@ namespace EllaRel.DataAccess
                 if (currentYear == null)
                 {
                     // First record is set up for Year YYYY
-                    currentYear = new RecOHLC(r.Date, r.Open, r.High, r.Low, r.Close, 0, r.Aux1, 0, 0, r.Status);
+                    currentYear = new RecOHLC(r.Date, r.Open, r.High, r.Low, r.Close, 0, 0, 0, 0, r.Status);
                     lastYear = r.Date.Year;
                 }
 
@@ -42,7 +42,7 @@ namespace EllaRel.DataAccess
                     // The finished bar is stored as-is. Its Date is the last trading day seen in
                     // that year, not the first.
                     tempA.Add(currentYear);
-                    currentYear = new RecOHLC(r.Date, r.Open, r.High, r.Low, r.Close, 0, r.Aux1, 0, 0, r.Status);
+                    currentYear = new RecOHLC(r.Date, r.Open, r.High, r.Low, r.Close, 0, 0, 0, 0, r.Status);
                 }
 
                 // At this point, we've received a trading day within the Yearly window. Update relevant records.
@@ -62,9 +62,7 @@ namespace EllaRel.DataAccess
                 }
                 else
                 {
-                    // Outside CFD, Aux1 is summed over the period. The bar was seeded with the
-                    // first day's Aux1, and the same record is added again here, so the first
-                    // day's Aux1 counts twice. For example, daily Aux1 of 5, 5, 5 gives 20.
+                    // Outside CFD, Aux1 is summed over the period.
                     currentYear.Aux1 = currentYear.Aux1 + r.Aux1;
                 }
                 currentYear.Aux2 = r.Aux2;
@@ -106,7 +104,7 @@ namespace EllaRel.DataAccess
                 if (currentQuarter == null)
                 {
                     // First record is set up for Quarter QQ in Year YYYY
-                    currentQuarter = new RecOHLC(r.Date, r.Open, r.High, r.Low, r.Close, 0, r.Aux1, 0, 0, r.Status);
+                    currentQuarter = new RecOHLC(r.Date, r.Open, r.High, r.Low, r.Close, 0, 0, 0, 0, r.Status);
                     lastYear = r.Date.Year;
                     if (r.Date.Month <= 3) lastQuarter = 1;
                     else if (r.Date.Month <= 6) lastQuarter = 2;
@@ -127,7 +125,7 @@ namespace EllaRel.DataAccess
                     lastQuarter = thisQuarter;
                     lastYear = r.Date.Year;
                     tempA.Add(currentQuarter);
-                    currentQuarter = new RecOHLC(r.Date, r.Open, r.High, r.Low, r.Close, 0, r.Aux1, 0, 0, r.Status);
+                    currentQuarter = new RecOHLC(r.Date, r.Open, r.High, r.Low, r.Close, 0, 0, 0, 0, r.Status);
                 }
 
                 // At this point, we've received a trading day within the Quarterly/Monthly/... window. Update relevant records.
@@ -214,7 +212,7 @@ namespace EllaRel.DataAccess
                 if (currentMonthly == null)
                 {
                     // First record is set up for Month MM in Year YYYY
-                    currentMonthly = new RecOHLC(r.Date, r.Open, r.High, r.Low, r.Close, 0, r.Aux1, 0, 0, r.Status);
+                    currentMonthly = new RecOHLC(r.Date, r.Open, r.High, r.Low, r.Close, 0, 0, 0, 0, r.Status);
                     lastMonth = r.Date.Month;
                     lastYear = r.Date.Year;
                 }
@@ -228,7 +226,7 @@ namespace EllaRel.DataAccess
                     lastMonth = r.Date.Month;
                     lastYear = r.Date.Year;
                     tempA.Add(currentMonthly);
-                    currentMonthly = new RecOHLC(r.Date, r.Open, r.High, r.Low, r.Close, 0, r.Aux1, 0, 0, r.Status);
+                    currentMonthly = new RecOHLC(r.Date, r.Open, r.High, r.Low, r.Close, 0, 0, 0, 0, r.Status);
                 }
 
                 // At this point, we've received a trading day within the Quarterly/Monthly/... window. Update relevant records.
@@ -712,9 +710,10 @@ namespace EllaRel.DataAccess
             // threads. The database read lock is taken first and released last.
             lock (dbcGetAdvancedAssetListLock)
             {   
+                NGTable tblAssetInfo = null;
                 try
                 {
-                    NGTable tblAssetInfo = new NGTable(dbcGetAdvancedAssetList);
+                    tblAssetInfo = new NGTable(dbcGetAdvancedAssetList);
 
                     while (!tblAssetInfo.EOF)
                     {
@@ -759,6 +758,10 @@ namespace EllaRel.DataAccess
                     AppendToDBLog("GetAdvancedAssetList with Exception {" + ex.Message + "}");
                     // Any failure partway through discards the rows read so far and returns null.
                     assets = null;
+                }
+                finally
+                {
+                    if (tblAssetInfo != null) tblAssetInfo.Close();
                 }
             }
 

@@ -189,10 +189,10 @@ namespace EllaRel.DataAccess
 
                     while (tbl.EOF == false)
                     {
-                        // Column 6 holds the asset id and is passed first. Columns 1 and 4 are
+                        // Column 5 holds the asset id and is passed first. Columns 1 and 4 are
                         // read as nullable fields.
                         DividendInfo di = new DividendInfo(
-                                tbl.FieldAsInteger(6),
+                                tbl.FieldAsInteger(5),
                                 tbl.FieldAsDateTime(0),
                                 tbl.FieldNAsDateTime(1),
                                 tbl.FieldAsDouble(2),

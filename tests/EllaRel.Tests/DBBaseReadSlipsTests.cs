@@ -1,0 +1,63 @@
+using System;
+using System.IO;
+using System.Linq;
+using EllaRel.DataAccess;
+using Xunit;
+
+namespace EllaRel.Tests
+{
+	/// <summary>
+	/// Reads of the "au" test database that the first commit got wrong (issue 17).
+	/// </summary>
+	public class DBBaseReadSlipsTests : IDisposable
+	{
+		readonly string dir = TestDatabase.CreateAu();
+		readonly DBBase db;
+
+		public DBBaseReadSlipsTests()
+		{
+			APIHelper.LastUpdate = 1 | (uint)APyFeature.ActiveStocks_au;
+			db = new DBBase(dir, Database.au);
+		}
+
+		public void Dispose()
+		{
+			db.Close();
+			APIHelper.LastUpdate = 0;
+			TestDatabase.Folders.Remove(dir);
+			Directory.Delete(dir, true);
+		}
+
+		static DateTime Day(int d) => new DateTime(2024, 1, d);
+
+		[Fact]
+		public void DividendsOfAllAssets_ListTheDividendWithItsAsset()
+		{
+			var (result, list) = db.GetDividendInfoAllAssets(Day(1), Day(31));
+
+			Assert.True(result.IsSuccess());
+			var div = Assert.Single(list);
+			Assert.Equal(1, div.AssetId);
+			Assert.Equal(Day(10), div.ExDate);
+		}
+
+		[Fact]
+		public void AdvancedAssetList_CanBeReadTwice()
+		{
+			db.GetAdvancedAssetList();
+
+			Assert.Equal(2, db.GetAdvancedAssetList()?.Count);
+		}
+
+		[Fact]
+		public void MonthlyQuarterlyYearlyTurnover_SumsEachDayOnce()
+		{
+			// BBB trades 22 to 31 January: closes 50 to 57 at volume 10, turnover 4280
+			var (_, m) = db.GetDataM(2, Day(1), Day(31), PaddingType.None, AdjustmentType.None);
+			var (_, q) = db.GetDataQ(2, Day(1), Day(31), PaddingType.None, AdjustmentType.None);
+			var (_, y) = db.GetDataY(2, Day(1), Day(31), PaddingType.None, AdjustmentType.None);
+
+			Assert.Equal(new double[] { 4280, 4280, 4280 }, new[] { m, q, y }.Select(bars => Assert.Single(bars).Aux1));
+		}
+	}
+}
