@@ -13,6 +13,8 @@ namespace CyneVex
     /// Data/&lt;SYMBOL&gt;.csv (any subfolder of Data) with a header line naming the columns
     /// Date (yyyy-MM-dd), Open, High, Low, Close, Volume and, optional, UnadjustedClose, Dividend,
     /// SplitRatio; other columns are ignored. Folders are under BaseFolder (the program's folder).
+    /// A future (&amp;SYMBOL) is read from the suite's futures adjusted folder when set, its
+    /// unadjusted close from the Close of the futures unadjusted folder's file when set.
     /// </summary>
     public class StockDataAccess
     {
@@ -122,8 +124,17 @@ namespace CyneVex
                 bars = ReadStockDataFromDatabase(ticker, instrumentType, start, end, nduPriceConstruction, isUseNewIC);
             if (bars == null)
             {
-                if (!LoadCSV(ticker, GetAllFoldersList(new List<string>(), null).ToArray(), out var folder)) return new List<StockDataStruct>();
+                var global = settings.GlobalSettings;
+                bool future = ticker.StartsWith("&");
+                string root = future && !string.IsNullOrEmpty(global.FuturesAdjustedPath) ? global.FuturesAdjustedPath : null;
+                if (!LoadCSV(ticker, GetAllFoldersList(new List<string>(), root).ToArray(), out var folder)) return new List<StockDataStruct>();
                 bars = ReadCSVFile(Path.Combine(folder, ticker + ".csv")).Where(b => b.recordDateTime >= start && b.recordDateTime <= end).ToList();
+                if (future && !string.IsNullOrEmpty(global.FuturesUnAdjustedPath)
+                    && LoadCSV(ticker, GetAllFoldersList(new List<string>(), global.FuturesUnAdjustedPath).ToArray(), out var unadjustedFolder))
+                {
+                    var closes = ReadCSVFile(Path.Combine(unadjustedFolder, ticker + ".csv")).ToDictionary(b => b.recordDateTime, b => b.closePrice);
+                    bars = bars.Select(b => { if (closes.TryGetValue(b.recordDateTime, out var close)) b.unadjusted_close_price = close; return b; }).ToList();
+                }
             }
             if (TestDataStruct == null) TestDataStruct = new Dictionary<string, List<StockDataStruct>>();
             TestDataStruct[ticker] = bars;

@@ -14,7 +14,7 @@ namespace CyneVex.Managers
     /// Binds the main window's suite and system tabs to the suite model: fills the controls from
     /// the settings and reads them back. Controls are found by name under the form, so a missing
     /// control is skipped. Only the model members that exist are bound: the suite's start/end date
-    /// ("All Bars" = no end) and update server, and the system's name, stock set, percent of
+    /// ("All Bars" = no end), futures data folders and update server, and the system's name, stock set, percent of
     /// equity, direction and phantom flag.
     /// </summary>
     public class UIHelperClass
@@ -71,6 +71,8 @@ namespace CyneVex.Managers
             var useAllDays = Get<CheckBox>("chUseAllDays");
             if (useAllDays != null) useAllDays.Checked = allBars;
             SetText("textEndDate", allBars ? AllBars : global.EndDate.ToString(DateFormat, CultureInfo.InvariantCulture));
+            SetText("textFuturesAdjustedPath", global.FuturesAdjustedPath);
+            SetText("textFuturesUnAdjustedPath", global.FuturesUnAdjustedPath);
             SetText("textUpgradeServerPath", global.UpgradeServerPath);
             var list = Get<ListView>("lvSystems");
             if (list != null && !list.Items.Cast<ListViewItem>().Select(i => i.Tag).SequenceEqual(settings.Systems.Where(s => s.StepID == 0)))
@@ -99,6 +101,10 @@ namespace CyneVex.Managers
                 global.EndDate = DateTime.MaxValue.Date;
             else if (DateTime.TryParseExact(endText, DateFormat, CultureInfo.InvariantCulture, DateTimeStyles.None, out var end))
                 global.EndDate = end;
+            var adjusted = Get<TextBox>("textFuturesAdjustedPath");
+            if (adjusted != null) global.FuturesAdjustedPath = adjusted.Text.Trim();
+            var unadjusted = Get<TextBox>("textFuturesUnAdjustedPath");
+            if (unadjusted != null) global.FuturesUnAdjustedPath = unadjusted.Text.Trim();
             var server = Get<TextBox>("textUpgradeServerPath");
             if (server != null) global.UpgradeServerPath = server.Text.Trim();
         }

@@ -8,6 +8,8 @@ namespace CyneVex
         public DateTime StartDate { get; set; }
         public DateTime EndDate { get; set; }
         public string UpgradeServerPath { get; set; }
+        public string FuturesAdjustedPath { get; set; }
+        public string FuturesUnAdjustedPath { get; set; }
         public ViewResultsTableFieldsConfig ViewResultsMainTableFieldsConfig { get; set; } = new ViewResultsTableFieldsConfig();
         public bool IsSaveSystemSettingsAfterRun { get; set; }
         public bool IsSaveSuiteConfigAfterRun { get; set; }
