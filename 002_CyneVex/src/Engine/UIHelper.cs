@@ -129,7 +129,7 @@ namespace CyneVex
             if (lv == null) return;
             lv.BeginUpdate();
             lv.Items.Clear();
-            if (lv.Columns.Count < columns.Length)
+            if (!lv.Columns.Cast<ColumnHeader>().Select(c => c.Text).SequenceEqual(columns))
             {
                 lv.Columns.Clear();
                 foreach (var c in columns) lv.Columns.Add(c, 90);
@@ -152,8 +152,16 @@ namespace CyneVex
 
         private static readonly string[] statColumns = { "Name", "CAGR %", "Max DD %", "MAR", "Sharpe", "Trades", "Win %", "Avg %", "Profit factor", "Final equity" };
 
-        private static string[] StatCells(string name, ResultStatistics s) =>
-            new[] { name, F(s.CAGR), F(s.MaxDD), F(s.MAR), F(s.Sharpe), s.Trades.ToString(inv), F(s.WinPercent), F(s.AvgProfitPercent), F(s.ProfitFactor), F(s.FinalEquity) };
+        private static readonly Dictionary<string, Func<ResultStatistics, string>> statFields = new Dictionary<string, Func<ResultStatistics, string>>
+        {
+            { "CAGR %", s => F(s.CAGR) }, { "Max DD %", s => F(s.MaxDD) }, { "MAR", s => F(s.MAR) }, { "Sharpe", s => F(s.Sharpe) }, { "Sortino", s => F(s.Sortino) },
+            { "Trades", s => s.Trades.ToString(inv) }, { "Win %", s => F(s.WinPercent) }, { "Avg %", s => F(s.AvgProfitPercent) },
+            { "Profit factor", s => F(s.ProfitFactor) }, { "Final equity", s => F(s.FinalEquity) }
+        };
+
+        /// <summary>The name and the statistics of the fields (of statColumns when none are given).</summary>
+        private static string[] StatCells(string name, ResultStatistics s, IEnumerable<string> fields = null) =>
+            new[] { name }.Concat((fields ?? statColumns.Skip(1)).Select(f => statFields[f](s))).ToArray();
 
         /// <summary>
         /// Fills every list and plot from CurrentSuite. On the first load of a run the result is
@@ -190,8 +198,11 @@ namespace CyneVex
                     if (ExecutionTimeLabel != null) ExecutionTimeLabel.Text = "Execution time: " + F(suite.ElapsedSeconds) + " s";
                     if (ResultsMonteCarloModel.AutostartOnBacktest?.Text == "Yes") ResultsMonteCarloModel.RunSimulationClicked = true;
                 }
-                Fill(ListViewTestResults, statColumns, new[] { Row(null, StatCells("Suite", stats)) }
-                    .Concat(suite.Systems.Select(s => Row(s, StatCells(s.SystemName, SystemStatistics(s))))));
+                // The main table shows the fields of the results table configuration (all when none are chosen).
+                var fields = suite.SuiteSettings?.GlobalSettings.ViewResultsMainTableFieldsConfig?.Fields;
+                if (fields == null || fields.Count == 0) fields = statColumns.Skip(1).ToList();
+                Fill(ListViewTestResults, new[] { "Name" }.Concat(fields).ToArray(), new[] { Row(null, StatCells("Suite", stats, fields)) }
+                    .Concat(suite.Systems.Select(s => Row(s, StatCells(s.SystemName, SystemStatistics(s), fields)))));
                 Fill(StatsPanelListView, new[] { "Statistic", "Value" }, new[]
                 {
                     Row(null, "Start equity", F(stats.StartEquity)), Row(null, "Final equity", F(stats.FinalEquity)),
@@ -240,12 +251,13 @@ namespace CyneVex
         private static void Show(PlotView view, string title, IEnumerable<KeyValuePair<string, List<double>>> series, List<DateTime> dates, bool log = false)
         {
             if (view == null) return;
+            double thickness = ViewResultsGraphConfiguration.Current.LineThickness;
             var model = new PlotModel { Title = title };
             model.Axes.Add(new DateTimeAxis { Position = AxisPosition.Bottom });
             model.Axes.Add(log ? (Axis)new LogarithmicAxis { Position = AxisPosition.Left } : new LinearAxis { Position = AxisPosition.Left });
             foreach (var s in series)
             {
-                var line = new LineSeries { Title = s.Key };
+                var line = new LineSeries { Title = s.Key, StrokeThickness = thickness };
                 for (int i = 0; i < s.Value.Count && i < dates.Count; i++)
                     if (!double.IsNaN(s.Value[i]) && (!log || s.Value[i] > 0)) line.Points.Add(new DataPoint(DateTimeAxis.ToDouble(dates[i]), s.Value[i]));
                 model.Series.Add(line);
@@ -277,8 +289,9 @@ namespace CyneVex
 
         private void RenderEquityCharts(Suite suite)
         {
+            bool log = ViewResultsGraphConfiguration.Current.IsLogarithmicEquity;
             var bySystem = ShownSystems(suite).Select(s => S(s.SystemName, s.Equity)).ToList();
-            Show(PlotViewBySystem, "Equity by system", bySystem, suite.Dates, true);
+            Show(PlotViewBySystem, "Equity by system", bySystem, suite.Dates, log);
             Show(PlotLinearViewBySystem, "Equity by system", bySystem, suite.Dates);
             var full = new List<KeyValuePair<string, List<double>>> { S("Suite", suite.Equity) };
             var benchmark = Benchmark(suite);
@@ -288,7 +301,7 @@ namespace CyneVex
             if (benchmark != null && !Shows(ComShowHideBenchmarkDrawDown, "Hide")) full.Add(S("Benchmark drawdown %", DrawDown(suite.StartingEquity, benchmark)));
             Show(PlotViewFull, "Suite equity", full, suite.Dates);
             var combos = BoxListShowBySuiteComboEquities?.CheckedItems.Cast<object>().Select(o => o.ToString()).ToList();
-            Show(PlotViewBySuiteCombos, "Equity by suite combo", suite.ComboEquities.Where(c => combos == null || combos.Count == 0 || combos.Contains(c.Key)), suite.Dates, true);
+            Show(PlotViewBySuiteCombos, "Equity by suite combo", suite.ComboEquities.Where(c => combos == null || combos.Count == 0 || combos.Contains(c.Key)), suite.Dates, log);
             Show(PlotDailyOrders, "Entries a day", new[] { S("Entries", Enumerable.Range(0, suite.Dates.Count).Select(i => (double)suite.Systems.Sum(s => s.DailyOrders[i]))) }, suite.Dates);
             Show(PlotDailyTrades, "Exits a day", new[] { S("Exits", Enumerable.Range(0, suite.Dates.Count).Select(i => (double)suite.Systems.Sum(s => s.DailyTrades[i]))) }, suite.Dates);
             Show(PlotRollingCandidatesSuiteCount, "Entry candidates a day", new[] { S("Candidates", Enumerable.Range(0, suite.Dates.Count).Select(i => (double)suite.Systems.Sum(s => s.DailyCandidates[i]))) }, suite.Dates);
