@@ -316,8 +316,9 @@ namespace CyneVex
             }
             else
             {
-                // The value is clamped to total, so a late report of 12 of 10 shows 10.
-                progressFileLoad.Value = Math.Min(current, total);
+                // The bar's scale stays 0-100 (the other progress reports set percents): the value is
+                // the share of total, clamped, so a late report of 12 of 10 shows the full bar.
+                progressFileLoad.Value = Math.Min(current, total) * progressFileLoad.Maximum / total;
                 // A null message gives the phantom count text. Any non-null message only selects
                 // the fixed text, and its contents are not displayed.
                 progressLabel.Text = message == null ? $"{current} of {total} Phantom Systems is working" : $"0 of 0 Total processed";

@@ -24,8 +24,6 @@ namespace CyneVex
         private void generateAllStockSetsAndICFilesToolStripMenuItem_Click(object sender, EventArgs e)
         {
 
-            isSerializeRunning = true;
-
             // Returns before the buttons are disabled, so nothing is loaded or written when the
             // data service is not available.
             if (!_ellaRelAPIavailable)
@@ -33,6 +31,8 @@ namespace CyneVex
                 // Norgate (database service) is not running  
                 return;
             }
+
+            isSerializeRunning = true;
 
             // Both buttons stay disabled for the whole run; only the end of the task turns the run
             // button back on.

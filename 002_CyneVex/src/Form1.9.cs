@@ -220,8 +220,6 @@ namespace CyneVex
             if (this.lvSuiteCombos.SelectedItems != null && this.lvSuiteCombos.SelectedItems.Count > 0)
             {
                 var combo = (SuiteCombo)this.lvSuiteCombos.SelectedItems[0].Tag;
-                combo.isRunningThisCombo = true;
-                combo.isRunningThisComboOwnAllocation = true;
                 var goAhead = true;
                 float initComboAllocation = combo.ComboAllocation;
                 // A zero or negative allocation can be swapped for 100% for this run only. The
@@ -234,6 +232,8 @@ namespace CyneVex
                 }
                 if (goAhead)
                 {
+                    combo.isRunningThisCombo = true;
+                    combo.isRunningThisComboOwnAllocation = true;
                     button1_Click(null, null);
                     combo.isRunningThisComboOwnAllocation = false;
                     combo.isRunningThisCombo = false;

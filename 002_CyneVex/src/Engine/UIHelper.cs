@@ -129,7 +129,7 @@ namespace CyneVex
             if (lv == null) return;
             lv.BeginUpdate();
             lv.Items.Clear();
-            if (lv.Columns.Count < columns.Length)
+            if (!lv.Columns.Cast<ColumnHeader>().Select(c => c.Text).SequenceEqual(columns))
             {
                 lv.Columns.Clear();
                 foreach (var c in columns) lv.Columns.Add(c, 90);
@@ -267,7 +267,7 @@ namespace CyneVex
         {
             string symbol = ComShowBenchmark != null && ComShowBenchmark.Text.Trim().Length > 0 && !Shows(ComShowBenchmark, "None") ? ComShowBenchmark.Text.Trim() : suite.CustomBenchmark?.Symbol;
             if (string.IsNullOrEmpty(symbol) || suite.Dates.Count == 0 || suite.SuiteSettings == null) return null;
-            var bars = suite.stockDataAccessPublic.ReadStockData(symbol, InstrumentType.Stock, suite.SuiteSettings, suite.MaxLookBack, suite.NDUPriceConstruction, suite.IsAllowEllaRel, suite.IsUseNewIC, suite.ResultFolder);
+            var bars = new StockDataAccess().ReadStockData(symbol, InstrumentType.Stock, suite.SuiteSettings, suite.MaxLookBack, suite.NDUPriceConstruction, suite.IsAllowEllaRel, suite.IsUseNewIC, suite.ResultFolder);
             var byDate = bars.GroupBy(b => b.recordDateTime.Date).ToDictionary(g => g.Key, g => (double)g.First().closePrice);
             double first = suite.Dates.Where(byDate.ContainsKey).Select(d => byDate[d]).FirstOrDefault();
             if (first <= 0) return null;
