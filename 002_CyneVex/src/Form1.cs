@@ -23,7 +23,7 @@ namespace CyneVex
         private int? nextResultsID = 0;
         private string currentSuitePath;
         private string saveToDirectory = "SavedSuites\\";
-        private string backupDirectory = "SavedSuites\\Backup\\";
+        private string backupDirectory = "SavedSuites/Backup/";
         private string currentSoftwareVersion;
         private volatile bool isSerializeRunning;
         private bool _ellaRelAPIavailable;

@@ -12,7 +12,7 @@ namespace CyneVex.ui
     public class FuturesMetaDataManager : Form
     {
         private readonly string fileName;
-        private readonly DataGridView grid = new DataGridView { Name = "grid", Dock = DockStyle.Fill, AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.AllCells };
+        private readonly DataGridView grid = new DataGridView { Name = "grid", Dock = DockStyle.Fill };
 
         public FuturesMetaDataManager(string fileName, bool isReadOnly)
         {
@@ -29,6 +29,7 @@ namespace CyneVex.ui
                     grid.Columns.Add(column.Trim(), column.Trim());
                 foreach (var line in lines.Skip(1))
                     grid.Rows.Add(line.Split(',').Take(grid.Columns.Count).ToArray<object>());
+                grid.AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.AllCells;
             }
             Controls.Add(grid);
             if (!isReadOnly)

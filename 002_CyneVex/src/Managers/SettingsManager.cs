@@ -15,7 +15,7 @@ namespace CyneVex.Managers
     /// </summary>
     public class SettingsManager
     {
-        private const string DefaultSuitePath = "SavedSuites\\defaultSuite.config";
+        private const string DefaultSuitePath = "SavedSuites/defaultSuite.config";
 
         private static readonly JsonSerializerOptions jsonOptions = new JsonSerializerOptions { WriteIndented = true };
 
@@ -129,7 +129,7 @@ namespace CyneVex.Managers
                 return null;
             }
             string path = File.ReadAllText(LastWorkableSuiteFile).Trim();
-            return File.Exists(path) ? path : null;
+            return File.Exists(path.Replace('\\', '/')) ? path : null;
         }
 
         /// <summary>

@@ -125,7 +125,7 @@ namespace QXAutotrader_net47.Helpers
         public void checkForUpdatesToolStripMenuItem_Click(object sender, EventArgs e)
         {
             var ConfigBackupFolder = $"\\";
-            var ConfigTimeStampFolder = "ConfigBackup\\";
+            var ConfigTimeStampFolder = "ConfigBackup/";
             var mainConfigPath = "mainConfig.config";
             if (e == null)
                 showMessage = false;
