@@ -56,9 +56,7 @@ namespace CyneVex.Tests
                 Licence(Indicators.LicenseTypes.TMSElite);
             File.Delete(SettingsManager.LastWorkableSuiteFile);
             Folder = Path.Combine(Path.GetTempPath(), "cynevex-form1-" + Guid.NewGuid().ToString("N"));
-            // Mono maps the code's backslashes in file paths but not in Directory.CreateDirectory,
-            // so the folders the code makes ("SavedSuites\\Backup\\") are made here.
-            Directory.CreateDirectory(Path.Combine(Folder, "SavedSuites", "Backup"));
+            Directory.CreateDirectory(Folder);
             Environment.CurrentDirectory = Folder;
             if (!firstRun)
                 Directory.CreateDirectory(FirstRunFolder);
