@@ -44,7 +44,7 @@ namespace CyneVex
         private ConcurrentDictionary<int, string> AllNonFuturesSymbols_AU = new ConcurrentDictionary<int, string>();
         private EReaderMonitorSignal signal = new EReaderMonitorSignal();
         private IBClient ibClient;
-        private SendEmails sendEmailsSettings;
+        private SendEmails sendEmailsSettings = EmailConfiguration.LoadSettings();
         private IsFormClosedClass isFormClosedClass = new IsFormClosedClass();
         private ListViewColumnSorter lvwColumnSorter = new ListViewColumnSorter();
         private ListViewColumnSorter lvwViewResultsColumnSorter = new ListViewColumnSorter();
