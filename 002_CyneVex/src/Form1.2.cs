@@ -597,6 +597,9 @@ namespace CyneVex
             else
             {
                 settingsManager.UIHelperClass.FillSuiteSettings(settingsManager.CurrentSettings);
+                saveSystemSettingsToolStripMenuItem.Checked = settingsManager.CurrentSettings.GlobalSettings.IsSaveSystemSettingsAfterRun;
+                enableSavingSuiteConfigAfterRunToolStripMenuItem.Checked = settingsManager.CurrentSettings.GlobalSettings.IsSaveSuiteConfigAfterRun;
+                enableSavingResultAfterRunToolStripMenuItem.Checked = settingsManager.CurrentSettings.GlobalSettings.IsSaveResultAfterRun;
                 // The path is set before the migration below, because BackupSelectedSystems saves
                 // to currentSuitePath.
                 currentSuitePath = fileName;
