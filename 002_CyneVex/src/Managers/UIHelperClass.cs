@@ -84,6 +84,7 @@ namespace CyneVex.Managers
             if (sets != null && sets.Items.Count == 0) UIConverter.ReloadGlobalSetsMouseClick(null, null);
             SetText("textSystemName", system.SystemName);
             SetText("comSystemStockSetList", system.SystemSetPath);
+            SetText("textStockPath", Path.Combine(UIConverter.StockSetsFolder, system.SystemSetPath ?? ""));
             SetText("textPercentEquity", system.PercentEquity.ToString(CultureInfo.CurrentCulture));
             SetText("comDirection", system.Direction.ToString());
             SetText("comPhantomSystem", system.PhantomSystem ? "Yes" : "No");
