@@ -428,7 +428,7 @@ namespace CyneVex
                 {
                     rows.Add(Row(t, (++n).ToString(inv), sys.SystemName, t.LongShortDirection ? "Long" : "Short", t.Symbol, t.Shares.ToString(inv),
                         F(t.EntryPrice), t.ExitDateInd != 0 ? F(t.CurrentPrice) : "", F(t.Profit), F(t.ProfitPercent * 100), t.LifeDuration.ToString(inv),
-                        t.GetExitDebugInfo(), start.AddDays(t.EnterDateInd).ToString("yyyy-MM-dd", inv), t.ExitDateInd != 0 ? start.AddDays(t.ExitDateInd).ToString("yyyy-MM-dd", inv) : "Open"));
+                        t.GetExitDebugInfo(), start.AddDays(t.EnterDateInd).ToString("yyyy-MM-dd", inv), t.ExitDateInd != 0 ? start.AddDays(t.ExitDateInd).ToString("yyyy-MM-dd", inv) : "Open Position"));
                     if (showDebug) rows.Add(Row(null, "", "debug", "", t.Symbol, "", "", "", "", "", "", t.EntryRules + " " + t.GetExitDebugInfo() + " " + t.DebugIndicators, "", ""));
                 }
             OnUI(() => Fill(ListViewTrades, tradeColumns, rows));
