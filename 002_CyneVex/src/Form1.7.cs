@@ -506,7 +506,7 @@ namespace CyneVex
 
         private void comLiveOrdersMode_SelectedIndexChanged(object sender, EventArgs e)
         {
-            screenManager.LicenseManagerQX.EnableLiveTradingTab(tabMainTabControl);
+            screenManager.LicenseManagerQX.EnableLiveTradingTab(tabMainTabControl, tabLiveTrading, comLiveOrdersMode);
         }
 
         private void comShowBenchmark_SelectedIndexChanged(object sender, EventArgs e)

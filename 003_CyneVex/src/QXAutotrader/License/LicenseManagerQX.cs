@@ -792,10 +792,6 @@ namespace CyneVex.License
 					break;
 			}
 
-			// CyneVex's Form1 passes only its tab control: it has no live trading tab or panel to switch.
-			if (liveTradingTab == null)
-				return;
-
 			if (!tabPage)
 			{
 				if (mainTabControl.TabPages.IndexOf(liveTradingTab) != -1)
@@ -806,6 +802,10 @@ namespace CyneVex.License
 				if (mainTabControl.TabPages.IndexOf(liveTradingTab) == -1)
 					mainTabControl.TabPages.Add(liveTradingTab);
 			}
+
+			// CyneVex's Form1 has no live trading panel to switch.
+			if (liveTradingPanel == null)
+				return;
 
 			if (switchPanel)
 			{
