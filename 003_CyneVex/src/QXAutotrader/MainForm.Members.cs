@@ -37,6 +37,8 @@ namespace QXAutotrader
             // otherwise wait for this thread's message loop, which is not running yet.
             updateHelper = TaskManager.Run(() => new AutoUpdateHelper()).Result;
 
+            // The window handle first: InitForm shows the last orders file through Invoke.
+            CreateHandle();
             Init();
         }
 
