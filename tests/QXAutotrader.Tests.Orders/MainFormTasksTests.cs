@@ -94,9 +94,9 @@ namespace QXAutotrader.Tests.Orders
                     File.Delete(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "mainConfig.config"));
                     File.Delete(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "mainpersisteddata.dat"));
                     MainPersistedData.mainPersistantConfigs = new List<MainPersistedData>();
-                    // One scheduler serves the process: it forgets the windows of earlier tests (and runs again
-                    // if one of them ended it).
-                    typeof(TradingScheduler).GetField("onStatusChange", Any).SetValue(TradingScheduler.Instance, (TradingScheduler.StatusChangeEvent)((s, st) => { }));
+                    // One scheduler serves the process: it forgets the windows of earlier tests, so that its status
+                    // changes go to this window's own handler only (and runs again if one of them ended it).
+                    typeof(TradingScheduler).GetField("onStatusChange", Any).SetValue(TradingScheduler.Instance, null);
                     using (var tws = new TwsStandIn(0))
                     using (var form = new MainForm())
                     using (var answering = new System.Windows.Forms.Timer { Interval = 200 })
@@ -307,7 +307,8 @@ namespace QXAutotrader.Tests.Orders
                 form.mainConfig.ScheduledQueue.Add(new TradingScheduler.ScheduledRun { Time = DateTime.Now.AddSeconds(3) });
                 form.mainConfig.AllowRunScheduler = true;
 
-                PumpUntil(() => tws.Orders.Count > 0 && !form.mainConfig.isRunAllTaskRunning, 90);
+                // Run through the window's own status changes, after which the scheduler plans the next run
+                PumpUntil(() => tws.Orders.Count > 0 && !form.mainConfig.isRunAllTaskRunning && persisted.nextRunTime > DateTime.Now, 90);
                 form.mainConfig.AllowRunScheduler = false;
 
                 Assert.Equal("AAPL", Assert.Single(tws.Orders).Symbol);

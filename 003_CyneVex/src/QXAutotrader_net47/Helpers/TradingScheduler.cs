@@ -301,7 +301,7 @@ namespace QXAutotrader_net47.Helpers
             {
                 lock (MainConfig.mainConfigs)
                 {
-                    foreach (MainConfig mainConfig in MainConfig.mainConfigs)
+                    foreach (MainConfig mainConfig in MainConfig.mainConfigs.ToList())
                     {
                         if (!mainConfig.AllowRunScheduler)
                             continue;
