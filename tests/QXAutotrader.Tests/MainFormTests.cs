@@ -1,5 +1,6 @@
 using CyneVex.Indicators;
 using CyneVex.License;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using QXAutotrader_net47.Helpers;
 using System;
@@ -40,10 +41,10 @@ namespace QXAutotrader.Tests
         }
 
         /// <summary>
-        /// Runs the test on an STA thread with a new window on fresh files; dialogs the window opens are
-        /// answered with the given result.
+        /// Runs the test on an STA thread with a new window on fresh files (or on the saved profiles); dialogs the
+        /// window opens are answered with the given result.
         /// </summary>
-        private static void WithForm(Action<MainForm> test, DialogResult answer = DialogResult.OK, Action<Form> answerDialog = null)
+        private static void WithForm(Action<MainForm> test, DialogResult answer = DialogResult.OK, Action<Form> answerDialog = null, List<MainConfig> saved = null)
         {
             Exception failure = null;
             var thread = new Thread(() =>
@@ -54,6 +55,8 @@ namespace QXAutotrader.Tests
                     File.Delete(ConfigFile);
                     File.Delete(PersistedDataFile);
                     MainPersistedData.mainPersistantConfigs = new List<MainPersistedData>();
+                    if (saved != null)
+                        File.WriteAllText(ConfigFile, JsonConvert.SerializeObject(saved));
 
                     using (var form = new MainForm())
                     using (var answering = new System.Windows.Forms.Timer { Interval = 200 })
@@ -91,6 +94,19 @@ namespace QXAutotrader.Tests
             (T)(typeof(MainForm).GetField(member, Any)?.GetValue(form) ?? typeof(MainForm).GetProperty(member, Any).GetValue(form));
 
         private static JArray SavedConfigs() => JArray.Parse(File.ReadAllText(ConfigFile));
+
+        [Fact]
+        public void AStartWithSavedLastOrdersOpensTheWindowShowingThem()
+        {
+            string orders = Path.Combine(Path.GetTempPath(), "Alpha_" + Guid.NewGuid().ToString("N") + ".html");
+            File.WriteAllText(orders, "<p>orders</p>");
+            WithForm(form =>
+            {
+                form.Show();
+                Assert.Equal(Path.GetFileName(orders), Get<Label>(form, "lbLastOrdersFileLoaded").Text);
+            }, saved: new List<MainConfig> { new MainConfig { Name = "Config 1", lastGeneratedOrderFile = orders } });
+            File.Delete(orders);
+        }
 
         [Fact]
         public void ProfilesAreAddedCopiedSwitchedAndDeleted()
