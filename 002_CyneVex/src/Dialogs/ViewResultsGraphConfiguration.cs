@@ -19,9 +19,12 @@ namespace CyneVex
 
         public static string ConfigurationFile => Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "GraphConfiguration.json");
 
+        private static GraphConfiguration current;
+
+        /// <summary>Read from the file once; the dialog's OK replaces it.</summary>
         public static GraphConfiguration Current
         {
-            get { return File.Exists(ConfigurationFile) ? JsonConvert.DeserializeObject<GraphConfiguration>(File.ReadAllText(ConfigurationFile)) : new GraphConfiguration(); }
+            get { return current ?? (current = File.Exists(ConfigurationFile) ? JsonConvert.DeserializeObject<GraphConfiguration>(File.ReadAllText(ConfigurationFile)) : new GraphConfiguration()); }
         }
 
         private readonly CheckBox chLogarithmic = new CheckBox { Name = "chLogarithmic", Text = "Logarithmic scale of the equity charts", AutoSize = true };
@@ -42,11 +45,12 @@ namespace CyneVex
             var ok = new Button { Text = "OK" };
             ok.Click += (s, e) =>
             {
-                File.WriteAllText(ConfigurationFile, JsonConvert.SerializeObject(new GraphConfiguration
+                current = new GraphConfiguration
                 {
                     IsLogarithmicEquity = chLogarithmic.Checked,
                     LineThickness = (double)numLineThickness.Value
-                }));
+                };
+                File.WriteAllText(ConfigurationFile, JsonConvert.SerializeObject(current));
                 DialogResult = DialogResult.OK;
                 Close();
             };
