@@ -385,15 +385,24 @@ namespace CyneVex
             suite.IsRunEnabled = false;
         }
 
+        /// <summary>The after-run menu checks show the loaded suite's flags.</summary>
+        private void CheckAfterRunMenuItems()
+        {
+            saveSystemSettingsToolStripMenuItem.Checked = settingsManager.CurrentSettings.GlobalSettings.IsSaveSystemSettingsAfterRun;
+            enableSavingSuiteConfigAfterRunToolStripMenuItem.Checked = settingsManager.CurrentSettings.GlobalSettings.IsSaveSuiteConfigAfterRun;
+            enableSavingResultAfterRunToolStripMenuItem.Checked = settingsManager.CurrentSettings.GlobalSettings.IsSaveResultAfterRun;
+        }
+
         private void loadDefaultSystemsToolStripMenuItem_Click(object sender, EventArgs e)
         {
             string defaultSuitePath = settingsManager.DefaultSystemSettings();
             settingsManager.UIHelperClass.FillSuiteSettings(settingsManager.CurrentSettings);
+            CheckAfterRunMenuItems();
 
             // When no default path is returned, the suite is tied to defaultSuite.config under
             // SavedSuites. currentSuitePath must be set before BackupSelectedSystems, because the
             // migration saves to that path.
-            if (defaultSuitePath == null) { currentSuitePath = "SavedSuites\\" + "defaultSuite.config"; }
+            if (defaultSuitePath == null) { currentSuitePath = "SavedSuites/" + "defaultSuite.config"; }
             else { currentSuitePath = defaultSuitePath; }
             // Loading defaults can still bring in old checkbox-selected systems, so they are
             // migrated here too.
@@ -597,9 +606,7 @@ namespace CyneVex
             else
             {
                 settingsManager.UIHelperClass.FillSuiteSettings(settingsManager.CurrentSettings);
-                saveSystemSettingsToolStripMenuItem.Checked = settingsManager.CurrentSettings.GlobalSettings.IsSaveSystemSettingsAfterRun;
-                enableSavingSuiteConfigAfterRunToolStripMenuItem.Checked = settingsManager.CurrentSettings.GlobalSettings.IsSaveSuiteConfigAfterRun;
-                enableSavingResultAfterRunToolStripMenuItem.Checked = settingsManager.CurrentSettings.GlobalSettings.IsSaveResultAfterRun;
+                CheckAfterRunMenuItems();
                 // The path is set before the migration below, because BackupSelectedSystems saves
                 // to currentSuitePath.
                 currentSuitePath = fileName;

@@ -544,7 +544,6 @@ namespace CyneVex
             this.tabMainTabControl.Size = new Size(1400, 840);
             this.tabMainTabControl.Dock = DockStyle.Fill;
             this.tabMainTabControl.Controls.Add(this.tabResearchBacktest);
-            this.tabMainTabControl.Controls.Add(this.tabLiveTrading);
             this.tabResearchBacktest.Text = "Research and Backtest";
             this.tabResearchBacktest.Size = new Size(1392, 814);
             this.tabResearchBacktest.Controls.Add(this.splitContainer4);

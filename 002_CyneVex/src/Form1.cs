@@ -22,7 +22,7 @@ namespace CyneVex
         private List<Suite> viewResultsList = new List<Suite>();
         private int? nextResultsID = 0;
         private string currentSuitePath;
-        private string saveToDirectory = "SavedSuites\\";
+        private string saveToDirectory = "SavedSuites/";
         private string backupDirectory = "SavedSuites/Backup/";
         private string currentSoftwareVersion;
         private volatile bool isSerializeRunning;

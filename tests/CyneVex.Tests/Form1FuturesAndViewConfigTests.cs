@@ -8,7 +8,7 @@ using Xunit;
 
 namespace CyneVex.Tests
 {
-    /// <summary>The suite's futures data folders and the results table configuration, through runs of the started program.</summary>
+    /// <summary>The suite's futures data folders and the results table and graph configurations, through runs of the started program.</summary>
     [Collection("Suites")]
     public class Form1FuturesAndViewConfigTests : Form1Program
     {
@@ -37,6 +37,49 @@ namespace CyneVex.Tests
             var bar = Press(Keys.F10).stockDataAccessPublic.TestDataStruct["&ES"].Last();
             Assert.Equal(new[] { 2f, 3f }, new[] { bar.closePrice, bar.unadjusted_close_price });
             Assert.Equal(adjusted, new SettingsManager().ReadSettings(suitePath).GlobalSettings.FuturesAdjustedPath);
+        }
+
+        [Fact]
+        public void ARunAfterTheAdjustedFolderIsEmptiedReadsTheFutureFromData()
+        {
+            string adjusted = Path.Combine(program.Folder, "Adjusted");
+            WriteFuture(Path.Combine(program.Folder, "Data", "US"), 1);
+            WriteFuture(adjusted, 2);
+            File.WriteAllLines(Path.Combine(program.Folder, "Stock Sets", "three.set"), new[] { "&ES" });
+            program.Get<TextBox>("textFuturesAdjustedPath").Text = adjusted;
+            Press(Keys.F10);
+            program.Get<TextBox>("textFuturesAdjustedPath").Text = "";
+
+            Assert.Equal(1f, Press(Keys.F10).stockDataAccessPublic.TestDataStruct["&ES"].Last().closePrice);
+        }
+
+        [Fact]
+        public void TheGraphConfigurationsOKRedrawsTheChartsWithIt()
+        {
+            var suite = Press(Keys.F10);
+            var results = program.Get<ListView>("listAllResults");
+            try
+            {
+                using (Form1Harness.OnDialog<ViewResultsGraphConfiguration>(d =>
+                {
+                    Form1Harness.Find<CheckBox>(d).Single().Checked = false;
+                    Form1Harness.Find<NumericUpDown>(d).Single().Value = 3;
+                    Form1Harness.Press(d, "OK");
+                }))
+                    program.Click("resultsGraphsConfigurationToolStripMenuItem");
+                // The result picked in the list (Mono gives it no focus back after the dialog) is drawn anew.
+                results.Focus();
+                Select(results, i => i.Tag == suite);
+
+                var chart = program.Get<OxyPlot.WindowsForms.PlotView>("plotView1").Model;
+                Assert.IsType<OxyPlot.Axes.LinearAxis>(chart.Axes[1]);
+                Assert.Equal(3, ((OxyPlot.Series.LineSeries)chart.Series[0]).StrokeThickness);
+            }
+            finally
+            {
+                File.Delete(ViewResultsGraphConfiguration.ConfigurationFile);
+                typeof(ViewResultsGraphConfiguration).GetField("current", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
+            }
         }
 
         [Fact]

@@ -47,10 +47,15 @@ namespace CyneVex.Tests
             program.Suite.GlobalSettings.IsSaveSystemSettingsAfterRun = true;
             program.Suite.GlobalSettings.IsSaveResultAfterRun = true;
             new SettingsManager().SaveSettings(suitePath, program.Suite);
+            var items = new[] { "saveSystemSettingsToolStripMenuItem", "enableSavingSuiteConfigAfterRunToolStripMenuItem",
+                "enableSavingResultAfterRunToolStripMenuItem" }.Select(n => program.Get<ToolStripMenuItem>(n)).ToList();
             using (new ModalAnswer("OK"))
                 program.Call("LoadSuite", suitePath);
-            Assert.Equal(new[] { true, false, true }, new[] { "saveSystemSettingsToolStripMenuItem", "enableSavingSuiteConfigAfterRunToolStripMenuItem",
-                "enableSavingResultAfterRunToolStripMenuItem" }.Select(n => program.Get<ToolStripMenuItem>(n).Checked));
+            Assert.Equal(new[] { true, false, true }, items.Select(i => i.Checked));
+            // Load Default shows the default suite's flags (all off), not those of the suite before it.
+            using (new ModalAnswer("OK"))
+                program.Click("loadDefaultSystemsToolStripMenuItem");
+            Assert.All(items, i => Assert.False(i.Checked));
         }
 
         [Fact]
@@ -86,6 +91,7 @@ namespace CyneVex.Tests
                 Form1Harness.Licence(LicenseTypes.SuperQuantum);
                 var mode = program.Get<ComboBox>("comLiveOrdersMode");
                 var tabs = program.Get<TabControl>("tabMainTabControl").TabPages;
+                Assert.DoesNotContain(program.Get<TabPage>("tabLiveTrading"), tabs.Cast<TabPage>());
                 mode.SelectedItem = "No";
                 Assert.DoesNotContain(program.Get<TabPage>("tabLiveTrading"), tabs.Cast<TabPage>());
                 mode.SelectedItem = "Yes";

@@ -22,7 +22,7 @@ namespace CyneVex.Tests
                 {
                     program.Click("loadDefaultSystemsToolStripMenuItem");
                     Assert.Equal("MyDefault", program.Suite.Systems.Single().SystemName);
-                    // The dialog opens in SavedSuites\ and gives back SavedSuites\suiteA.config.
+                    // The dialog opens in SavedSuites/ and gives back SavedSuites/suiteA.config.
                     using (Form1Harness.OnFileDialog("suiteA.config"))
                         program.Click("picSuiteOpen");
                     program.Form.Close();
@@ -49,6 +49,24 @@ namespace CyneVex.Tests
 
                 Assert.Equal(new[] { "Update Check Failed" }, boxes.Captions);
                 Assert.Single(Directory.GetFiles(Path.Combine(program.Folder, "SavedSuites", "Backup"), "mine_*.config"));
+            }
+        }
+
+        [Fact]
+        public void CheckForUpdateBacksUpASuiteOpenedThroughTheDialog()
+        {
+            using (var program = new Form1Harness())
+            using (var boxes = new ModalAnswer("OK", "OK"))
+            {
+                program.WriteSuite("suiteA", "Alpha");
+                using (Form1Harness.OnFileDialog("suiteA.config"))
+                    program.Click("picSuiteOpen");
+                program.Get<TextBox>("textUpgradeServerPath").Text = "127.0.0.1:1";
+                program.Click("btnCheckForUpdate");
+                for (int i = 0; i < 400 && boxes.Captions.Count < 2; i++) { System.Threading.Thread.Sleep(50); Application.DoEvents(); }
+
+                Assert.Single(Directory.GetFiles(Path.Combine(program.Folder, "SavedSuites", "Backup"), "suiteA_*.config"));
+                Assert.Equal(new[] { "SavedSuites" }, Directory.GetDirectories(program.Folder).Select(Path.GetFileName));
             }
         }
 

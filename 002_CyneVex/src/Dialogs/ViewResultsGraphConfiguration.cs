@@ -36,9 +36,8 @@ namespace CyneVex
             Width = 360;
             Height = 170;
             FormBorderStyle = FormBorderStyle.FixedToolWindow;
-            var current = Current;
-            chLogarithmic.Checked = current.IsLogarithmicEquity;
-            numLineThickness.Value = (decimal)current.LineThickness;
+            chLogarithmic.Checked = Current.IsLogarithmicEquity;
+            numLineThickness.Value = (decimal)Current.LineThickness;
             var panel = new FlowLayoutPanel { Dock = DockStyle.Fill, FlowDirection = FlowDirection.TopDown };
             var line = new FlowLayoutPanel { AutoSize = true };
             line.Controls.AddRange(new Control[] { new Label { Text = "Line thickness:", AutoSize = true }, numLineThickness });

@@ -219,7 +219,7 @@ public class Suite
         var symbols = Systems.SelectMany(s => s.Symbols).Distinct().OrderBy(s => s).ToList();
         var sda = stockDataAccessPublic;
         sda.StartDate = global.StartDate.AddDays(-MaxLookBack);
-        sda.DataHash = Hash(string.Join(",", symbols) + "|" + sda.StartDate.ToString("yyyyMMdd") + "|" + global.EndDate.ToString("yyyyMMdd") + "|" + IsAllowEllaRel);
+        sda.DataHash = Hash(string.Join(",", symbols) + "|" + sda.StartDate.ToString("yyyyMMdd") + "|" + global.EndDate.ToString("yyyyMMdd") + "|" + IsAllowEllaRel + "|" + global.FuturesAdjustedPath + "|" + global.FuturesUnAdjustedPath);
         if (StockDataCacheDictionary != null && StockDataCacheDictionary.TryGetValue(sda.DataHash, out var cached))
             sda.TestDataStruct = cached;
         else
