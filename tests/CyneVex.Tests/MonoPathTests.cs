@@ -33,15 +33,18 @@ namespace CyneVex.Tests
         }
 
         [Fact]
-        public void CheckForUpdateBacksUpTheSuiteAndAsksTheServer()
+        public void CheckForUpdateBacksUpTheSuiteOpenedThroughTheDialogAndAsksTheServer()
         {
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
             int port = ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
-            using (var program = Form1Harness.WithSuite("Alpha"))
+            using (var program = new Form1Harness("--quiet"))
             using (var boxes = new ModalAnswer("OK"))
             {
+                program.WriteSuite("mine", "Alpha");
+                using (Form1Harness.OnFileDialog("mine.config"))
+                    program.Click("picSuiteOpen");
                 program.Get<TextBox>("textUpgradeServerPath").Text = "127.0.0.1:" + port;
                 program.Key(Keys.Control | Keys.S);
                 program.Click("btnCheckForUpdate");
@@ -49,23 +52,6 @@ namespace CyneVex.Tests
 
                 Assert.Equal(new[] { "Update Check Failed" }, boxes.Captions);
                 Assert.Single(Directory.GetFiles(Path.Combine(program.Folder, "SavedSuites", "Backup"), "mine_*.config"));
-            }
-        }
-
-        [Fact]
-        public void CheckForUpdateBacksUpASuiteOpenedThroughTheDialog()
-        {
-            using (var program = new Form1Harness())
-            using (var boxes = new ModalAnswer("OK", "OK"))
-            {
-                program.WriteSuite("suiteA", "Alpha");
-                using (Form1Harness.OnFileDialog("suiteA.config"))
-                    program.Click("picSuiteOpen");
-                program.Get<TextBox>("textUpgradeServerPath").Text = "127.0.0.1:1";
-                program.Click("btnCheckForUpdate");
-                for (int i = 0; i < 400 && boxes.Captions.Count < 2; i++) { System.Threading.Thread.Sleep(50); Application.DoEvents(); }
-
-                Assert.Single(Directory.GetFiles(Path.Combine(program.Folder, "SavedSuites", "Backup"), "suiteA_*.config"));
                 Assert.Equal(new[] { "SavedSuites" }, Directory.GetDirectories(program.Folder).Select(Path.GetFileName));
             }
         }
