@@ -304,7 +304,8 @@ namespace QXAutotrader.Tests.Orders
                 MainPersistedData persisted = Persisted(form);
                 persisted.TasksStatuses[0].Scheduled = true;
                 persisted.TasksStatuses[1].Scheduled = true;
-                form.mainConfig.ScheduledQueue.Add(new TradingScheduler.ScheduledRun { Time = DateTime.Now.AddSeconds(3) });
+                lock (MainConfig.mainConfigs) // as the scheduler, which saves the profiles, holds it
+                    form.mainConfig.ScheduledQueue.Add(new TradingScheduler.ScheduledRun { Time = DateTime.Now.AddSeconds(3) });
                 form.mainConfig.AllowRunScheduler = true;
 
                 // Run through the window's own status changes, after which the scheduler plans the next run

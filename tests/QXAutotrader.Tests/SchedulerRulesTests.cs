@@ -40,6 +40,20 @@ namespace QXAutotrader.Tests
         }
 
         [Fact]
+        public void AProfileSavedWhileTheProfilesAreReadLeavesTheReadGoing()
+        {
+            // The scheduler saves a profile's status while the window looks up the profile it runs
+            MainConfig.mainConfigs = new List<MainConfig> { new MainConfig(), new MainConfig() };
+            int read = 0;
+            foreach (MainConfig config in MainConfig.mainConfigs)
+            {
+                MainConfig.SaveMainConfig("mainConfig.config", config);
+                read++;
+            }
+            Assert.Equal(2, read);
+        }
+
+        [Fact]
         public void QueuedTasksRunOneAfterAnotherAndCancelledOnesAreSkipped()
         {
             var order = new List<string>();

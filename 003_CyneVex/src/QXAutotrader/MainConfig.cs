@@ -153,17 +153,18 @@ namespace QXAutotrader
         public static string GetConfigName(int index) => mainConfigs[index].Name;
 
         /// <summary>
-        /// Puts the profile in the list (in place of the one with its Id) and saves all profiles.
+        /// Puts the profile in the list (in place of another one with its Id) and saves all profiles; the list is
+        /// left as it is when the profile is already in it, so that a read of the list on another thread goes on.
         /// </summary>
         public static void SaveMainConfig(string filePathToSaveTo, MainConfig config)
         {
             lock (mainConfigs)
             {
                 int index = GetConfigIndexById(config.Id);
-                if (index != -1)
-                    mainConfigs[index] = config;
-                else
+                if (index == -1)
                     mainConfigs.Add(config);
+                else if (mainConfigs[index] != config)
+                    mainConfigs[index] = config;
 
                 SaveAllConfigs(filePathToSaveTo);
             }
