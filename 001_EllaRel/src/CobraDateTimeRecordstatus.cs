@@ -229,9 +229,9 @@ internal struct CobraDateTimeRecordstatus
     public CobraDateTimeRecordstatus(int year, int month, int dayofmonth,
         int recordstatus, bool incompleteBar = false)
     {
-        // 0x7FFFFFFFFC0 already sets every time bit from 6 to 42, so the sentinel ORs that follow
-        // change nothing. Only the incompleteBar choice cannot clear bit 6.
-        raw = 0x7FFFFFFFFC0;
+        // The sentinel ORs that follow set every time bit from 7 to 42. Bit 6 is set only when
+        // incompleteBar is false.
+        raw = 0;
         raw |= (ulong)recordstatus & 0x3F;
         if (incompleteBar)
         {
