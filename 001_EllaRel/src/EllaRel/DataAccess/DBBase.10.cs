@@ -869,7 +869,7 @@ namespace EllaRel.DataAccess
                             // DateTime.ToBinary values with Local kind are negative, and values
                             // outside the tick range fail this test too. Both are replaced by the
                             // current UTC time, as are values FromBinary rejects.
-                            if (ticks < DateTime.MinValue.Ticks || ticks > DateTime.MaxValue.Ticks)
+                            if (ticks < DateTime.MinValue.Ticks || (ticks & 0x3FFFFFFFFFFFFFFF) > DateTime.MaxValue.Ticks)
                             {
                                 rec.LastUpdated = DateTime.UtcNow;
                             }
@@ -889,7 +889,7 @@ namespace EllaRel.DataAccess
 
                             // The same fallback to current UTC time applies to the second
                             // timestamp.
-                            if (ticks < DateTime.MinValue.Ticks || ticks > DateTime.MaxValue.Ticks)
+                            if (ticks < DateTime.MinValue.Ticks || (ticks & 0x3FFFFFFFFFFFFFFF) > DateTime.MaxValue.Ticks)
                             {
                                 rec.LastUpdatedHistoryOrDilution = DateTime.UtcNow;
                             }
@@ -954,6 +954,8 @@ namespace EllaRel.DataAccess
 
                 // FileMode.Create truncates any existing file. WriteThrough asks the OS to bypass
                 // its write cache.
+                try
+                {
                 using (FileStream fs = new FileStream(path, FileMode.Create, FileAccess.Write, FileShare.None, 65535, FileOptions.WriteThrough))
                 using (BinaryWriter bw = new BinaryWriter(fs))
                 {
@@ -989,8 +991,11 @@ namespace EllaRel.DataAccess
                     bw.Flush();
                     fs.Flush();
                 }
-
-                pinnedPacket.Free();
+                }
+                finally
+                {
+                    pinnedPacket.Free();
+                }
             }
 
 
