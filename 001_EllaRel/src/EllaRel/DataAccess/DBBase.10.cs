@@ -656,6 +656,8 @@ namespace EllaRel.DataAccess
                          Byte[] buffer = new byte[structSize];
                          GCHandle pinnedPacket = GCHandle.Alloc(buffer, GCHandleType.Pinned);
 
+                         try
+                         {
                          foreach (RecBlockIndex br in this)
                          {
                               Marshal.StructureToPtr(br, pinnedPacket.AddrOfPinnedObject(), true);
@@ -666,7 +668,11 @@ namespace EllaRel.DataAccess
                          }
 
                          fs.Flush();
-                         pinnedPacket.Free();
+                         }
+                         finally
+                         {
+                              pinnedPacket.Free();
+                         }
                     }
             }
 

@@ -38,7 +38,7 @@ namespace EllaRel.DataAccess
 					double dblDate = sqlResults.GetDouble(0);
 					// The stored value is an OLE Automation date: whole days count from the OLE
 					// epoch, and any fraction is the time of day, so 0.5 is noon.
-					resultDate = DateTime.FromOADate(sqlResults.GetInt32(0));
+					resultDate = DateTime.FromOADate(dblDate);
 				}
 				// Close the connection when done with it.
 				sqlResults.Close();
@@ -63,6 +63,7 @@ namespace EllaRel.DataAccess
 				AppendToDBLog("GetFirstQuotedDate: Unable to obtain read lock on database " + DbName);
 				return new ValueTuple<OperationResult, DateTime>(OperationResult.DatabaseNotAvailable, resultDate);
 			}
+			SQLiteDataReader sqlResults = null;
 			try
 			{
 
@@ -72,12 +73,12 @@ namespace EllaRel.DataAccess
 				cmdSQLRead.Parameters.Add(new SQLiteParameter(DbType.UInt64));
 				cmdSQLRead.Parameters[0].Value = assetId;
 				cmdSQLRead.Parameters[1].Value = APIHelper.LastUpdate;
-				SQLiteDataReader sqlResults = cmdSQLRead.ExecuteReader();
+				sqlResults = cmdSQLRead.ExecuteReader();
 				// Read the returned item.  Must be called before trying to access values.
 				if (sqlResults.Read())
 				{
 					double dblDate = sqlResults.GetDouble(0);
-					resultDate = DateTime.FromOADate(sqlResults.GetInt32(0));
+					resultDate = DateTime.FromOADate(dblDate);
 				}
 				// Close the connection when done with it.
 				sqlResults.Close();
@@ -85,6 +86,10 @@ namespace EllaRel.DataAccess
 			}
 			catch
 			{
+				if (sqlResults != null)
+				{
+					sqlResults.Close();
+				}
 				releaseLock();
 				return new ValueTuple<OperationResult, DateTime>(OperationResult.ErrorAccessingItem, resultDate);
 			}
@@ -166,17 +171,30 @@ namespace EllaRel.DataAccess
 			cmdSQLRead.Parameters.Add(new SQLiteParameter(DbType.UInt64));
 			cmdSQLRead.Parameters[0].Value = assetId;
 			cmdSQLRead.Parameters[1].Value = APIHelper.LastUpdate;
-			SQLiteDataReader sqlResults = cmdSQLRead.ExecuteReader();
-			// Read the returned item.  Must be called before trying to access values.
-			while (sqlResults.Read())
+			SQLiteDataReader sqlResults = null;
+			try
 			{
-				string field = sqlResults.GetString(0);
-				double val = sqlResults.GetDouble(1);
-				DateTime dateVal = DateTime.FromOADate(sqlResults.GetDouble(2));
-				result.Add(new ValueTuple<string, DateTime, double>(field, dateVal, val));
+				sqlResults = cmdSQLRead.ExecuteReader();
+				// Read the returned item.  Must be called before trying to access values.
+				while (sqlResults.Read())
+				{
+					string field = sqlResults.GetString(0);
+					double val = sqlResults.GetDouble(1);
+					DateTime dateVal = DateTime.FromOADate(sqlResults.GetDouble(2));
+					result.Add(new ValueTuple<string, DateTime, double>(field, dateVal, val));
+				}
+				// Close the connection when done with it.
+				sqlResults.Close();
 			}
-			// Close the connection when done with it.
-			sqlResults.Close();
+			catch
+			{
+				if (sqlResults != null)
+				{
+					sqlResults.Close();
+				}
+				releaseLock();
+				return new ValueTuple<OperationResult, List<ValueTuple<string, DateTime, double>>>(OperationResult.ErrorAccessingItem, result);
+			}
 			releaseLock();
 			return new ValueTuple<OperationResult, List<ValueTuple<string, DateTime, double>>>(OperationResult.Success, result);
 		}
@@ -219,27 +237,39 @@ namespace EllaRel.DataAccess
 			cmdSQLRead.Parameters[0].Value = assetId;
 			cmdSQLRead.Parameters[1].Value = field;
 			cmdSQLRead.Parameters[2].Value = APIHelper.LastUpdate;
-			SQLiteDataReader sqlResults = cmdSQLRead.ExecuteReader();
+			SQLiteDataReader sqlResults = null;
 			bool found = false;
-
-			// Read the returned item.  Must be called before trying to access values.
-			if (sqlResults.Read())
+			try
 			{
-				if (!sqlResults.IsDBNull(0))
+				sqlResults = cmdSQLRead.ExecuteReader();
+				// Read the returned item.  Must be called before trying to access values.
+				if (sqlResults.Read())
 				{
-					found = true;
-					val = (double)sqlResults.GetDouble(0);
+					if (!sqlResults.IsDBNull(0))
+					{
+						found = true;
+						val = (double)sqlResults.GetDouble(0);
 					
-				}
-				if (!sqlResults.IsDBNull(1))
-				{
-					double dbl = (double)sqlResults.GetDouble(1);
-					dataDate = DateTime.FromOADate(dbl);
-				}
+					}
+					if (!sqlResults.IsDBNull(1))
+					{
+						double dbl = (double)sqlResults.GetDouble(1);
+						dataDate = DateTime.FromOADate(dbl);
+					}
 
+				}
+				// Close the connection when done with it.
+				sqlResults.Close();
 			}
-			// Close the connection when done with it.
-			sqlResults.Close();
+			catch
+			{
+				if (sqlResults != null)
+				{
+					sqlResults.Close();
+				}
+				releaseLock();
+				return new ValueTuple<OperationResult, double?, DateTime?>(OperationResult.ErrorAccessingItem, null, null);
+			}
 			releaseLock();
 			// Found means a non-null value. A row whose value is null comes back as
 			// ErrorAccessingItem, even when it has a data date.
@@ -346,22 +376,35 @@ namespace EllaRel.DataAccess
 			// A row means the asset is an entitled future with a delivery entry. A null first
 			// notice date gives Warning, and no row at all gives ErrorAccessingItem.
 			SQLiteCommand cmdSQLRead = new SQLiteCommand("SELECT f1.firstnoticedate,a1.lastquoted FROM asset a1,assetfuturedetail a2,issuerfuturesdetail i1,futuresdelivery f1 WHERE a1.assetid=" + assetId.ToString() + " AND a2.assetId=a1.assetId AND i1.issuerid=a1.issuerid AND i1.futuresmarketid=f1.futuresmarketid AND f1.contractyear=a2.contractyear AND f1.contractmonth=a2.contractmonth  " + string.Format(" AND (a1.pcode &{0}> 0)", APIHelper.LastUpdate), dbCoreCon);
-			SQLiteDataReader sqlResults = cmdSQLRead.ExecuteReader();
-			// Read the returned item.  Must be called before trying to access values.
-			if (sqlResults.Read())
+			SQLiteDataReader sqlResults = null;
+			try
 			{
-				isFuture = true;
-				if (sqlResults.IsDBNull(0))
+				sqlResults = cmdSQLRead.ExecuteReader();
+				// Read the returned item.  Must be called before trying to access values.
+				if (sqlResults.Read())
 				{
-					isNA = true;
+					isFuture = true;
+					if (sqlResults.IsDBNull(0))
+					{
+						isNA = true;
+					}
+					else
+					{
+						resultDate = DateTime.FromOADate(sqlResults.GetInt32(0));
+					}
 				}
-				else
-				{
-					resultDate = DateTime.FromOADate(sqlResults.GetInt32(0));
-				}
+				// Close the connection when done with it.
+				sqlResults.Close();
 			}
-			// Close the connection when done with it.
-			sqlResults.Close();
+			catch
+			{
+				if (sqlResults != null)
+				{
+					sqlResults.Close();
+				}
+				releaseLock();
+				return new ValueTuple<OperationResult, DateTime?>(OperationResult.ErrorAccessingItem, resultDate);
+			}
 			releaseLock();
 			if (isNA)
 			{
@@ -395,22 +438,35 @@ namespace EllaRel.DataAccess
 			// Rows with a null priordayfnd are excluded here. A contract without one therefore
 			// comes back as ErrorAccessingItem rather than Warning.
 			SQLiteCommand cmdSQLRead = new SQLiteCommand("SELECT f1.priordayfnd FROM asset a1,assetfuturesdetail a2,issuerfuturesdetail i1,futuresdelivery f1 WHERE a1.assetid=" + assetId.ToString() + " AND a2.assetId=a1.assetId AND i1.issuerid=a1.issuerid AND i1.futuresmarketid=f1.futuresmarketid AND f1.contractyear=a2.contractyear AND f1.contractmonth=a2.contractmonth AND f1.priordayfnd IS NOT NULL " + string.Format(" AND (a1.pcode &{0}> 0)", APIHelper.LastUpdate), dbCoreCon);
-			SQLiteDataReader sqlResults = cmdSQLRead.ExecuteReader();
-			// Read the returned item.  Must be called before trying to access values.
-			if (sqlResults.Read())
+			SQLiteDataReader sqlResults = null;
+			try
 			{
-				isFuture = true;
-				if (sqlResults.IsDBNull(0))
+				sqlResults = cmdSQLRead.ExecuteReader();
+				// Read the returned item.  Must be called before trying to access values.
+				if (sqlResults.Read())
 				{
-					isNA = true;
+					isFuture = true;
+					if (sqlResults.IsDBNull(0))
+					{
+						isNA = true;
+					}
+					else
+					{
+						resultDate = DateTime.FromOADate(sqlResults.GetInt32(0));
+					}
 				}
-				else
-				{
-					resultDate = DateTime.FromOADate(sqlResults.GetInt32(0));
-				}
+				// Close the connection when done with it.
+				sqlResults.Close();
 			}
-			// Close the connection when done with it.
-			sqlResults.Close();
+			catch
+			{
+				if (sqlResults != null)
+				{
+					sqlResults.Close();
+				}
+				releaseLock();
+				return new ValueTuple<OperationResult, DateTime?>(OperationResult.ErrorAccessingItem, resultDate);
+			}
 			releaseLock();
 
 			if (isNA)
@@ -452,6 +508,7 @@ namespace EllaRel.DataAccess
 					return result;
 				}
 				// First time function called load everything in.  Only now realised that it would be simpler to make a call ones and then it is available for all assets in this DB.
+				SQLiteDataReader sqlResults = null;
 				try
 				{
 					if (doRefresh)
@@ -465,7 +522,7 @@ namespace EllaRel.DataAccess
 					// Build a SQLite command
 					SQLiteCommand cmdSQLRead = new SQLiteCommand(query, dbCoreCon);
 					// Execute the command and retrieve an iterator over results
-					SQLiteDataReader sqlResults = cmdSQLRead.ExecuteReader();
+					sqlResults = cmdSQLRead.ExecuteReader();
 					// Read the returned items
 					while (sqlResults.Read())
 					{
@@ -486,13 +543,20 @@ namespace EllaRel.DataAccess
 								break;
 						}
 						// Add to the dictionary
-						classificationNameassetIdPars.Add(sqlResults.GetInt32(3), resultName);
+						if (!classificationNameassetIdPars.ContainsKey(sqlResults.GetInt32(3)))
+						{
+							classificationNameassetIdPars.Add(sqlResults.GetInt32(3), resultName);
+						}
 					}
 					// Close the connection when done with it.
 					sqlResults.Close();
 				}
 				catch
 				{
+					if (sqlResults != null)
+					{
+						sqlResults.Close();
+					}
 				}
 				releaseLock();
 			}
@@ -549,9 +613,11 @@ namespace EllaRel.DataAccess
 			}
 			catch
 			{
+				releaseLock();
+				return new ValueTuple<OperationResult, string>(OperationResult.ErrorAccessingItem, result);
 			}
 			releaseLock();
-			// Success is returned even when no row matched (result null) or the query threw.
+			// Success is returned even when no row matched (result null).
 			return new ValueTuple<OperationResult, string>(OperationResult.Success, result);
 		}
 
@@ -604,6 +670,8 @@ namespace EllaRel.DataAccess
 			}
 			catch
 			{
+				releaseLock();
+				return new ValueTuple<OperationResult, string>(OperationResult.ErrorAccessingItem, result);
 			}
 			releaseLock();
 			return new ValueTuple<OperationResult, string>(OperationResult.Success, result);
@@ -662,6 +730,7 @@ namespace EllaRel.DataAccess
 					resultcode = sqlResults.GetString(0);
 					result = OperationResult.Success;
 				}
+				sqlResults.Close();
 			}
 			catch
 			{
@@ -715,7 +784,7 @@ namespace EllaRel.DataAccess
 				currency = sqlResults.GetString(2);
 				if (!sqlResults.IsDBNull(3))
 				{
-					lastquoted = DateTime.FromOADate(sqlResults.GetFloat(3));
+					lastquoted = DateTime.FromOADate(sqlResults.GetDouble(3));
 				}
 				else
 				{
@@ -831,22 +900,35 @@ namespace EllaRel.DataAccess
 			// Search the database for this assetId.  The following code is easier to read.
 			SQLiteCommand cmdSQLRead = new SQLiteCommand("SELECT bslastupdated FROM assetfundamental WHERE assetid=" + assetId.ToString() + " AND recordstatus=1", dbCoreCon);
 			// Execute the command and retrieve an iterator over results
-			SQLiteDataReader sqlResults = cmdSQLRead.ExecuteReader();
+			SQLiteDataReader sqlResults = null;
 			bool bFound = false;
 			bool isNA = false;
-			if (sqlResults.Read())
+			try
 			{
-				bFound = true;
-				if (sqlResults.IsDBNull(0))
+				sqlResults = cmdSQLRead.ExecuteReader();
+				if (sqlResults.Read())
 				{
-					isNA = true;
+					bFound = true;
+					if (sqlResults.IsDBNull(0))
+					{
+						isNA = true;
+					}
+					else
+					{
+						result = sqlResults.GetString(0);
+					}
 				}
-				else
-				{
-					result = sqlResults.GetString(0);
-				}
+				sqlResults.Close();
 			}
-			sqlResults.Close();
+			catch
+			{
+				if (sqlResults != null)
+				{
+					sqlResults.Close();
+				}
+				releaseLock();
+				return new ValueTuple<OperationResult, string>(OperationResult.ErrorAccessingItem, result);
+			}
 			releaseLock();
 			// An empty string is treated like null. Because result is also null when no row is
 			// read, a missing row gives Warning as well.

@@ -68,13 +68,14 @@ namespace EllaRel.DataAccess
 
             if (dbPriceCon == null)
             {
+                Pelsalia.Tools.NGTable tbl = null;
                 try
                 {
                     var cmd = new SQLiteCommand(getAggregatedDividendInfo, dbCoreCon);
                     cmd.Parameters.Add(new SQLiteParameter(System.Data.DbType.Int64));
                     cmd.Parameters[0].Value = assetId;
 
-                    var tbl = new Pelsalia.Tools.NGTable(cmd);
+                    tbl = new Pelsalia.Tools.NGTable(cmd);
 
                     while (!tbl.EOF)
                     {
@@ -86,6 +87,7 @@ namespace EllaRel.DataAccess
                 }
                 catch
                 {
+                    tbl?.Close();
                     releaseLock();
                     return (OperationResult.ErrorAccessingItem, retval);
                 }
@@ -110,13 +112,14 @@ namespace EllaRel.DataAccess
 
             if (dbPriceCon == null)
             {
+                Pelsalia.Tools.NGTable tbl = null;
                 try
                 {
                     var cmd = new SQLiteCommand(getDividendInfo, dbCoreCon);
                     cmd.Parameters.Add(new SQLiteParameter(System.Data.DbType.Int64));
                     cmd.Parameters[0].Value = assetId;
 
-                    var tbl = new Pelsalia.Tools.NGTable(cmd);
+                    tbl = new Pelsalia.Tools.NGTable(cmd);
 
                     while (!tbl.EOF)
                     {
@@ -128,6 +131,7 @@ namespace EllaRel.DataAccess
                 }
                 catch
                 {
+                    tbl?.Close();
                     releaseLock();
                     return OperationResult.ErrorAccessingItem;
                 }
@@ -139,13 +143,14 @@ namespace EllaRel.DataAccess
             {
                 if (dbPriceCon != null)
                 {
+                    Pelsalia.Tools.NGTable tbl = null;
                     try
                     {
                         var cmd = new SQLiteCommand(getDividendInfo, dbPriceCon);
                         cmd.Parameters.Add(new SQLiteParameter(System.Data.DbType.Int64));
                         cmd.Parameters[0].Value = assetId;
 
-                        var tbl = new Pelsalia.Tools.NGTable(cmd);
+                        tbl = new Pelsalia.Tools.NGTable(cmd);
 
                         while (!tbl.EOF)
                         {
@@ -157,6 +162,7 @@ namespace EllaRel.DataAccess
                     }
                     catch
                     {
+                        tbl?.Close();
                         releaseLock();
                         return OperationResult.ErrorAccessingItem;
                     }
@@ -182,6 +188,7 @@ namespace EllaRel.DataAccess
 
             if (dbPriceCon == null)
             {
+                Pelsalia.Tools.NGTable tbl = null;
                 try
                 {
                     var cmd = new SQLiteCommand(getDividendInfoWithLimit, dbCoreCon);
@@ -190,7 +197,7 @@ namespace EllaRel.DataAccess
                     cmd.Parameters[0].Value = assetId;
                     cmd.Parameters[1].Value = limit;
 
-                    var tbl = new Pelsalia.Tools.NGTable(cmd);
+                    tbl = new Pelsalia.Tools.NGTable(cmd);
 
                     while (!tbl.EOF)
                     {
@@ -202,13 +209,14 @@ namespace EllaRel.DataAccess
                 }
                 catch
                 {
-
+                    tbl?.Close();
                 }
             }
             if (dividendList == null || dividendList.Count <= 0)
             {
                 if (dbPriceCon != null)
                 {
+                    Pelsalia.Tools.NGTable tbl = null;
                     try
                     {
                         var cmd = new SQLiteCommand(getDividendInfoWithLimit, dbPriceCon);
@@ -217,7 +225,7 @@ namespace EllaRel.DataAccess
                         cmd.Parameters[0].Value = assetId;
                         cmd.Parameters[1].Value = limit;
 
-                        var tbl = new Pelsalia.Tools.NGTable(cmd);
+                        tbl = new Pelsalia.Tools.NGTable(cmd);
 
                         while (!tbl.EOF)
                         {
@@ -229,7 +237,7 @@ namespace EllaRel.DataAccess
                     }
                     catch
                     {
-
+                        tbl?.Close();
                     }
                 }
             }
@@ -253,6 +261,7 @@ namespace EllaRel.DataAccess
                 return (OperationResult.DatabaseNotAvailableTemporary, dividendList);
             }
 
+            Pelsalia.Tools.NGTable tbl = null;
             try
             {
                 SQLiteCommand cmd = null;
@@ -273,7 +282,7 @@ namespace EllaRel.DataAccess
                     cmd.Parameters[3].Value = (int)DividendType.Normal;
                 }
 
-                var tbl = new Pelsalia.Tools.NGTable(cmd);
+                tbl = new Pelsalia.Tools.NGTable(cmd);
 
                 while (!tbl.EOF)
                 {
@@ -291,6 +300,7 @@ namespace EllaRel.DataAccess
             }
             catch
             {
+                tbl?.Close();
                 releaseLock();
                 return (OperationResult.ErrorAccessingItem, dividendList);
             }
@@ -311,13 +321,14 @@ namespace EllaRel.DataAccess
                 return (OperationResult.DatabaseNotAvailableTemporary, dividendList);
             }
 
+            Pelsalia.Tools.NGTable tbl = null;
             try
             {
                 var cmd = new SQLiteCommand(getUpcomingDividends, dbCoreCon);
                 cmd.Parameters.Add(new SQLiteParameter(System.Data.DbType.Int64));
                 cmd.Parameters[0].Value = DateTime.Now.ToOADate();
 
-                var tbl = new Pelsalia.Tools.NGTable(cmd);
+                tbl = new Pelsalia.Tools.NGTable(cmd);
 
                 while (!tbl.EOF)
                 {
@@ -350,6 +361,7 @@ namespace EllaRel.DataAccess
             }
             catch
             {
+                tbl?.Close();
                 releaseLock();
                 return (OperationResult.ErrorAccessingItem, dividendList);
             }
@@ -370,13 +382,14 @@ namespace EllaRel.DataAccess
                 return (OperationResult.DatabaseNotAvailableTemporary, dividendList);
             }
 
+            Pelsalia.Tools.NGTable tbl = null;
             try
             {
                 var cmd = new SQLiteCommand(getRealTestD2, dbCoreCon);
                 cmd.Parameters.Add(new SQLiteParameter(System.Data.DbType.Int64));
                 cmd.Parameters[0].Value = assetId;
 
-                var tbl = new Pelsalia.Tools.NGTable(cmd);
+                tbl = new Pelsalia.Tools.NGTable(cmd);
 
                 while (!tbl.EOF)
                 {
@@ -392,6 +405,7 @@ namespace EllaRel.DataAccess
             }
             catch
             {
+                tbl?.Close();
                 releaseLock();
                 return (OperationResult.ErrorAccessingItem, dividendList);
             }

@@ -791,12 +791,10 @@ namespace EllaRel.DataAccess
             }
             lock (dbcGetAssetListLock)
             {
-                // The table is opened before the try block so that finally can close it. An
-                // exception from the constructor itself is not caught here.
-                NGTable tblAssetInfo = new NGTable(dbcGetAssetList);
+                NGTable tblAssetInfo = null;
                 try
                 {
-                   
+                    tblAssetInfo = new NGTable(dbcGetAssetList);
 
                     while (!tblAssetInfo.EOF)
                     {
@@ -832,7 +830,7 @@ namespace EllaRel.DataAccess
                 }
                 finally
                 {
-                    if (this != null) tblAssetInfo.Close();
+                    if (tblAssetInfo != null) tblAssetInfo.Close();
                 }
             }
 

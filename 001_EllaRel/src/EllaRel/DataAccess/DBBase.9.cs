@@ -682,6 +682,8 @@ namespace EllaRel.DataAccess
                 // and those bytes are written verbatim into the data file.
                 byte[] tmp = new byte[globs.ICHRecSize];
                 GCHandle pinnedPacketLen = GCHandle.Alloc(tmp, GCHandleType.Pinned);
+                try
+                {
                 // copy the struct to the locked array
                 Marshal.StructureToPtr(item.BaseRec, pinnedPacketLen.AddrOfPinnedObject(), true);
 
@@ -697,7 +699,11 @@ namespace EllaRel.DataAccess
                 // The position after the write is kept so the next record can reuse it without
                 // seeking.
                 lastposition = cobraICHFs.Position;
-                pinnedPacketLen.Free();
+                }
+                finally
+                {
+                    pinnedPacketLen.Free();
+                }
             }
 
             // The data is flushed before the journals are deleted, so the journal files stay on
@@ -840,6 +846,8 @@ namespace EllaRel.DataAccess
                             long pos = blockposition + position;
                             byte[] tmp = new byte[globs.PriceRecSize];
                             GCHandle pinnedPacketLen = GCHandle.Alloc(tmp, GCHandleType.Pinned);
+                            try
+                            {
                             // copy the struct to the locked array
                             Marshal.StructureToPtr(item.BaseRec, pinnedPacketLen.AddrOfPinnedObject(), true);
                             // Every price record seeks before writing, because positions are
@@ -847,7 +855,11 @@ namespace EllaRel.DataAccess
                             cobraPriceFs.Seek(pos, SeekOrigin.Begin);
                             //try to write it to disk
                             cobraPriceFs.Write(tmp, 0, globs.PriceRecSize);
-                            pinnedPacketLen.Free();
+                            }
+                            finally
+                            {
+                                pinnedPacketLen.Free();
+                            }
                             break;
                         }
                     }

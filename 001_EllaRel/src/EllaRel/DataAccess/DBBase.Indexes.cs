@@ -128,13 +128,19 @@ namespace EllaRel.DataAccess
 		{
 			byte[] buffer = new byte[Marshal.SizeOf(typeof(RecBlockIndex))];
 			GCHandle pinned = GCHandle.Alloc(buffer, GCHandleType.Pinned);
+			try
+			{
 			bw.Write(blox.Count);
 			foreach (RecBlockIndex bi in blox)
 			{
 				Marshal.StructureToPtr(bi, pinned.AddrOfPinnedObject(), true);
 				bw.Write(buffer);
 			}
-			pinned.Free();
+			}
+			finally
+			{
+				pinned.Free();
+			}
 		}
 	}
 }

@@ -324,6 +324,8 @@ namespace EllaRel.DataAccess
                 // The buffer is pinned so that Marshal.StructureToPtr can write the struct's bytes
                 // straight into the managed array.
                 GCHandle Gch = GCHandle.Alloc(arr, GCHandleType.Pinned);
+                try
+                {
                 Marshal.StructureToPtr(RI.BaseRec, Gch.AddrOfPinnedObject(), true);
 
                 // Writes a record back to the database,at a 'bytestogo' offset in to the file.
@@ -333,10 +335,12 @@ namespace EllaRel.DataAccess
                 cobraDilFs.Write(arr, 0, globs.DilutionRecSize);
 
                 newpos = cobraDilFs.Position;
-
-                // Free the data
-
-                Gch.Free();
+                }
+                finally
+                {
+                    // Free the data
+                    Gch.Free();
+                }
             }
             // The data file is flushed before the journals are deleted. Otherwise a crash could
             // lose both the journal and the unwritten records.
