@@ -16,6 +16,7 @@ namespace EllaRel.DataAccess
         internal (OperationResult, List<DilutionInfo>) GetDilutionInfo(int assetId)
         {
             var dilutionList = new List<DilutionInfo>();
+            SQLiteDataReader dilutionRdr = null;
             try
             {
                 var dilutionCmd = new SQLiteCommand("SELECT exdate,dilfact,diltypeid,entitledate,trdilfact" +
@@ -25,7 +26,7 @@ namespace EllaRel.DataAccess
                 dilutionCmd.Connection = dbCoreCon;
                 dilutionCmd.Parameters[0].Value = assetId;
                 dilutionCmd.Parameters[1].Value = minStartDate.ToOADate().ToString();
-                var dilutionRdr = dilutionCmd.ExecuteReader();
+                dilutionRdr = dilutionCmd.ExecuteReader();
                 if (dilutionRdr.HasRows)
                 {
                     while (dilutionRdr.Read())
@@ -46,6 +47,7 @@ namespace EllaRel.DataAccess
             catch (Exception e)
             {
                 Console.WriteLine(e.Message);
+                dilutionRdr?.Close();
                 return (OperationResult.ErrorAccessingItem, dilutionList);
             }
 
