@@ -378,14 +378,14 @@ namespace EllaRel.DataAccess
 			}
 
 			// all operations with an open db MUST be holding a lock
-			if (databaseIsDirty)
+			if (hasLock && databaseIsDirty)
 			{
 				AppendToDBLog("Database " + DbName + " is dirty... reloading indexes");
 				loadCobraAllIndexes();
 				databaseIsDirty = false;
 			}
 
-			alreadyHasALock = true;
+			alreadyHasALock = hasLock;
 			return hasLock;
 		}
 
@@ -396,10 +396,9 @@ namespace EllaRel.DataAccess
 			if (Directory.Exists(logpath) == false) return;
 			var logfile = Path.Combine(logpath,
 				"NduDB.dotnet." + DateTime.UtcNow.ToString("yyyyMMdd") + ".txt");
-			// Uses the 12-hour "hh" format with no AM/PM marker, so 01:00 and 13:00 print the same
-			// way.
-			var timeB4 = DateTime.UtcNow.ToString("yyyyMMdd hh:mm:ss") + " (" +
-				DateTime.Now.ToString("yyyyMMdd hh:mm:ss") + ") ";
+			// Uses the 24-hour "HH" format, so 01:00 and 13:00 print differently.
+			var timeB4 = DateTime.UtcNow.ToString("yyyyMMdd HH:mm:ss") + " (" +
+				DateTime.Now.ToString("yyyyMMdd HH:mm:ss") + ") ";
 			NgUtils.LogToFileWithLocking(logfile, timeB4 + line);
 		}
 		#region events
@@ -929,7 +928,7 @@ namespace EllaRel.DataAccess
 					tmp = (RecPrice)Marshal.PtrToStructure(
 						pinnedPacket.AddrOfPinnedObject(),
 						typeof(RecPrice));
-					if (tmp.Jd.RecordStatus < 11)
+					if (tmp.Jd.RecordStatus > 0 && tmp.Jd.RecordStatus < 11)
 						basePriceList.Add(tmp);
 				}
 
