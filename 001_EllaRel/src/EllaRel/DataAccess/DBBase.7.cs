@@ -293,6 +293,14 @@ namespace EllaRel.DataAccess
 			}
 
 			dbCoreCon = null;
+
+			if (dbUserMs != null)
+			{
+				dbUserMs.Close();
+				dbUserMs.Dispose();
+			}
+
+			dbUserMs = null;
 		}
 
 		/// <summary>
@@ -440,8 +448,8 @@ namespace EllaRel.DataAccess
 					{
 						result.ExchangeName = rsAssetDetail.FieldNAsString(0);
 						result.Currency = rsAssetDetail.FieldNAsString(1);
-						result.NameAbbr = rsAssetDetail.FieldNAsString(2);
-						result.DescriptionAbbr = rsAssetDetail.FieldNAsString(3);
+						result.NameAbbr = rsAssetDetail.FieldNAsString(3);
+						result.DescriptionAbbr = rsAssetDetail.FieldNAsString(2);
 					}
 					rsAssetDetail.Close();
 				}catch(Exception x){
