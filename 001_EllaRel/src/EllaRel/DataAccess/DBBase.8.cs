@@ -159,6 +159,7 @@ namespace EllaRel.DataAccess
                                             AppendToDBLog("Current date: " + priceList[k].Jd.DateTime.ToString());
                                             Console.WriteLine("Current date: " + priceList[k].Jd.DateTime.ToString());
                                             ohlcList.Clear();
+                                            releaseLock();
                                             return (OperationResult.DatabaseCorruption, ohlcList);
                                         }
                                     }
