@@ -157,10 +157,10 @@ namespace EllaRel.DataAccess
                             kkd--;
                         }
 
-                        // An open-ended request under Full padding is clamped to the last stored
+                        // An open-ended request is clamped to the last stored
                         // date, so the trailing padding below stops there and does not fill day by
                         // day towards DateTime.MaxValue.
-                        if (paddingsetting == PaddingType.Full && ljd.DateTime == DateTime.MaxValue)
+                        if (ljd.DateTime == DateTime.MaxValue)
                         {
                             ljd = pl[pl.Count - 1].Jd;
                         }
@@ -481,10 +481,10 @@ namespace EllaRel.DataAccess
                                 if ((paddingsetting == PaddingType.Forward) && (dtd.DayOfWeek == DayOfWeek.Saturday || dtd.DayOfWeek == DayOfWeek.Sunday))
                                 { continue; }
                                 // Only dates inside the requested range are added. Each copies the
-                                // last bar, including Aux3, with zero volume and status 95.
+                                // last bar, except Aux3 which is zero, with zero volume and status 95.
                                 if (dtd >= fjd.DateTime && dtd <= ljd.DateTime)
                                 {
-                                    RecOHLC roZero = new RecOHLC(dtd, ohlc.Open, ohlc.High, ohlc.Low, ohlc.Close, 0, ohlc.Aux1, ohlc.Aux2, ohlc.Aux3, 95);
+                                    RecOHLC roZero = new RecOHLC(dtd, ohlc.Open, ohlc.High, ohlc.Low, ohlc.Close, 0, ohlc.Aux1, ohlc.Aux2, 0, 95);
                                     l.Add(roZero);
                                 }
                             }
