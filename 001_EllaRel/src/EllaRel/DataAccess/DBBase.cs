@@ -179,12 +179,12 @@ namespace EllaRel.DataAccess
                     //check if we're able to access the database
                     if ((DbName == "future") || (DbName == "contfuture"))
                     {
-                        // Unlike the other symbol lookups, the issuer branch here does not filter
-                        // on i2.recordstatus, so inactive issuers still match.
+                        // Like the other symbol lookups, the issuer branch here filters on
+                        // i2.recordstatus, so inactive issuers do not match.
                         SQLiteCommand cmd = new SQLiteCommand("SELECT f1.pointvalue " +
                             "FROM futuresmarket f1 WHERE f1.code=@symbol AND f1.recordstatus=1 " +
                             "UNION SELECT f1.pointvalue FROM issuer i2,issuerfuturesdetail i1,futuresmarket f1 WHERE i2.issuercode=@symbol" +
-                            " AND i2.issuerid=i1.issuerid AND i1.futuresmarketid=f1.futuresmarketid AND i1.recordstatus=1 AND f1.recordstatus=1 LIMIT 1", dbCoreCon);
+                            " AND i2.issuerid=i1.issuerid AND i1.futuresmarketid=f1.futuresmarketid AND i2.recordstatus=1 AND i1.recordstatus=1 AND f1.recordstatus=1 LIMIT 1", dbCoreCon);
                         cmd.Parameters.AddWithValue("@symbol", marketsymbol ?? "");
                         NGTable q = new NGTable(cmd);
                         if (!q.EOF)
@@ -264,21 +264,31 @@ namespace EllaRel.DataAccess
                 bool recordatall = false;
                 bool nullvalue = false;
 
-                // The reader is not in a try block, so an exception here leaves the shared lock
-                // held.
-                SQLiteDataReader c = new SQLiteCommand("SELECT businesssummary FROM assetfundamental WHERE " +
-                    "assetid=" + assetId + " AND recordstatus=1", dbCoreCon).ExecuteReader();
-                if (c.Read())
+                // The reader is in a try block, so an exception here closes it and releases the
+                // shared lock.
+                SQLiteDataReader c = null;
+                try
                 {
-                    recordatall = true;
-                    if (c.IsDBNull(0))
+                    c = new SQLiteCommand("SELECT businesssummary FROM assetfundamental WHERE " +
+                        "assetid=" + assetId + " AND recordstatus=1", dbCoreCon).ExecuteReader();
+                    if (c.Read())
                     {
-                        nullvalue = true;
+                        recordatall = true;
+                        if (c.IsDBNull(0))
+                        {
+                            nullvalue = true;
+                        }
+                        else
+                        {
+                            result = c.GetString(0);
+                        }
                     }
-                    else
-                    {
-                        result = c.GetString(0);
-                    }
+                }
+                catch
+                {
+                    c?.Close();
+                    releaseLock();
+                    return (OperationResult.ErrorAccessingItem, null);
                 }
                 c.Close();
                 // Empty text is treated like SQL NULL so callers see "n/a" rather than a blank
@@ -330,19 +340,29 @@ namespace EllaRel.DataAccess
             {
                 bool recordatall = false;
                 bool nullvalue = false;
-                SQLiteDataReader c = new SQLiteCommand("SELECT financialsummary FROM assetfundamental WHERE " +
-                    "assetid=" + assetId + " AND recordstatus=1", dbCoreCon).ExecuteReader();
-                if (c.Read())
+                SQLiteDataReader c = null;
+                try
                 {
-                    recordatall = true;
-                    if (c.IsDBNull(0))
+                    c = new SQLiteCommand("SELECT financialsummary FROM assetfundamental WHERE " +
+                        "assetid=" + assetId + " AND recordstatus=1", dbCoreCon).ExecuteReader();
+                    if (c.Read())
                     {
-                        nullvalue = true;
+                        recordatall = true;
+                        if (c.IsDBNull(0))
+                        {
+                            nullvalue = true;
+                        }
+                        else
+                        {
+                            result = c.GetString(0);
+                        }
                     }
-                    else
-                    {
-                        result = c.GetString(0);
-                    }
+                }
+                catch
+                {
+                    c?.Close();
+                    releaseLock();
+                    return (OperationResult.ErrorAccessingItem, null);
                 }
                 c.Close();
                 releaseLock();
@@ -394,22 +414,32 @@ namespace EllaRel.DataAccess
             }
             else
             {
-                SQLiteDataReader c = new SQLiteCommand("SELECT website FROM asset WHERE " +
-                              "assetid=" + assetId + " AND website IS NOT NULL AND recordstatus=1" +
-                              string.Format(" AND (pcode &{0}> 0)", APIHelper.LastUpdate), dbCoreCon).ExecuteReader();
+                SQLiteDataReader c = null;
                 bool recordatall = false;
                 bool nullvalue = false;
-                if (c.Read())
+                try
                 {
-                    recordatall = true;
-                    if (c.IsDBNull(0))
+                    c = new SQLiteCommand("SELECT website FROM asset WHERE " +
+                                  "assetid=" + assetId + " AND website IS NOT NULL AND recordstatus=1" +
+                                  string.Format(" AND (pcode &{0}> 0)", APIHelper.LastUpdate), dbCoreCon).ExecuteReader();
+                    if (c.Read())
                     {
-                        nullvalue = true;
+                        recordatall = true;
+                        if (c.IsDBNull(0))
+                        {
+                            nullvalue = true;
+                        }
+                        else
+                        {
+                            result = c.GetString(0);
+                        }
                     }
-                    else
-                    {
-                        result = c.GetString(0);
-                    }
+                }
+                catch
+                {
+                    c?.Close();
+                    releaseLock();
+                    return (OperationResult.ErrorAccessingItem, null);
                 }
                 c.Close();
                 releaseLock();
@@ -787,6 +817,7 @@ namespace EllaRel.DataAccess
                     {
                         // there is something wrong with the database
                         // continue...
+                        futuresMarketSessionsNameassetIdPars.Clear();
                     }
                     releaseLock();
                 }
@@ -958,24 +989,34 @@ namespace EllaRel.DataAccess
             }
             else
             {
-                // An asset whose domicile has no matching country row returns no row, which is
-                // reported the same way as an unknown asset.
-                SQLiteDataReader c = new SQLiteCommand("SELECT c1.countryname FROM asset a1,country c1 WHERE " +
-                                        "a1.assetid=" + assetId + " AND a1.domicile=c1.countrycode3 AND a1.recordstatus=1" +
-                                        string.Format(" AND (a1.pcode &{0}> 0)", APIHelper.LastUpdate), dbCoreCon).ExecuteReader();
+                SQLiteDataReader c = null;
                 bool recordatall = false;
                 bool nullvalue = false;
-                if (c.Read())
+                try
                 {
-                    recordatall = true;
-                    if (c.IsDBNull(0))
+                    // An asset whose domicile has no matching country row returns no row, which is
+                    // reported the same way as an unknown asset.
+                    c = new SQLiteCommand("SELECT c1.countryname FROM asset a1,country c1 WHERE " +
+                                            "a1.assetid=" + assetId + " AND a1.domicile=c1.countrycode3 AND a1.recordstatus=1" +
+                                            string.Format(" AND (a1.pcode &{0}> 0)", APIHelper.LastUpdate), dbCoreCon).ExecuteReader();
+                    if (c.Read())
                     {
-                        nullvalue = true;
+                        recordatall = true;
+                        if (c.IsDBNull(0))
+                        {
+                            nullvalue = true;
+                        }
+                        else
+                        {
+                            result = c.GetString(0);
+                        }
                     }
-                    else
-                    {
-                        result = c.GetString(0);
-                    }
+                }
+                catch
+                {
+                    c?.Close();
+                    releaseLock();
+                    return (OperationResult.ErrorAccessingItem, null);
                 }
                 c.Close();
                 releaseLock();
@@ -1022,16 +1063,26 @@ namespace EllaRel.DataAccess
             }
             else
             {
-                SQLiteDataReader c = new SQLiteCommand("SELECT a1.secondlastquoted FROM asset a1 WHERE " +
-                                        "a1.assetid=" + assetId + " AND a1.secondlastquoted IS NOT NULL" +
-                                        string.Format(" AND (a1.pcode &{0}> 0)", APIHelper.LastUpdate), dbCoreCon).ExecuteReader();
-                // Only the first matching row is used; the query has no ORDER BY or LIMIT.
-                if (c.Read())
+                SQLiteDataReader c = null;
+                try
                 {
-                    double x = c.GetDouble(0);
-                    // The column is read as a whole number of OLE Automation days, so any
-                    // fractional part is dropped; a stored 45000.75 gives midnight of day 45000.
-                    result = DateTime.FromOADate(c.GetInt32(0));
+                    c = new SQLiteCommand("SELECT a1.secondlastquoted FROM asset a1 WHERE " +
+                                            "a1.assetid=" + assetId + " AND a1.secondlastquoted IS NOT NULL" +
+                                            string.Format(" AND (a1.pcode &{0}> 0)", APIHelper.LastUpdate), dbCoreCon).ExecuteReader();
+                    // Only the first matching row is used; the query has no ORDER BY or LIMIT.
+                    if (c.Read())
+                    {
+                        double x = c.GetDouble(0);
+                        // The column is read as OLE Automation days, so any fractional part is
+                        // kept as the time of day.
+                        result = DateTime.FromOADate(x);
+                    }
+                }
+                catch
+                {
+                    c?.Close();
+                    releaseLock();
+                    return (OperationResult.ErrorAccessingItem, result);
                 }
                 c.Close();
                 releaseLock();
