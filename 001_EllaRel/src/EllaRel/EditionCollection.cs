@@ -25,11 +25,15 @@ namespace EllaRel
 				Console.WriteLine("Unable to find any edition information in the registry " + keyPath);
 				return;
 			}
+			try
+			{
 			foreach (var editionName in key.GetSubKeyNames())
 			{
 				var editionKey = key.OpenSubKey(editionName);
 				if (editionKey != null)
 				{
+					try
+					{
 					// These casts throw InvalidCastException if a value is stored under a
 					// different registry type, for example id as a string.
 					var id = (int)editionKey.GetValue("id", -1);
@@ -58,11 +62,18 @@ namespace EllaRel
 					{
 						Add(new Edition(updateTime, timeZone, id, databaseString, pakName, keyContents, editType));
 					}
-					editionKey.Close();
+					}
+					finally
+					{
+						editionKey.Close();
+					}
 				}
 			}
-
-			key.Close();
+			}
+			finally
+			{
+				key.Close();
+			}
 		}
 	}
 
