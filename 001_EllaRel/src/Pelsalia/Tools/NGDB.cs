@@ -71,8 +71,10 @@ namespace Pelsalia.Tools
                 dbCon.Open();
                 // WAL is also set explicitly through a command, independent of the connection
                 // string parsing.
-                var cmd = new SQLiteCommand("PRAGMA journal_mode=WAL", dbCon);
-                cmd.ExecuteNonQuery();
+                using (var cmd = new SQLiteCommand("PRAGMA journal_mode=WAL", dbCon))
+                {
+                    cmd.ExecuteNonQuery();
+                }
 
                 // databaseinfo is optional. Without it the 9999 and MinValue defaults stay in
                 // place. Only the first row is read.
@@ -83,14 +85,17 @@ namespace Pelsalia.Tools
                     int? valN;
                     DateTime? valDate;
 
-                    valN = tb.FieldNAsInteger(0);
-                    if (valN != null) DbId = (int)valN;
-                    valN = tb.FieldNAsInteger(1);
-                    if (valN != null) DbOrder = (int)valN;
-                    valDate = tb.FieldNAsDateTime(2);
-                    if (valDate != null) GenerationDate = (DateTime)valDate;
-                    valDate = tb.FieldNAsDateTime(3);
-                    if (valDate != null) DbStartDate = (DateTime)valDate;
+                    if (!tb.EOF)
+                    {
+                        valN = tb.FieldNAsInteger(0);
+                        if (valN != null) DbId = (int)valN;
+                        valN = tb.FieldNAsInteger(1);
+                        if (valN != null) DbOrder = (int)valN;
+                        valDate = tb.FieldNAsDateTime(2);
+                        if (valDate != null) GenerationDate = (DateTime)valDate;
+                        valDate = tb.FieldNAsDateTime(3);
+                        if (valDate != null) DbStartDate = (DateTime)valDate;
+                    }
 
                     tb.Close();
                 }
@@ -241,24 +246,28 @@ namespace Pelsalia.Tools
         }
 
         /// <summary>
-        /// The handler is detached only when the command succeeds. If ExecuteNonQuery throws, it
-        /// stays attached to the connection.
+        /// The handler is detached once the command finishes, whether or not it succeeds.
         /// </summary>
         public void ExecProgressSQL(String sql, System.Data.SQLite.SQLiteUpdateEventHandler progHandler)
         {
-            using (SQLiteCommand cmd = dbCon.CreateCommand())
+            try
             {
-                dbCon.Update += progHandler;
-                cmd.CommandText = sql;
-                cmd.ExecuteNonQuery();
+                using (SQLiteCommand cmd = dbCon.CreateCommand())
+                {
+                    dbCon.Update += progHandler;
+                    cmd.CommandText = sql;
+                    cmd.ExecuteNonQuery();
+                }
             }
-            dbCon.Update -= progHandler;
+            finally
+            {
+                dbCon.Update -= progHandler;
+            }
         }
 
         internal NGTable GetTable(string sSQL)
         {
-            var dbComd = new SQLiteCommand(sSQL);
-            return GetTable(dbComd);
+            return new NGTable(dbCon, sSQL);
         }
 
         public bool ExistsTable(string tblName)
@@ -307,8 +316,8 @@ namespace Pelsalia.Tools
         {
             if (!InTransaction)
             {
-                InTransaction = true;
                 Transaction = dbCon.BeginTransaction();
+                InTransaction = true;
                 return Transaction;
             }
             throw new SQLiteException("Already in transaction");
@@ -468,6 +477,7 @@ namespace Pelsalia.Tools
 
             if (this.dbCmd != null) 
             {
+                this.dbCmd.Dispose();
                 this.dbCmd = null;
             }
         }
