@@ -7,8 +7,8 @@ internal static class Precision
     /// </summary>
     public const float FLOAT_EPSILON = 5.9604645E-08f;
     /// <summary>
-    /// This is 2^-53, so it only absorbs rounding at values near 1. It is too tight for prices of
-    /// other magnitudes.
+    /// This is 2^-53. The double equality check allows four times this, scaled by the larger operand
+    /// magnitude when that magnitude exceeds 1, so one-ulp rounding differences pass.
     /// </summary>
     public const double DOUBLE_EPSILON = 1.1102230246251565E-16;
 
@@ -19,12 +19,12 @@ internal static class Precision
     public static bool AlmostEquals(this double a, double b, double epsilon = DOUBLE_EPSILON)
     {
         if (a == b) return true;
-        return Math.Abs(a - b) < epsilon;
+        return Math.Abs(a - b) < 4 * epsilon * Math.Max(1.0, Math.Max(Math.Abs(a), Math.Abs(b)));
     }
 
     public static bool AlmostEquals(this float a, float b, float epsilon = FLOAT_EPSILON)
     {
         if (a == b) return true;
-        return Math.Abs(a - b) < epsilon;
+        return Math.Abs(a - b) < 4 * epsilon * Math.Max(1f, Math.Max(Math.Abs(a), Math.Abs(b)));
     }
 }
