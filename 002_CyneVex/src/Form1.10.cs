@@ -319,9 +319,9 @@ namespace CyneVex
                 // The bar's scale stays 0-100 (the other progress reports set percents): the value is
                 // the share of total, clamped, so a late report of 12 of 10 shows the full bar.
                 progressFileLoad.Value = Math.Min(current, total) * progressFileLoad.Maximum / total;
-                // A null message gives the phantom count text. Any non-null message only selects
-                // the fixed text, and its contents are not displayed.
-                progressLabel.Text = message == null ? $"{current} of {total} Phantom Systems is working" : $"0 of 0 Total processed";
+                // A null message gives the phantom count text. Any non-null message is shown after
+                // the current and total counts.
+                progressLabel.Text = message == null ? $"{current} of {total} Phantom Systems is working" : $"{current} of {total} {message}";
                 // Refresh repaints the label at once instead of waiting for the message loop.
                 progressLabel.Refresh();
             }
