@@ -101,6 +101,11 @@ namespace CyneVex
 
         private void RunCurrentSystem_Click(object sender, EventArgs e)
         {
+            if (settingsManager.CurrentSettings == null)
+            {
+                button2_Click(sender, e);
+                return;
+            }
             //Disable other systems ad-hoc added systems, and run only currently selected one
             foreach (SystemSettings system in settingsManager.CurrentSettings.Systems)
             {
@@ -141,6 +146,11 @@ namespace CyneVex
 
         private void RunCurrentSystem100Percent_Click(object sender, EventArgs e)
         {
+            if (settingsManager.CurrentSettings == null)
+            {
+                button2_Click(sender, e);
+                return;
+            }
             //Disable other systems ad-hoc added systems, and run only currently selected one
             foreach (SystemSettings system in settingsManager.CurrentSettings.Systems)
             {
@@ -229,6 +239,10 @@ namespace CyneVex
 
         private Boolean RobustnessSuiteComboOn { get; set; } = false;
 
+        private Suite liveRunSuite;
+
+        private ContextMenuStrip addSystemMenu;
+
         /// <summary>
         /// Starts a backtest or order run. The suite is prepared on the UI thread and then run on a
         /// background task, so this method returns before the run finishes. Callers pass in
@@ -237,6 +251,11 @@ namespace CyneVex
         /// </summary>
         private void button1_Click(object sender, EventArgs e)
         {
+            if (settingsManager.CurrentSettings == null)
+            {
+                button2_Click(sender, e);
+                return;
+            }
             // When called from a single-system run, the caller has already set RunOnlyThisSystem
             // on the selected system, so clearing every flag here would undo that choice.
             if (!runFromSystemRun)
@@ -340,6 +359,8 @@ namespace CyneVex
             //Add the suite to the results viewing list
             nextResultsID++;
             viewResultsList.Add(suite);
+            Suite runSuite = suite;
+            liveRunSuite = suite;
 
 
             //Run the processing on a background thread to keep the UI thread responsive
@@ -354,24 +375,24 @@ namespace CyneVex
                 // The suite is handed the broker client, reader signal and email settings as they
                 // stand when the task starts. A client connected or replaced before this point is
                 // the one the run uses.
-                settingsManager.UIHelperClass.CurrentSuite = suite;
-                suite.SystemHandler = screenManager;
+                settingsManager.UIHelperClass.CurrentSuite = runSuite;
+                runSuite.SystemHandler = screenManager;
                 // IsGenerateOrders is read when the task body runs, not when the button is
                 // clicked. It is set back to false only after Run returns.
-                suite.IsGenerateOrders = IsGenerateOrders;
+                runSuite.IsGenerateOrders = IsGenerateOrders;
 
                 //Pass all necessary interop forms to our Suite
-                suite.signal = signal;
-                suite.IBClientObject = ibClient;
-                suite.isFormClosedClass = isFormClosedClass;
-                suite.SendEmailsSettings = sendEmailsSettings;
+                runSuite.signal = signal;
+                runSuite.IBClientObject = ibClient;
+                runSuite.isFormClosedClass = isFormClosedClass;
+                runSuite.SendEmailsSettings = sendEmailsSettings;
 
                 if(RobustnessSuiteComboOn)
                 {
                     RobustnessSuiteComboOn = false;
                 }
 
-                suite.Run();
+                runSuite.Run();
                 IsGenerateOrders = false;
             });
             suiteTask.Start();
@@ -379,10 +400,9 @@ namespace CyneVex
         
         private void btnCancel_Click(object sender, EventArgs e)
         {
-            // Only clears the flag on whichever suite is held in suite. That is the last run
-            // started, or the past run picked in the results list, because selecting one there
-            // replaces suite.
-            suite.IsRunEnabled = false;
+            // Clears the flag on the last run started, even if a past run has since been picked
+            // in the results list.
+            (liveRunSuite ?? suite).IsRunEnabled = false;
         }
 
         /// <summary>The after-run menu checks show the loaded suite's flags.</summary>
@@ -450,7 +470,7 @@ namespace CyneVex
 
             if (!IsSuppressMessages)
             {
-                CenteredMessageBox.Show(this, "Successfully saved file: " + saveToDirectory + saveFileDialog1.FileName, "Information", MessageBoxButtons.OK, MessageBoxIcon.None, MessageBoxDefaultButton.Button1);
+                CenteredMessageBox.Show(this, "Successfully saved file: " + saveFileDialog1.FileName, "Information", MessageBoxButtons.OK, MessageBoxIcon.None, MessageBoxDefaultButton.Button1);
             }
         }
 
@@ -620,7 +640,7 @@ namespace CyneVex
 
                 if (!IsSuppressMessages)
                 {
-                    CenteredMessageBox.Show(this, "Successfully loaded file: " + saveToDirectory + fileName, "Information", MessageBoxButtons.OK, MessageBoxIcon.None, MessageBoxDefaultButton.Button1);
+                    CenteredMessageBox.Show(this, "Successfully loaded file: " + fileName, "Information", MessageBoxButtons.OK, MessageBoxIcon.None, MessageBoxDefaultButton.Button1);
                 }
 
                 //Auto-migrate old checkbox-based suites into a serialized MySelectedSystems suite combo.
@@ -792,7 +812,10 @@ namespace CyneVex
             }
 
             // Offer a dropdown: blank system or guided wizard.
+            if (addSystemMenu != null)
+                addSystemMenu.Dispose();
             ContextMenuStrip menu = new ContextMenuStrip();
+            addSystemMenu = menu;
 
             ToolStripMenuItem addBlank = new ToolStripMenuItem("Blank System", null, (s, args) =>
             {
@@ -951,7 +974,7 @@ namespace CyneVex
             if (this.listAllResults.SelectedItems.Count > 0)
             {
                 Suite selectedSuite = (Suite)this.listAllResults.SelectedItems[0].Tag;
-                // Replacing suite here also changes which run the Cancel button acts on.
+                // Replacing suite here does not change which run the Cancel button acts on.
                 suite = selectedSuite;
                 suite.UIHelperInstance.RenderResults(false, false, false, false);
             }
