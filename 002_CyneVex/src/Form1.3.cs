@@ -224,13 +224,17 @@ namespace CyneVex
                     {
                         CenteredMessageBox.Show(
                             this,
-                            "Successfully saved file: " + saveToDirectory + saveFileDialog1.FileName,
+                            "Successfully saved file: " + saveFileDialog1.FileName,
                             "Information",
                             MessageBoxButtons.OK,
                             MessageBoxIcon.None,
                             MessageBoxDefaultButton.Button1);
                     }
                 }
+            }
+            if (settingsManager.CurrentSettings == null)
+            {
+                return;
             }
             if (settingsManager.CurrentSettings.GlobalSettings.UpgradeServerPath == null)
             {
@@ -438,7 +442,12 @@ namespace CyneVex
                             g.DrawLine(redPen, margin, modified.Height - margin, modified.Width - margin, margin);
                         }
                     }
+                    Image previous = pictureBox.Image;
                     pictureBox.Image = modified;
+                    if (previous != null && previous != pictureBox.Tag)
+                    {
+                        previous.Dispose();
+                    }
                 }
                 else if (control is Button button)
                 {
@@ -451,7 +460,12 @@ namespace CyneVex
                 {
                     if (pb2.Tag is Image originalImage)
                     {
+                        Image previous = pb2.Image;
                         pb2.Image = originalImage;
+                        if (previous != null && previous != originalImage)
+                        {
+                            previous.Dispose();
+                        }
                     }
                 }
                 else if (control is Button btn)
