@@ -418,8 +418,8 @@ namespace CyneVex
 
             // The whole load, classify and write sequence runs on a pool thread so the form stays
             // responsive, and controls are touched only through InvokeControl. Buttons are
-            // re-enabled and the running flag cleared only at the end of this body, so an
-            // exception that escapes it leaves both buttons disabled and isSerializeRunning set.
+            // re-enabled and the running flag cleared at the end of this body, or by the
+            // continuation that runs if the task throws.
             var t1 = new Task(() =>
             {
                 var counter = 0;
@@ -1425,9 +1425,16 @@ namespace CyneVex
                 RecordLastTimeRunStockGeneration();
             });
 
-            // Start returns at once and the click handler ends while the task runs. Nothing waits
-            // for or observes the task, so an exception it throws is not reported here.
+            // Start returns at once and the click handler ends while the task runs.
             t1.Start();
+            t1.ContinueWith(t =>
+            {
+                string errorMessage = "Stock set generation failed: " + t.Exception.GetBaseException().Message;
+                InvokeControl(progressLabel, new MethodInvoker(() => { progressLabel.Text = errorMessage; }));
+                EnableRunButton(true);
+                EnableCancelButton(false);
+                isSerializeRunning = false;
+            }, TaskContinuationOptions.OnlyOnFaulted);
 
         }
     }

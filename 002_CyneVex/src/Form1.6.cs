@@ -55,6 +55,7 @@ namespace CyneVex
             Task loadTask = new Task(() =>
             {
                 int counter = 0;
+                ConcurrentBag<string> failedSymbols = new ConcurrentBag<string>();
 
                 Parallel.ForEach(listOfSymbols.Keys, (key) =>
                 {
@@ -85,15 +86,15 @@ namespace CyneVex
 
                     try
                     {
-                        // An exception for one symbol leaves it without files, and the loop
-                        // carries on with the rest.
+                        // An exception for one symbol leaves it without files and lists it as
+                        // failed in the final message, and the loop carries on with the rest.
                         NorgateManager.GenerateICFiles(symbol, aie, assetType, StartDate, EndDate, directory);
                     }
                     catch (Exception)
-                    { }
+                    { failedSymbols.Add(symbol); }
                 });
 
-                string showMessage1 = "Finished processing Index Constituents: " + listOfSymbols.Keys.Count.ToString() + " symbols processed";
+                string showMessage1 = "Finished processing Index Constituents: " + listOfSymbols.Keys.Count.ToString() + " symbols processed" + (failedSymbols.IsEmpty ? "" : ", failed: " + string.Join(", ", failedSymbols));
                 MethodInvoker miMessage1 = delegate
                 {
                     progressLabel.Text = showMessage1;
@@ -116,6 +117,14 @@ namespace CyneVex
             });
 
             loadTask.Start();
+            loadTask.ContinueWith(t =>
+            {
+                string errorMessage = "Stock set generation failed: " + t.Exception.GetBaseException().Message;
+                InvokeControl(progressLabel, new MethodInvoker(() => { progressLabel.Text = errorMessage; }));
+                EnableRunButton(true);
+                EnableCancelButton(false);
+                isSerializeRunning = false;
+            }, TaskContinuationOptions.OnlyOnFaulted);
         }
 
         private void generateIndexStockSetsToolStripMenuItem_Click(object sender, EventArgs e)
@@ -148,6 +157,7 @@ namespace CyneVex
             Task loadTask = new Task(() =>
             {
                 int counter = 0;
+                ConcurrentBag<string> failedSymbols = new ConcurrentBag<string>();
 
                 object objectToLock = new object();
 
@@ -185,14 +195,14 @@ namespace CyneVex
                             NorgateManager.AddToIndexStockSet(symbol, aie, assetType, StartDate, EndDate, indexStockSets, true);
                         }
                         catch (Exception)
-                        { }
+                        { failedSymbols.Add(symbol); }
                 });
 
                 // This runs after Parallel.ForEach returns, so every symbol has been added before
                 // anything is written.
                 WriteIndexStockSets(indexStockSets, directory);
 
-                string showMessage1 = "Finished processing Index Constituents: " + listOfSymbols.Keys.Count.ToString() + " symbols processed";
+                string showMessage1 = "Finished processing Index Constituents: " + listOfSymbols.Keys.Count.ToString() + " symbols processed" + (failedSymbols.IsEmpty ? "" : ", failed: " + string.Join(", ", failedSymbols));
                 MethodInvoker miMessage1 = delegate
                 {
                     progressLabel.Text = showMessage1;
@@ -210,6 +220,14 @@ namespace CyneVex
             });
 
             loadTask.Start();
+            loadTask.ContinueWith(t =>
+            {
+                string errorMessage = "Stock set generation failed: " + t.Exception.GetBaseException().Message;
+                InvokeControl(progressLabel, new MethodInvoker(() => { progressLabel.Text = errorMessage; }));
+                EnableRunButton(true);
+                EnableCancelButton(false);
+                isSerializeRunning = false;
+            }, TaskContinuationOptions.OnlyOnFaulted);
         }
 
         private void generateFullStockSetsToolStripMenuItem_Click(object sender, EventArgs e)
@@ -287,6 +305,7 @@ namespace CyneVex
             Task loadTask = new Task(() =>
             {
                 int counter = 0;
+                ConcurrentBag<string> failedSymbols = new ConcurrentBag<string>();
                 object objectToLock = new object();
 
                 // US markets
@@ -381,7 +400,7 @@ namespace CyneVex
                                 true, true, true, null, 100000);
                         }
                         catch (Exception)
-                        { }
+                        { failedSymbols.Add(symbol); }
                 });
 
                 // Reset so the CA pass reports its own "1 of N" progress with the same lock object
@@ -447,7 +466,7 @@ namespace CyneVex
                                     true, true, true, null, 100000);
                             }
                             catch (Exception)
-                            { }
+                            { failedSymbols.Add(symbol); }
                     });
                 }
 
@@ -479,7 +498,7 @@ namespace CyneVex
 
                 // The total counts both the US and CA maps, including symbols on the skip list.
                 string showMessage1 = "Finished full stock sets: " +
-                    (listOfSymbols.Keys.Count + listOfSymbols_CA.Keys.Count).ToString() + " symbols processed";
+                    (listOfSymbols.Keys.Count + listOfSymbols_CA.Keys.Count).ToString() + " symbols processed" + (failedSymbols.IsEmpty ? "" : ", failed: " + string.Join(", ", failedSymbols));
                 MethodInvoker miMessage1 = delegate
                 {
                     progressLabel.Text = showMessage1;
@@ -497,6 +516,14 @@ namespace CyneVex
             });
 
             loadTask.Start();
+            loadTask.ContinueWith(t =>
+            {
+                string errorMessage = "Stock set generation failed: " + t.Exception.GetBaseException().Message;
+                InvokeControl(progressLabel, new MethodInvoker(() => { progressLabel.Text = errorMessage; }));
+                EnableRunButton(true);
+                EnableCancelButton(false);
+                isSerializeRunning = false;
+            }, TaskContinuationOptions.OnlyOnFaulted);
         }
 
     }

@@ -37,8 +37,8 @@ namespace CyneVex
                 return;
             }
 
-            // Set before the task starts and cleared only at the end of the task, on the task
-            // thread.
+            // Set before the task starts and cleared at the end of the task, or by the
+            // continuation that runs if the task throws.
             isSerializeRunning = true;
             EnableRunButton(false);
             EnableCancelButton(false);
@@ -89,6 +89,7 @@ namespace CyneVex
             {
                 int counter = 0;
                 object objectToLock = new object();
+                ConcurrentBag<string> failedSymbols = new ConcurrentBag<string>();
 
                 string message = "Loading symbols for processing...";
                 MethodInvoker methodInvoker = new MethodInvoker(() =>
@@ -149,8 +150,8 @@ namespace CyneVex
                         {
                             // The four calls share one AssetInfoEx lookup, and the final true
                             // argument selects the NO_HC variant. If any call throws, the calls
-                            // after it are skipped and the symbol is silently left out of those
-                            // remaining sets.
+                            // after it are skipped and the symbol is left out of those remaining
+                            // sets and listed as failed in the final message.
                             NorgateManager.AddToIPOStockSet(symbol, assetInfo, assetType, StartDate1993, EndDate, indexStockSets1993);
                             NorgateManager.AddToIPOStockSet(symbol, assetInfo, assetType, StartDate2007, EndDate, indexStockSets2007);
                             NorgateManager.AddToIPOStockSet(symbol, assetInfo, assetType, StartDate1993, EndDate, indexStockSets1993_NO_HC, true);
@@ -158,6 +159,7 @@ namespace CyneVex
                         }
                         catch (Exception)
                         {
+                            failedSymbols.Add(symbol);
                         }
 
                     }
@@ -212,6 +214,7 @@ namespace CyneVex
                             }
                             catch (Exception)
                             {
+                                failedSymbols.Add(symbol);
                             }
 
                         }
@@ -240,7 +243,7 @@ namespace CyneVex
 
 
                 // The total counts every symbol iterated, including excluded and failed ones.
-                string messageTemp = "Finished full stock sets: " + (listOfSymbols.Keys.Count + listOfSymbols_CA.Keys.Count).ToString() + " symbols processed";
+                string messageTemp = "Finished full stock sets: " + (listOfSymbols.Keys.Count + listOfSymbols_CA.Keys.Count).ToString() + " symbols processed" + (failedSymbols.IsEmpty ? "" : ", failed: " + string.Join(", ", failedSymbols));
 
                 MethodInvoker methodInvokerDone = new MethodInvoker(() =>
                 {
@@ -262,6 +265,14 @@ namespace CyneVex
 
             });
             task.Start();
+            task.ContinueWith(t =>
+            {
+                string errorMessage = "Stock set generation failed: " + t.Exception.GetBaseException().Message;
+                InvokeControl(progressLabel, new MethodInvoker(() => { progressLabel.Text = errorMessage; }));
+                EnableRunButton(true);
+                EnableCancelButton(false);
+                isSerializeRunning = false;
+            }, TaskContinuationOptions.OnlyOnFaulted);
 
         }
 
@@ -339,6 +350,7 @@ namespace CyneVex
 
                 int counter = 0;
                 object objectToLock = new object();
+                ConcurrentBag<string> failedSymbols = new ConcurrentBag<string>();
 
                 Parallel.ForEach(listOfSymbols.Keys, (key) =>
                 {
@@ -382,6 +394,7 @@ namespace CyneVex
                         }
                         catch (Exception)
                         {
+                            failedSymbols.Add(symbol);
                         }
 
                     }
@@ -426,7 +439,7 @@ namespace CyneVex
                             try
                             {
                                 // CA penny sets. A failure leaves the symbol out of the remaining
-                                // sets without notice.
+                                // sets and lists it as failed in the final message.
                                 NorgateManager.AddToPennyStockSet(symbol, assetInfo, assetType, StartDate1993, EndDate, indexStockSets1993_CA);
                                 NorgateManager.AddToPennyStockSet(symbol, assetInfo, assetType, StartDate2007, EndDate, indexStockSets2007_CA);
                                 NorgateManager.AddToPennyStockSet(symbol, assetInfo, assetType, StartDate1993, EndDate, indexStockSets1993_NO_HC_CA, true);
@@ -434,6 +447,7 @@ namespace CyneVex
                             }
                             catch (Exception)
                             {
+                                failedSymbols.Add(symbol);
                             }
 
                         }
@@ -455,7 +469,7 @@ namespace CyneVex
                     NorgateManager.WriteStockSet(indexStockSets2007_NO_HC_CA, directory + "All CA Penny stocks 2007_NO_HC_NEW.set");
                 }
 
-                string messageTemp = "Finished full stock sets: " + (listOfSymbols.Keys.Count + listOfSymbols_CA.Keys.Count).ToString() + " symbols processed";
+                string messageTemp = "Finished full stock sets: " + (listOfSymbols.Keys.Count + listOfSymbols_CA.Keys.Count).ToString() + " symbols processed" + (failedSymbols.IsEmpty ? "" : ", failed: " + string.Join(", ", failedSymbols));
 
                 MethodInvoker methodInvokerDone = new MethodInvoker(() =>
                 {
@@ -476,6 +490,14 @@ namespace CyneVex
 
             });
             task.Start();
+            task.ContinueWith(t =>
+            {
+                string errorMessage = "Stock set generation failed: " + t.Exception.GetBaseException().Message;
+                InvokeControl(progressLabel, new MethodInvoker(() => { progressLabel.Text = errorMessage; }));
+                EnableRunButton(true);
+                EnableCancelButton(false);
+                isSerializeRunning = false;
+            }, TaskContinuationOptions.OnlyOnFaulted);
 
         }
 
@@ -682,14 +704,14 @@ namespace CyneVex
                 }
                 else
                 {
-                    // Fast non-event bulk remove: disable boxes, collect survivors, rebuild items
-                    list.CheckBoxes = false;
+                    // Fast non-event bulk remove: collect survivors, disable boxes, rebuild items
 
                     // Take unchecked items' subitems (clones carry full content)
                     var survivors = list.Items.Cast<ListViewItem>()
                                                .Where(it => !it.Checked)
                                                .Select(it => (ListViewItem)it.Clone())
                                                .ToArray();
+                    list.CheckBoxes = false;
                     
                     // Clear detaches the originals. The clones keep their text, subitems and Tag,
                     // which the handlers above cast back to Suite.
