@@ -150,7 +150,11 @@ namespace CyneVex
                 }
                 if(combos.Count > 0)
                 {
-                    if (CenteredMessageBox.Show(this, "Proceed with deleting selected Suite Combos?", "Suite Combos to Delete from the suite", MessageBoxButtons.YesNo) != DialogResult.Yes) return;
+                    if (CenteredMessageBox.Show(this, "Proceed with deleting selected Suite Combos?", "Suite Combos to Delete from the suite", MessageBoxButtons.YesNo) != DialogResult.Yes)
+                    {
+                        this.lvSuiteCombos.ResumeLayout();
+                        return;
+                    }
                     // Combos are removed from the settings before their list items. Both must go,
                     // or they would come back on the next save or refresh.
                     foreach (var combo in combos)
