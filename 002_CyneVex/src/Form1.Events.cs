@@ -22,7 +22,7 @@ namespace CyneVex
 			var toolTip = new ToolTip
 			{
 				AutoPopDelay = 5000,
-				InitialDelay = REDUCED_LINES_IN_MESSAGE_BOX,
+				InitialDelay = 100,
 				ReshowDelay = 500,
 				ShowAlways = true
 			};
