@@ -87,7 +87,7 @@ namespace CyneVex.ImportExport
 				if (system.StepID == 0) // Only for systems. do not use for steps
 				{
 					string key = "ID:" + system.SystemID.ToString() + " Name:" + system.SystemName;
-					ListViewItem item = new ListViewItem(key);
+					ListViewItem item = new ListViewItem(key) { Name = key };
 					// Each row gets its own copy, so edits made during export do not reach the
 					// live settings.
 					item.Tag = this.MakeCopy(system);

@@ -75,7 +75,7 @@ namespace CyneVex.ImportExport
                     var systemID = "ID:" + system.SystemID.ToString();
                     var systemName = systemID + " Name:" + system.SystemName;
 
-                    ListViewItem item = new ListViewItem(systemName);
+                    ListViewItem item = new ListViewItem(systemName) { Name = systemName };
                     // Each entry holds a deep copy, so renumbering and the name suffix never touch
                     // the objects in ImportSettings. The JSON round-trip keeps only what
                     // System.Text.Json serializes.
