@@ -144,7 +144,7 @@ namespace CyneVex.Tests
                 Assert.True(wizard.Visible);
             });
 
-            Assert.Equal(new[] { "Warning" }, captions);
+            Assert.Empty(captions);
             Assert.Null(wizard.CreatedSystem);
         }
     }

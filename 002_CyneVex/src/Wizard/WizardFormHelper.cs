@@ -119,7 +119,10 @@ namespace CyneVex.Wizard
             // Layout is suspended while the panel is emptied and refilled, then resumed with a
             // single layout pass.
             ContentPanel.SuspendLayout();
+            var oldControls = new List<Control>();
+            foreach (Control c in ContentPanel.Controls) oldControls.Add(c);
             ContentPanel.Controls.Clear();
+            foreach (var c in oldControls) c.Dispose();
 
             UpdateProgress(form.CurrentStep, form.TotalSteps);
             // CurrentStep is 1-based. The title and description arrays need at least CurrentStep
@@ -209,6 +212,7 @@ namespace CyneVex.Wizard
                     CreationModeChanged?.Invoke(this, WizardCreationMode.Wizard);
                     templateInlinePanel.Visible = false;
                     NextButton.Text = "Next >";
+                    NextButton.Enabled = true;
                 }
             };
 
@@ -219,6 +223,7 @@ namespace CyneVex.Wizard
                     CreationModeChanged?.Invoke(this, WizardCreationMode.Template);
                     templateInlinePanel.Visible = true;
                     NextButton.Text = "Create System";
+                    if (WizardManager.GetAvailableTemplateNames().Count == 0) NextButton.Enabled = false;
                 }
             };
 
@@ -296,6 +301,7 @@ namespace CyneVex.Wizard
                 };
                 var tip = new ToolTip();
                 tip.SetToolTip(folderBtn, "Choose Templates Folder");
+                folderBtn.Disposed += (s, e) => tip.Dispose();
                 folderBtn.Click += (s, e) =>
                 {
                     using (var dlg = new FolderBrowserDialog())
@@ -316,6 +322,7 @@ namespace CyneVex.Wizard
                             // TemplateSelected and redraws the summary. An empty folder leaves the
                             // combo without a selection.
                             if (names.Count > 0) comboTemplate.SelectedIndex = 0;
+                            else if (NextButton != null) NextButton.Enabled = false;
                         }
                     }
                 };
@@ -325,7 +332,7 @@ namespace CyneVex.Wizard
             yPos += 40;
 
             // On the last step, enable "Create System" only when a template is selected
-            UpdateButtons(true, isLastStep, isLastStep && (comboTemplate.SelectedItem != null));
+            UpdateButtons(BackButton != null && BackButton.Enabled, isLastStep, isLastStep && (comboTemplate.SelectedItem != null));
 
             comboTemplate.SelectedIndexChanged += (s, e) =>
             {
@@ -369,7 +376,7 @@ namespace CyneVex.Wizard
                 else
                 {
                     // No template selected: reset the buttons
-                    UpdateButtons(true, false, true);
+                    UpdateButtons(BackButton != null && BackButton.Enabled, false, true);
                 }
             };
         }
@@ -944,6 +951,7 @@ namespace CyneVex.Wizard
                 // A new ToolTip is created for each button that has a description.
                 var toolTip = new ToolTip();
                 toolTip.SetToolTip(rb, description);
+                rb.Disposed += (s, e) => toolTip.Dispose();
             }
 
             return rb;
