@@ -116,9 +116,9 @@ namespace CyneVex.Indicators
                 case IndexOnlyEnum.NASDAQ50: name = "NASDAQ50"; break;
                 case IndexOnlyEnum.NGX100: name = "NGX100"; break;
                 case IndexOnlyEnum.BIOTECH: name = "BIOTECH"; break;
-                // Unknown index values fall back to "No Index", so an unmapped index cannot be
-                // told apart from NoIndex by its label.
-                default: name = "No Index"; break;
+                // Index values not listed above use the enum name verbatim, so they stay
+                // distinct from NoIndex by their label.
+                default: name = index.ToString(); break;
             }
 
             return name;
