@@ -134,12 +134,11 @@ namespace QXAutotrader
                         stData.CurrentVWAP = (decimal)stockDataCurrent.vw;
                         stData.CurrentVolume = (decimal)stockDataCurrent.v;
 
-                        // The bar timestamp is Unix milliseconds; DateTime on the offset is UTC,
-                        // and subtracting five hours gives a fixed shift that ignores daylight
-                        // saving.
+                        // The bar timestamp is Unix milliseconds; its UTC time is converted to
+                        // exchange local time, with daylight saving taken into account.
                         DateTimeOffset newPSTDateTimeOffset = DateTimeOffset.FromUnixTimeMilliseconds((long)stockDataCurrent.t);
 
-                        var estControl = newPSTDateTimeOffset.DateTime.AddHours(-5);
+                        var estControl = TimeZoneInfo.ConvertTimeFromUtc(newPSTDateTimeOffset.UtcDateTime, TimeZoneInfo.FindSystemTimeZoneById("Eastern Standard Time"));
                         stData.date = estControl;
                     }
                 }
@@ -152,11 +151,11 @@ namespace QXAutotrader
                     {
                         case CyneVex.backend.ORBTypeProcessing.Realtime:
                             var time = this.GetEndTimeFirstBar(intradayORB);
-                            time = time.AddHours(5);
+                            time = TimeZoneInfo.ConvertTimeToUtc(DateTime.SpecifyKind(time, DateTimeKind.Unspecified), TimeZoneInfo.FindSystemTimeZoneById("Eastern Standard Time"));
 
 
-                            // The end time is sent in the dash-separated form after the same
-                            // five-hour shift, with a duration equal to the opening-range length
+                            // The end time is sent in the dash-separated form after conversion
+                            // to UTC, with a duration equal to the opening-range length
                             // so a single bar covers the range.
                             string queryTime = time.ToString("yyyyMMdd-HH:mm:ss");
                             string duration = GetDuration(intradayORB);
@@ -184,6 +183,12 @@ namespace QXAutotrader
         string GetWhatToShow(IntradayORB intradayORB)
         {
             return "TRADES";
+        }
+        private string TrimBarDate(string date)
+        {
+            if (date == null) return null;
+            string[] parts = date.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+            return parts.Length >= 2 ? parts[0] + " " + parts[1] : date;
         }
         string GetBarSize(IntradayORB intradayORB)
         {
@@ -333,7 +338,7 @@ namespace QXAutotrader
                 // failure, and the date is stored only when the text matches the full date-time
                 // pattern, so date-only bar text leaves the old date in place.
                 DateTime timestamp = DateTime.Now;
-                bool success = DateTime.TryParseExact(message.Date, fullDatePattern, null, System.Globalization.DateTimeStyles.None, out timestamp);
+                bool success = DateTime.TryParseExact(TrimBarDate(message.Date), fullDatePattern, null, System.Globalization.DateTimeStyles.None, out timestamp);
                 if (success)
                     stockData.date = timestamp;
             }
@@ -354,7 +359,7 @@ namespace QXAutotrader
                 stockData.CurrentVWAP = message.Wap;
                 stockData.CurrentVolume = message.Volume;
                 DateTime timestamp = DateTime.Now;
-                bool success = DateTime.TryParseExact(message.Date, fullDatePattern, null, System.Globalization.DateTimeStyles.None, out timestamp);
+                bool success = DateTime.TryParseExact(TrimBarDate(message.Date), fullDatePattern, null, System.Globalization.DateTimeStyles.None, out timestamp);
                 if (success)
                     stockData.date = timestamp;
             }

@@ -352,10 +352,9 @@ namespace QXAutotrader.backend
 						for (int i = 0; i < aggregateBarsHistorical.resultsCount; i++)
 						{
 							var data = aggregateBarsHistorical.results[i];
-							// The historical bars use a fixed −5 h offset, so during daylight
-							// saving the bar times are an hour off from the MostRecentDataWins
-							// path.
-							var dtOffset = DateTimeOffset.FromUnixTimeMilliseconds((long)data.t).DateTime.AddHours(-5);
+							// The historical bars are converted from UTC to exchange local time,
+							// with daylight saving taken into account.
+							var dtOffset = TimeZoneInfo.ConvertTimeFromUtc(DateTimeOffset.FromUnixTimeMilliseconds((long)data.t).UtcDateTime, TimeZoneInfo.FindSystemTimeZoneById("Eastern Standard Time"));
 
 							if (lastDt < dtOffset)
 							{
