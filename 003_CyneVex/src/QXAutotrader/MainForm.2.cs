@@ -132,6 +132,7 @@ namespace QXAutotrader
             if (e.Button != MouseButtons.Right || e.RowIndex < 0) return;
 
             var contextMenuStrip = new ContextMenuStrip();
+            contextMenuStrip.Closed += (s, args) => BeginInvoke(new Action(contextMenuStrip.Dispose));
 
             contextMenuStrip.Items.Add("Add New", null, (s, args) => AddConfig());
             // The lambda captures e.RowIndex from the right-click; CopyConfig ignores it and
@@ -240,9 +241,10 @@ namespace QXAutotrader
 
             // Update Objects
             MainConfig.mainConfigs[configIdx].runStatusRunning = status;
-            // Both the list entry and mainConfig are set because mainConfig may be a different
+            // mainConfig is also set when it is this config, because it may be a different
             // object from the one at configIdx.
-            mainConfig.runStatusRunning = status;
+            if (object.Equals(mainConfig.Id, MainConfig.mainConfigs[configIdx].Id))
+                mainConfig.runStatusRunning = status;
 
             // Update Visuals
             dgMainConfigSelector.Rows[configIdx].Cells[2].Value = status;
@@ -346,6 +348,7 @@ namespace QXAutotrader
             foreach (var staleTabName in existingTabs.Keys)
             {
                 tabControlUserLog.TabPages.RemoveByKey(staleTabName);
+                existingTabs[staleTabName].Dispose();
             }
 
             tabControlUserLog.ResumeLayout(false);
@@ -371,12 +374,14 @@ namespace QXAutotrader
                     {
                         // Create the context menu dynamically
                         ContextMenuStrip clearLogMenu = new ContextMenuStrip();
+                        clearLogMenu.Closed += (send, ev) => BeginInvoke(new Action(clearLogMenu.Dispose));
                         ToolStripMenuItem clearLog = new ToolStripMenuItem("Clear Log");
+                        TabPage clickedTab = tabControlUserLog.TabPages[i];
 
-                        // Add event handler to clear all the TextBoxes in the selected tab
+                        // Add event handler to clear all the TextBoxes in the clicked tab
                         clearLog.Click += (send, ev) =>
                         {
-                            TabPage tab = tabControlUserLog.SelectedTab;
+                            TabPage tab = clickedTab;
                             if (tab != null)
                             {
                                 // Iterate through all controls inside the tab
