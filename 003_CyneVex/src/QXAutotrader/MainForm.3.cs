@@ -335,6 +335,7 @@ namespace QXAutotrader
             popup.Controls.Add(dgv);
             popup.Controls.Add(panelCustom);
             popup.ShowDialog();
+            popup.Dispose();
 
             // Persist the queue changes made in the dialog
             MainConfig.SaveMainConfig(mainConfigFilePath, mainConfig);
@@ -636,6 +637,8 @@ namespace QXAutotrader
 
             // From here the saved values are pushed into the live order generator, so the new
             // settings apply without a restart.
+            if (OrderGeneratorEOD != null)
+            {
             OrderGeneratorEOD.IBPort = mainConfig.IBClientPort;
             OrderGeneratorEOD.IBHost = mainConfig.IBIP;
             OrderGeneratorEOD.IBClientID = mainConfig.IBClientID;
@@ -666,6 +669,7 @@ namespace QXAutotrader
             OrderGeneratorEOD.IsAllowCheckCrossRelatedOrders = mainConfig.AllowCrossOrderCheck;
             OrderGeneratorEOD._mainConfigName = mainConfig.Name;
             OrderGeneratorEOD.ShowOnlyCurrentAccountInReport = mainConfig.IsShowOnlySelectedAccountInReport;
+            }
 
 
             mainConfig.TraderWorkstationPassword = EncryptionHelper.EncryptString(textTraderWorkstationPassword.Text);
