@@ -81,7 +81,7 @@ namespace QXAutotrader
 							$"CancelDTOrderBeforeMarketCloseTimeZone:{comCancelTimeZoneDTOrderBeforeMarketClose.Text}",
 							$"SendDTOrdersNext:{chSendDTOrdersNext.Checked}",
 							$"AllowCrossOrderCheck:{chAllowCheckCrossOrders.Checked}",
-							$"CrossRelatedDelayAfterOpen:{numCrossRelatedDelayAfterOpen}",
+							$"CrossRelatedDelayAfterOpen:{numCrossRelatedDelayAfterOpen.Value}",
 							$"TraderWorkstationPassword:{EncryptionHelper.EncryptString(textTraderWorkstationPassword.Text)}",
 							$"ShortCancelAdjustOrdersEntry:{chShortCancelAdjustOrdersEntry.Checked}",
 							$"LongCancelAdjustOrdersEntry:{chLongCancelAdjustOrdersEntry.Checked}"
@@ -473,6 +473,15 @@ namespace QXAutotrader
 
 			// Show the tooltip with the calculated position.
 			infoTool.Show(message, control, x, y, 3000);
+
+			var disposeTimer = new Timer { Interval = 3000 };
+			disposeTimer.Tick += (s, args) =>
+			{
+				disposeTimer.Stop();
+				disposeTimer.Dispose();
+				infoTool.Dispose();
+			};
+			disposeTimer.Start();
 		}
 
 		private void RemoveValidationError(Control control)
@@ -605,7 +614,7 @@ namespace QXAutotrader
 
 			// This is started without being awaited, so OnLoad continues while unfinished tasks
 			// are resumed.
-			CheckNotFinishedTasks().ConfigureAwait(false);
+			CheckNotFinishedTasks().ContinueWith(t => Log.Instance.AddToLog("CheckNotFinishedTasks failed: " + t.Exception?.GetBaseException().Message), TaskContinuationOptions.OnlyOnFaulted);
 
 			AppRespondChecker.OnGetLicense += () => { return licenseManagerQX.GetEmail(); };
 
@@ -786,13 +795,12 @@ namespace QXAutotrader
 					$"Task 1 - Started: {persistedConfig.TasksStatuses[0].IsStarted}, Completed: {persistedConfig.TasksStatuses[0].IsCompleted}, " +
 					$"Task 2 - Started: {persistedConfig.TasksStatuses[1].IsStarted}, Completed: {persistedConfig.TasksStatuses[1].IsCompleted}");
 
-				// If today's scheduled run time has already passed, the method returns at this
-				// point, so later configurations in the list are not resumed either, and persisted
-				// data is not saved.
+				// If today's scheduled run time has already passed, this configuration is skipped
+				// and the remaining configurations are still processed.
 				if (persistedConfig.nextRunTime != DateTime.MinValue && (DateTime.Now > persistedConfig.nextRunTime && DateTime.Now.Date == persistedConfig.nextRunTime.Date))
 				{
 					AddToLog($"Skipping config ID: {persistedConfig.Id}, Next Run Time: {persistedConfig.nextRunTime}");
-					return;
+					continue;
 				}
 
 				var index = MainConfig.GetConfigIndexById(persistedConfig.Id);
