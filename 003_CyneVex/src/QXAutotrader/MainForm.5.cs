@@ -555,7 +555,7 @@ namespace QXAutotrader
         }
         /// <summary>
         /// The user pastes the redirect URL, and the "code" query parameter is passed to the
-        /// client. Text that is not an absolute URI makes the Uri constructor throw; a URL without
+        /// client. Text that is not an absolute URI is ignored; a URL without
         /// "code" passes null.
         /// </summary>
         private async void ScwabClient_RefreshTokenExpired(object sender, EventArgs e)
@@ -585,9 +585,12 @@ namespace QXAutotrader
                     if (!string.IsNullOrWhiteSpace(textBox.Text))
                     {
                         //get the client code from the pasted url
-                        Uri uri = new Uri(textBox.Text);
-                        string code = HttpUtility.ParseQueryString(uri.Query)["code"];
-                        scwabClient.SetClientCode(code);
+                        Uri uri;
+                        if (Uri.TryCreate(textBox.Text, UriKind.Absolute, out uri))
+                        {
+                            string code = HttpUtility.ParseQueryString(uri.Query)["code"];
+                            scwabClient.SetClientCode(code);
+                        }
                     }
                 }
             }
