@@ -74,6 +74,7 @@ namespace QXAutotrader
                                 MessageBoxOptions.DefaultDesktopOnly
                             )
                         );
+                        configRef.failedRunning = errorMsg;
                     }
                     else
                     {
