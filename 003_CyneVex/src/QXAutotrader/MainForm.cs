@@ -645,6 +645,7 @@ namespace QXAutotrader
                     // process has finished writing, and ExitCode is read after both streams have
                     // ended.
                     var content = stdOutput.ReadToEnd() + stdError.ReadToEnd();
+                    p.WaitForExit();
                     var exitCode = p.ExitCode.ToString();
 
                     if (exitCode != "0")
@@ -778,18 +779,20 @@ namespace QXAutotrader
             {
                 try
                 {
-                    // IPv4-only socket, so an IPv6 address here fails in Connect. A
+                    // The socket uses the address family of the resolved address. A
                     // SocketException is reported as a closed port, but other exceptions are not
                     // caught here. Connect blocks until the OS connection timeout when the host
                     // does not answer.
-                    Socket s = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
-                    s.Connect(ipAddress, port);
+                    using (Socket s = new Socket(ipAddress.AddressFamily, SocketType.Stream, ProtocolType.Tcp))
+                    {
+                        s.Connect(ipAddress, port);
 
-                    if (s.Connected)
-                        isPortOpen = true;
+                        if (s.Connected)
+                            isPortOpen = true;
 
-                    // Closed at once; this is only a reachability probe.
-                    s.Close();
+                        // Closed at once; this is only a reachability probe.
+                        s.Close();
+                    }
                 }
                 catch (SocketException)
                 {
