@@ -86,6 +86,16 @@ namespace QXAutotrader
             }
             catch (Exception)
             {
+                // Keep a copy of the unreadable file so the next save does not destroy its contents.
+                try
+                {
+                    string corruptFilePath = Path.Combine(Path.GetDirectoryName(AppDomain.CurrentDomain.BaseDirectory), filePathToReadFrom);
+                    if (File.Exists(corruptFilePath))
+                        File.Copy(corruptFilePath, corruptFilePath + ".corrupt", true);
+                }
+                catch (Exception)
+                {
+                }
                 // After the message the method still returns a profile, built from the existing
                 // list or a fresh one.
                 MessageBox.Show("Incorrect or corrupted configuration file!", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
