@@ -68,9 +68,11 @@ namespace QXAutotrader.backend
                 var nowLocal = DateTime.Now;
                 var nowAtBroker = DateTime.Now;
                 // Only the first 17 characters, "yyyyMMdd HH:mm:ss", are parsed, which drops any
-                // time-zone suffix. If parsing fails, nowAtBroker becomes DateTime.MinValue and
-                // the gap grows very large.
-                var parsed = DateTime.TryParseExact(ServerTime.Substring(0, 17), "yyyyMMdd HH:mm:ss", null, System.Globalization.DateTimeStyles.None, out nowAtBroker);
+                // time-zone suffix. If the time is missing or parsing fails, the local time is
+                // used and the gap is zero.
+                var parsed = ServerTime != null && ServerTime.Length >= 17 && DateTime.TryParseExact(ServerTime.Substring(0, 17), "yyyyMMdd HH:mm:ss", null, System.Globalization.DateTimeStyles.None, out nowAtBroker);
+                if (!parsed)
+                    nowAtBroker = nowLocal;
                 var diff = nowLocal - nowAtBroker;
 
                 nowLocal = StartORBProcessing + diff;
