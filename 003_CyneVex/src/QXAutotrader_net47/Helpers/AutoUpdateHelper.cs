@@ -56,7 +56,7 @@ namespace QXAutotrader_net47.Helpers
                 currentSoftwareVersion = new Version(0, 0, 0, 0);
 
             // Read the latest version from server
-            ReadLastUploadedVersion().GetAwaiter().GetResult();
+            Task.Run(() => ReadLastUploadedVersion()).GetAwaiter().GetResult();
             AutoUpdater.CheckForUpdateEvent += AutoUpdaterOnCheckForUpdateEvent;
         }
 
@@ -200,28 +200,31 @@ namespace QXAutotrader_net47.Helpers
             string password = "<PASSWORD>";
             try
             {
-                HttpClient client = new HttpClient();
-
-                // Setup basic authentication header
-                string authHeader = Convert.ToBase64String(Encoding.UTF8.GetBytes(username + ":" + password));
-                client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", authHeader);
-
-                var content = new MultipartFormDataContent();
-                var fileContent = new ByteArrayContent(File.ReadAllBytes(filePath));
-                fileContent.Headers.ContentType = MediaTypeHeaderValue.Parse("multipart/form-data");
-                var filename = Path.GetFileName(filePath);
-                content.Add(fileContent, "file", filename);
-
-                Console.WriteLine($"Uploading file {filename}");
-                HttpResponseMessage response = TaskManager.Wait(client.PostAsync(serviceUrl, content)).Result;
-                if (response.IsSuccessStatusCode)
+                using (HttpClient client = new HttpClient())
                 {
-                    Console.WriteLine("File uploaded successfully.");
-                    return true;
-                }
-                else
-                {
-                    Console.WriteLine($"Failed to upload file. Status: {response.StatusCode}");
+                    // Setup basic authentication header
+                    string authHeader = Convert.ToBase64String(Encoding.UTF8.GetBytes(username + ":" + password));
+                    client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", authHeader);
+
+                    using (var content = new MultipartFormDataContent())
+                    {
+                        var fileContent = new ByteArrayContent(File.ReadAllBytes(filePath));
+                        fileContent.Headers.ContentType = MediaTypeHeaderValue.Parse("multipart/form-data");
+                        var filename = Path.GetFileName(filePath);
+                        content.Add(fileContent, "file", filename);
+
+                        Console.WriteLine($"Uploading file {filename}");
+                        HttpResponseMessage response = TaskManager.Wait(client.PostAsync(serviceUrl, content)).Result;
+                        if (response.IsSuccessStatusCode)
+                        {
+                            Console.WriteLine("File uploaded successfully.");
+                            return true;
+                        }
+                        else
+                        {
+                            Console.WriteLine($"Failed to upload file. Status: {response.StatusCode}");
+                        }
+                    }
                 }
             }
             catch (Exception ex)
