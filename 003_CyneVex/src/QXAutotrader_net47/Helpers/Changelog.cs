@@ -54,7 +54,7 @@ namespace QXAutotrader_net47.Helpers
             // Retrieve the changelog data from the server
             var ChangeLogData = "";
             if (updateServerPath == null)
-                updateServerPath = "203.0.113.10";
+                updateServerPath = "http://203.0.113.10";
 
             var url = updateServerPath + "/AutotraderChangelog.xml";
             try
