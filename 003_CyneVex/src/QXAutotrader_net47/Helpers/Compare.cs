@@ -98,7 +98,7 @@ namespace QXAutotrader_net47.Helpers
                     if (classMatch.Success)
                     {
                         string existingClasses = classMatch.Groups[1].Value;
-                        string newClassValue = $"{existingClasses} {classString}";
+                        string newClassValue = $"{classString}~ {existingClasses}";
                         newTrTag = Regex.Replace(trTag, @"class\s*=\s*""([^""]*)""", $"class=\"{newClassValue}\"", RegexOptions.IgnoreCase);
                     }
                     else
@@ -253,7 +253,7 @@ namespace QXAutotrader_net47.Helpers
         // Helper function to add or modify the class attribute in the <tr> tag
         static string AddClassToTr(string trHtml, string classString)
         {
-            int trStartTagIndex = trHtml.IndexOf("<tr");
+            int trStartTagIndex = trHtml.IndexOf("<tr", StringComparison.OrdinalIgnoreCase);
             int trEndTagIndex = trHtml.IndexOf('>', trStartTagIndex);
 
             if (trStartTagIndex == -1 || trEndTagIndex == -1)
@@ -267,7 +267,7 @@ namespace QXAutotrader_net47.Helpers
                 string modifiedTrStartTag = Regex.Replace(
                     trStartTag,
                     @"class\s*=\s*(\""|')([^\""']*)(\""|')",
-                    m => $"class=\"{m.Groups[2].Value} {classString}\"",
+                    m => $"class=\"{classString}~ {m.Groups[2].Value}\"",
                     RegexOptions.IgnoreCase
                 );
                 return trHtml.Replace(trStartTag, modifiedTrStartTag);
