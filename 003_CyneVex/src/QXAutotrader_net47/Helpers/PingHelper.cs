@@ -127,9 +127,15 @@ namespace QXAutotrader_net47.Helpers
 
         private void OnPingTimerElapsed(object state)
         {
-            lock (_lockObject)
+            if (!Monitor.TryEnter(_lockObject))
+                return;
+            try
             {
                 PingNew().GetAwaiter().GetResult();
+            }
+            finally
+            {
+                Monitor.Exit(_lockObject);
             }
         }
     }
