@@ -77,11 +77,12 @@ namespace QXAutotrader_net47.Helpers
                 {
                     try
                     {
-                        return p.MainModule.FileName == currentProcess.MainModule.FileName && p.Id != currentProcess.Id;
+                        if (p.MainModule.FileName == currentProcess.MainModule.FileName && p.Id != currentProcess.Id) return true;
                     }
                     catch (System.Exception)
                     {
                     }
+                    p.Dispose();
                     return false;
                 });
             return result.ToArray();
