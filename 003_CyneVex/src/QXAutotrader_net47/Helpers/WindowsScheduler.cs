@@ -40,7 +40,7 @@ namespace QXAutotrader_net47.Helpers
         /// </summary>
         public static void ScheduleAtSpecificTime(string taskName, DateTime runTime, string fullCommand)
         {
-            string date = runTime.ToString("MM/dd/yyyy");
+            string date = runTime.ToString("MM'/'dd'/'yyyy");
             string time = runTime.ToString("HH:mm");
 
             string quotedCommand = $"\\\"{fullCommand}\\\"";
