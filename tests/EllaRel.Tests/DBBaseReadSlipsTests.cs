@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Runtime.InteropServices;
 using EllaRel.DataAccess;
 using Xunit;
 
@@ -58,6 +59,24 @@ namespace EllaRel.Tests
 			var (_, y) = db.GetDataY(2, Day(1), Day(31), PaddingType.None, AdjustmentType.None);
 
 			Assert.Equal(new double[] { 4280, 4280, 4280 }, new[] { m, q, y }.Select(bars => Assert.Single(bars).Aux1));
+		}
+
+		[Fact]
+		public void CorruptPriceBlock_ReportsCorruptionAndReleasesTheReadLock()
+		{
+			// AAA's 3 January bar is stamped 2 January, so the block holds that date twice
+			ulong day2 = TestDatabase.Bar(Day(2), 0, 0).Jd.raw, day3 = TestDatabase.Bar(Day(3), 0, 0).Jd.raw;
+			byte[] data = File.ReadAllBytes(dir + "au.price.data.cobra");
+			int size = Marshal.SizeOf(typeof(DBBase.RecPrice));
+			int at = Enumerable.Range(0, data.Length / size).Select(i => i * size).First(i => BitConverter.ToUInt64(data, i) == day3);
+			BitConverter.GetBytes(day2).CopyTo(data, at);
+			File.WriteAllBytes(dir + "au.price.data.cobra", data);
+
+			var (result, bars) = db.GetData(1, Day(1), Day(12), PaddingType.None, AdjustmentType.None);
+
+			Assert.Same(OperationResult.DatabaseCorruption, result);
+			Assert.Empty(bars);
+			Assert.Equal(0, File.ReadAllBytes(dir + "au.lock")[0]);
 		}
 	}
 }

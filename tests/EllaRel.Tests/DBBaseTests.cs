@@ -292,5 +292,31 @@ namespace EllaRel.Tests
 			var e = Assert.Throws<SQLiteException>(() => new DBBase(dir, Database.us));
 			Assert.Contains("corrupt", e.Message);
 		}
+
+		[Fact]
+		public void EmptyDatabaseInfoTable_OpensWithoutABadMarker()
+		{
+			string dir = TestDatabase.NewFolder();
+			TestDatabase.Sql(dir, "x", "CREATE TABLE databaseinfo(dbid INTEGER, dborder INTEGER, generationdate REAL, dbstartdate REAL)");
+			string file = dir + "core_x.ngdb";
+
+			new Pelsalia.Tools.NGDB(file).Dispose();
+
+			Assert.False(File.Exists(file + ".bad"));
+		}
+
+		[Fact]
+		public void AssetIndex_SavedUtcUpdateTimesLoadBack()
+		{
+			string stem = TestDatabase.NewFolder() + "x";
+			var t = new DateTime(2024, 1, 2, 3, 4, 5, DateTimeKind.Utc);
+			new DBBase.ListAssetIndex { new DBBase.RecAssetIndex(7) { LastUpdated = t, LastUpdatedHistoryOrDilution = t } }.Save(stem);
+
+			var loaded = new DBBase.ListAssetIndex();
+			loaded.Load(stem);
+
+			Assert.Equal(t, loaded[0].LastUpdated);
+			Assert.Equal(t, loaded[0].LastUpdatedHistoryOrDilution);
+		}
 	}
 }
