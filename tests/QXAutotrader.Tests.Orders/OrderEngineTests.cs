@@ -104,5 +104,17 @@ namespace QXAutotrader.Tests.Orders
                 Assert.Equal(engine.configID, checkedConfig);
             }
         }
+
+        [Fact]
+        public void UpperCaseAndClassedReportRowsAreTaggedWithTheSymbolFirst()
+        {
+            string cyneVex = Compare.ModifyCyneVexHTML("<h1>System: S1</h1><h1>Orders</h1><TABLE><CAPTION>New orders</CAPTION>"
+                + "<TR><TD>Long Entry</TD><TD>10</TD><TD>AAPL</TD><TD>100</TD><TD></TD><TD>Limit</TD></TR></TABLE>");
+            Assert.Contains("<TR class=\"AAPL~10~Long Entry~S1~New_orders~LMT~\">", cyneVex);
+
+            string autotrader = Compare.ModifyAutotraderHTML("<table><caption>Orders</caption>"
+                + "<tr class=\"odd\"><td>1</td><td>STK</td><td>AAPL</td><td>10</td></tr></table>");
+            Assert.Contains("class=\"AAPL~", autotrader);
+        }
     }
 }

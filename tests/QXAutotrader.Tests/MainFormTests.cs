@@ -254,5 +254,36 @@ namespace QXAutotrader.Tests
                 Assert.Equal(2, tabs.TabPages.Count);
             }, DialogResult.Yes);
         }
+
+        [Fact]
+        public void TheStatusOfAnotherProfileIsWrittenToThatProfileOnly()
+        {
+            WithForm(form =>
+            {
+                Call(form, "AddConfig");
+                MainConfig selected = Get<MainConfig>(form, "mainConfig");
+                string selectedStatus = selected.runStatusRunning;
+
+                Call(form, "setStatusDg", 0, "Failed", true);
+
+                Assert.Equal("Failed", MainConfig.mainConfigs[0].runStatusRunning);
+                Assert.Equal(selectedStatus, selected.runStatusRunning);
+            });
+        }
+
+        [Fact]
+        public void StartUpResumeGoesOnPastAProfileWhoseRunTimeHasPassedToday()
+        {
+            WithForm(form =>
+            {
+                MainPersistedData persisted = MainPersistedData.GetMainPersistedConfigById(Get<MainConfig>(form, "mainConfig").Id);
+                persisted.TasksStatuses[0].IsStarted = true;
+                persisted.nextRunTime = DateTime.Today;
+
+                ((System.Threading.Tasks.Task)Call(form, "CheckNotFinishedTasks")).Wait();
+
+                Assert.Contains("CheckNotFinishedTasks finished.", Get<TextBox>(form, "textEODSchedulerLogging1").Text);
+            });
+        }
     }
 }
