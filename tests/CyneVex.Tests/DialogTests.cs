@@ -45,6 +45,20 @@ namespace CyneVex.Tests
         }
 
         [Fact]
+        public void ImportSystemsListsASystemDoubledInTheFileOnceAndImportsOneCopy()
+        {
+            Settings current = Suite((3, "A"));
+            Settings file = Suite((1, "X"), (1, "X"));
+
+            var dialog = new ImportSystems(current, file, true);
+            Assert.Single(Drive.Get<ListView>(dialog, "lvSystemsToSelect").Items.Cast<ListViewItem>());
+            Drive.Click(dialog, "btnMoveAll_Click");
+            Drive.Click(dialog, "btnImport_Click");
+
+            Assert.Equal(new[] { "A", "X_NEW" }, current.Systems.Select(s => s.SystemName));
+        }
+
+        [Fact]
         public void ExportChosenSystemsIntoANewSuiteFile()
         {
             var manager = new SettingsManager { CurrentSettings = Suite((1, "A"), (2, "B"), (3, "C")) };

@@ -134,5 +134,19 @@ namespace CyneVex.Tests
                 Assert.True(program.Get<Button>("runTestButton").Enabled);
             }
         }
+
+        [Fact]
+        public void RunShortcutsWithNoSuiteLoadedShowTheLoadASuiteMessage()
+        {
+            using (var program = new Form1Harness())
+            using (var box = new ModalAnswer("OK", "OK", "OK", "OK"))
+            {
+                Assert.Null(program.Suite);
+                foreach (Keys key in new[] { Keys.F10, Keys.F5, Keys.F9, Keys.F7 })
+                    program.Key(key);
+                Assert.Equal(new[] { "Information", "Information", "Information", "Information" }, box.Captions);
+                Assert.True(program.Get<Button>("runTestButton").Enabled);
+            }
+        }
     }
 }

@@ -121,6 +121,27 @@ namespace CyneVex.Tests
         }
 
         [Fact]
+        public void StockSetTaskThatThrowsShowsTheFailureAndFreesTheRunButton()
+        {
+            string folder = NorgateManager.DatabaseFolder;
+            NorgateManager.DatabaseFolder = null; // loading the master data in the task throws
+            try
+            {
+                foreach (string item in new[] { "generateIPOStockSetToolStripMenuItem", "generateLowDollarValueStockSetToolStripMenuItem" })
+                {
+                    Assert.StartsWith("Stock set generation failed", Run(item));
+                    for (DateTime until = DateTime.Now.AddSeconds(5); program.Get<bool>("isSerializeRunning") && DateTime.Now < until; System.Threading.Thread.Sleep(10))
+                        Application.DoEvents();
+                    Assert.False(program.Get<bool>("isSerializeRunning"));
+                }
+            }
+            finally
+            {
+                NorgateManager.DatabaseFolder = folder;
+            }
+        }
+
+        [Fact]
         public void LowDollarValueStockSet()
         {
             Run("generateLowDollarValueStockSetToolStripMenuItem");
