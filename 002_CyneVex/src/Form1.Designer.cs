@@ -7,7 +7,7 @@ namespace CyneVex
     partial class Form1
     {
         /// <summary>
-        /// Required designer variable; Dispose is in Form1.11.cs.
+        /// Required designer variable; Dispose is in Form1.ResultsMenuAndFutures.cs.
         /// </summary>
         private System.ComponentModel.IContainer components = null;
 

@@ -296,7 +296,7 @@ namespace CyneVex.Tests
             Assert.Equal(suite.stockDataAccessPublic.SmallestStartDate, loaded.stockDataAccessPublic.SmallestStartDate);
             Assert.Same(loaded, loaded.UIHelperInstance.CurrentSuite);
 
-            // Form1.8.cs: PopulateObject into a suite that already holds the run settings.
+            // Form1.SuiteCombos.cs: PopulateObject into a suite that already holds the run settings.
             var populated = new Suite(null, null, null, null) { SuiteSettings = MakeSettings(System(1), System(2)) };
             JsonConvert.PopulateObject(Suite.ToJson(suite), populated);
             populated.JsonInitialize();

@@ -9,7 +9,7 @@ using OxyPlot.Series;
 
 namespace CyneVex
 {
-    /// <summary>The model and controller shown in the trade chart (Form1.9.cs DrawTradesGraph).</summary>
+    /// <summary>The model and controller shown in the trade chart (Form1.ComboActionsAndTradeChart.cs DrawTradesGraph).</summary>
     public class PlotCandleVolumeManager
     {
         public PlotCandleVolumeManager(PlotModel model, IPlotController controller)

@@ -14,7 +14,7 @@ using Newtonsoft.Json;
 /// <summary>
 /// One backtest run of a suite and its result: the systems it ran (Systems), their trades and
 /// daily equity, the suite's equity, and the views UIHelperInstance renders. Lives in the global
-/// namespace (Form1.7.cs has `using static Suite`).
+/// namespace (Form1.IpoAndLowDollarStockSets.cs has `using static Suite`).
 /// </summary>
 public class Suite
 {

@@ -40,7 +40,7 @@ namespace CyneVex.Indicators
         NGX100_NO_HC = 30,
         NASDAQ50_NO_HC = 31,
 
-        // Stock sets, Norgate index lists and wizard templates (Form1.3, Form1.4, TemplateParameters)
+        // Stock sets, Norgate index lists and wizard templates (Form1.RunButtonsAndUpdates, Form1.IndexStockSetFiles, TemplateParameters)
         DJ65plus35Stocks = 32,
         UnweightedDJ30Stocks = 33,
         eMiniSP500Stocks = 34,
