@@ -291,7 +291,7 @@ namespace CyneVex.ui
             // and "AAPL" can both be kept.
             if (string.IsNullOrEmpty(normalizedStockName) || _stocksList.Contains(normalizedStockName)) return;
 
-            bool isWollSymbol = name.Contains("&");
+            bool isFutureSymbol = name.Contains("&");
             // The "@@" prefix comes from ConvertPhantomName and skips all lookups.
             bool isPhantom = name.StartsWith("@@");
             
@@ -307,10 +307,10 @@ namespace CyneVex.ui
                 // in futures is added silently, while a plain name found nowhere prompts.
                 if (!existsInNdu && !existsInChartsExport)
                 {
-                    if (isWollSymbol == false || existsInFutures == false)
+                    if (isFutureSymbol == false || existsInFutures == false)
                     {
                         var result = MessageBox.Show(
-                            $"Stock '{name}' was not found in {(isWollSymbol ? "Futures MetaData" : "NDU")}. Add it anyway?",
+                            $"Stock '{name}' was not found in {(isFutureSymbol ? "Futures MetaData" : "NDU")}. Add it anyway?",
                             "Not Found",
                             MessageBoxButtons.YesNo,
                             MessageBoxIcon.Warning);

@@ -395,11 +395,11 @@ namespace Pelsalia.Tools
         public int ColCount => reader.FieldCount;
         public bool EOF => eof;
 
-        public const int NISDB_INTEGER = 1;
-        public const int NISDB_FLOAT = 2;
-        public const int NISDB_TEXT = 3;
-        public const int NISDB_BLOB = 4;
-        public const int NISDB_NULL = 5;
+        public const int SQLITE_INTEGER = 1;
+        public const int SQLITE_FLOAT = 2;
+        public const int SQLITE_TEXT = 3;
+        public const int SQLITE_BLOB = 4;
+        public const int SQLITE_NULL = 5;
 
         private static byte[] StrToByteArray(string str)
         {
