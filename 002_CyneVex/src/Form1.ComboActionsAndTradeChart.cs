@@ -704,7 +704,7 @@ namespace CyneVex
                 this.webBrowserSettings.Height = 20;
                 this.lbSystemSettingsShowHide.Text = "Show/Hide: --";
                 this.webBrowserSettings.Visible = false;
-                this.panel256.Height = REDUCED_LINES_IN_MESSAGE_BOX;
+                this.panel256.Height = COLLAPSED_SETTINGS_PANEL_HEIGHT;
             }
         }
 

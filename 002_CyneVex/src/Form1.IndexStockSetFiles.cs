@@ -10,7 +10,7 @@ namespace CyneVex
 {
     public partial class Form1 : Form
     {
-        private const int REDUCED_LINES_IN_MESSAGE_BOX = 100;
+        private const int COLLAPSED_SETTINGS_PANEL_HEIGHT = 100;
         /// <summary>
         /// Writes each index list to its own set file named after the index. Every enum value read
         /// below must already be a key in indexStockSets, because the indexer throws

@@ -9,7 +9,7 @@ namespace QXAutotrader
         /// <summary>
         /// Tasks Management tab (rest) and the hidden intraday tab (Orders Processing).
         /// </summary>
-        private void InitializeComponentPart2()
+        private void InitializeTasksTab()
         {
             // 
             // webBrowserObject
@@ -159,7 +159,7 @@ namespace QXAutotrader
         /// Settings tab: global, scheduler, live trading, order management and Schwab settings, one group
         /// under the other, and the Save button.
         /// </summary>
-        private void InitializeComponentPart3()
+        private void InitializeSettingsTab()
         {
             // 
             // tabSettings
@@ -234,7 +234,7 @@ namespace QXAutotrader
             SetUpLabel(this.label2, "label2", "Check unsent emails every (minutes):");
             SetUpNumber(this.numCheckEmailInterval, "numCheckEmailInterval", 0, 1440);
 
-            // Scheduler (its inner tables are set up in InitializeComponentPart4)
+            // Scheduler (its inner tables are set up in InitializeSettingsTables)
             SetUpGroup(this.groupBox12, "groupBox12", "Scheduler", this.tableLayoutPanel45);
             SetUpTable(this.tableLayoutPanel45, "tableLayoutPanel45", 4, this.tableLayoutPanel46, this.tableLayoutPanel47, this.gbSchedulerTasks, this.pictSchedulerSettingsToolTip);
             this.pictSchedulerSettingsToolTip.Image = QXAutotrader_net47.Properties.Resources.Question_512;
@@ -361,7 +361,7 @@ namespace QXAutotrader
         /// Main layout (status group on top, tabs and the profile/log column below), the form itself, and the
         /// end of the layout suspended in InitializeComponent.
         /// </summary>
-        private void InitializeComponentPart5()
+        private void InitializeMainLayout()
         {
             // 
             // tableLayoutPanel20 (Debug log tab: TWS log over tasks log)

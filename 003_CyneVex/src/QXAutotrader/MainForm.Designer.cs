@@ -982,10 +982,10 @@ namespace QXAutotrader
             | AnchorStyles.Right)));
             this.webBrowserObject.Location = new Point(2, 196);
             this.webBrowserObject.MinimumSize = new Size(20, 20);
-            InitializeComponentPart2();
-            InitializeComponentPart3();
-            InitializeComponentPart4();
-            InitializeComponentPart5();
+            InitializeTasksTab();
+            InitializeSettingsTab();
+            InitializeSettingsTables();
+            InitializeMainLayout();
         }
     }
 }

@@ -6,7 +6,7 @@ namespace QXAutotrader {
         /// <summary>
         /// Sets layout, text and handlers on controls that must already exist.
         /// </summary>
-        private void InitializeComponentPart4()
+        private void InitializeSettingsTables()
         {
             System.Windows.Forms.DataGridViewCellStyle dataGridViewCellStyle1 = new System.Windows.Forms.DataGridViewCellStyle();
             System.Windows.Forms.DataGridViewCellStyle dataGridViewCellStyle2 = new System.Windows.Forms.DataGridViewCellStyle();
