@@ -202,11 +202,11 @@ namespace CyneVex
             if (this.lvSuiteCombos.SelectedItems != null && this.lvSuiteCombos.SelectedItems.Count > 0)
             {
                 var combo = (SuiteCombo)this.lvSuiteCombos.SelectedItems[0].Tag;
-                // The flags are true only for the length of the synchronous button1_Click call.
+                // The flags are true only for the length of the synchronous RunSuite_Click call.
                 // That call gets null sender and args, so it must not rely on them.
                 combo.isRunningThisCombo = true;
                 combo.isRunningThisComboOwnAllocation = false;
-                button1_Click(null, null);
+                RunSuite_Click(null, null);
                 combo.isRunningThisCombo = false;
                 if (comAutosaveConfig.Text == "Yes")
                 {
@@ -238,7 +238,7 @@ namespace CyneVex
                 {
                     combo.isRunningThisCombo = true;
                     combo.isRunningThisComboOwnAllocation = true;
-                    button1_Click(null, null);
+                    RunSuite_Click(null, null);
                     combo.isRunningThisComboOwnAllocation = false;
                     combo.isRunningThisCombo = false;
                     combo.ComboAllocation = initComboAllocation;
@@ -689,7 +689,7 @@ namespace CyneVex
            SkinManager.SetSkin();
         }
 
-        private void label35_Click(object sender, EventArgs e)
+        private void SystemSettingsShowHide_Click(object sender, EventArgs e)
         {
             // Any height below 1120 counts as collapsed, so a click expands the panel.
             if(this.webBrowserSettings.Height < 1120)

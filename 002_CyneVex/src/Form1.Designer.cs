@@ -512,7 +512,7 @@ namespace CyneVex
             this.panel4.Paint += new PaintEventHandler(this.panel4_Paint);
             this.runTestButton.Text = "Run Suite (F10)";
             this.runTestButton.AutoSize = true;
-            this.runTestButton.Click += new EventHandler(this.button1_Click);
+            this.runTestButton.Click += new EventHandler(this.RunSuite_Click);
             this.btnRunOrders.Text = "Generate Orders (F7)";
             this.btnRunOrders.AutoSize = true;
             this.btnRunOrders.Click += new EventHandler(this.RunOrders_Click);
@@ -599,7 +599,7 @@ namespace CyneVex
             this.btnClearResultsCache.Click += new EventHandler(this.btnClearResultsCache_Click);
             this.button11.Text = "Load Saved Result (JSON)...";
             this.button11.AutoSize = true;
-            this.button11.Click += new EventHandler(this.button11_Click);
+            this.button11.Click += new EventHandler(this.LoadSavedResult_Click);
             this.listFullResultsRecord.Dock = DockStyle.Fill;
             this.listFullResultsRecord.View = View.Details;
             this.listFullResultsRecord.FullRowSelect = true;
@@ -753,7 +753,7 @@ namespace CyneVex
             this.butSuiteDeleteCombo.Click += new EventHandler(this.butSuiteDeleteCombo_Click);
             this.button1.Text = "Sort / Allocate";
             this.button1.AutoSize = true;
-            this.button1.Click += new EventHandler(this.button1_Click_1);
+            this.button1.Click += new EventHandler(this.SortAllocateCombos_Click);
             this.butSuiteRunSelectedCombo.Text = "Run Combo";
             this.butSuiteRunSelectedCombo.AutoSize = true;
             this.butSuiteRunSelectedCombo.Click += new EventHandler(this.butSuiteRunSelectedCombo_Click);
@@ -874,11 +874,11 @@ namespace CyneVex
             this.label35.Text = "System settings guide";
             this.label35.Dock = DockStyle.Top;
             this.label35.Cursor = Cursors.Hand;
-            this.label35.Click += new EventHandler(this.label35_Click);
+            this.label35.Click += new EventHandler(this.SystemSettingsShowHide_Click);
             this.lbSystemSettingsShowHide.Text = "Show/Hide: --";
             this.lbSystemSettingsShowHide.Dock = DockStyle.Top;
             this.lbSystemSettingsShowHide.Cursor = Cursors.Hand;
-            this.lbSystemSettingsShowHide.Click += new EventHandler(this.label35_Click);
+            this.lbSystemSettingsShowHide.Click += new EventHandler(this.SystemSettingsShowHide_Click);
             this.webBrowserSettings.Dock = DockStyle.Top;
             this.webBrowserSettings.Height = 20;
             this.webBrowserSettings.Visible = false;
@@ -1149,7 +1149,7 @@ namespace CyneVex
                 pic.Cursor = Cursors.Hand;
             }
             this.picSuiteOpen.Click += new EventHandler(this.loadSavedSuiteToolStripMenuItem_Click);
-            this.picSuiteSave.Click += new EventHandler(this.button2_Click);
+            this.picSuiteSave.Click += new EventHandler(this.SaveSettings_Click);
             this.picSaveSavedSuite.Click += new EventHandler(this.saveCurrentSuiteToolStripMenuItem_Click);
             this.picSuiteRunSystem.Click += new EventHandler(this.RunCurrentSystem_Click);
             this.picSuiteAddSystem.Click += new EventHandler(this.butAddSystem_Click);
@@ -1161,7 +1161,7 @@ namespace CyneVex
             this.picLockUnlockSystemList.Click += new EventHandler(this.btnLockUnlockSystem);
             this.picEditSystem.Click += new EventHandler(this.PicSendToObject_Click);
             this.picLoadSavedSuite.Click += new EventHandler(this.loadSavedSuiteToolStripMenuItem_Click);
-            this.picSaveSystem.Click += new EventHandler(this.button2_Click);
+            this.picSaveSystem.Click += new EventHandler(this.SaveSettings_Click);
             this.picRunSystem.Click += new EventHandler(this.RunCurrentSystem_Click);
             this.picRunSystem100Percent.Click += new EventHandler(this.RunCurrentSystem100Percent_Click);
             this.picAddSystem.Click += new EventHandler(this.butAddSystem_Click);

@@ -56,11 +56,11 @@ namespace CyneVex
                 // span as the flag.
                 suiteCombo.isRunningThisCombo = true;
 
-                // The flag is raised only for the duration of button1_Click and cleared straight
+                // The flag is raised only for the duration of RunSuite_Click and cleared straight
                 // after. Only code that reads it during that call sees it set, and a suite wired
                 // in that window keeps the copied value.
                 RobustnessSuiteComboOn = true;
-                button1_Click(null, null);
+                RunSuite_Click(null, null);
                 RobustnessSuiteComboOn = false;
 
                 suiteCombo.isRunningThisCombo = false;
@@ -287,7 +287,7 @@ namespace CyneVex
                 settingsManager.UIHelperClass.UIConverter.ReloadGlobalSetsMouseClick(null, null);
                 comSystemStockSetList.Text = newSetPath;
                 //save ths suite otherwise in the dialog the name is not saved giving error indexout of bounds(if there is no suite saved after the opening)
-                button2_Click(null, null);
+                SaveSettings_Click(null, null);
             };
             // binding event handlers with methods from UIHelperClass
             dialog.OnGetAllStockSets = () => settingsManager.UIHelperClass.UIConverter.GetAllStockSets();

@@ -103,7 +103,7 @@ namespace CyneVex
         {
             if (settingsManager.CurrentSettings == null)
             {
-                button2_Click(sender, e);
+                SaveSettings_Click(sender, e);
                 return;
             }
             //Disable other systems ad-hoc added systems, and run only currently selected one
@@ -115,7 +115,7 @@ namespace CyneVex
             ErrorCheck.ResetError();
             // Saves the on-screen edits into the settings first. If that step raises GlobalError,
             // the run is abandoned before any flag is set.
-            button2_Click(sender, e); //Make sure we saved our changes
+            SaveSettings_Click(sender, e); //Make sure we saved our changes
             if(ErrorCheck.GlobalError ) { return; }         
 
             if (lvSystems.Items.Count == 0 || lvSystems.SelectedItems.Count == 0)
@@ -124,11 +124,11 @@ namespace CyneVex
             }
 
             ((SystemSettings)lvSystems.SelectedItems[0].Tag).RunOnlyThisSystem = true;
-            // Stops button1_Click from clearing RunOnlyThisSystem on the system flagged just
+            // Stops RunSuite_Click from clearing RunOnlyThisSystem on the system flagged just
             // above.
             runFromSystemRun = true; //Disable error checking
             IsGenerateOrders = false;
-            button1_Click(sender, e);
+            RunSuite_Click(sender, e);
             runFromSystemRun = false; //Enable error checking
 
             // All flags are cleared again so the next full-suite run is not limited to this
@@ -148,7 +148,7 @@ namespace CyneVex
         {
             if (settingsManager.CurrentSettings == null)
             {
-                button2_Click(sender, e);
+                SaveSettings_Click(sender, e);
                 return;
             }
             //Disable other systems ad-hoc added systems, and run only currently selected one
@@ -158,7 +158,7 @@ namespace CyneVex
             }
 
             ErrorCheck.ResetError();
-            button2_Click(sender, e); //Make sure we saved our changes
+            SaveSettings_Click(sender, e); //Make sure we saved our changes
             if (ErrorCheck.GlobalError) { return; }
 
 
@@ -170,10 +170,10 @@ namespace CyneVex
             ((SystemSettings)lvSystems.SelectedItems[0].Tag).RunOnlyThisSystem = true;
             runFromSystemRun = true; //Disable error checking
             IsGenerateOrders = false;
-            // Only affects the settings load inside button1_Click, which happens before that call
+            // Only affects the settings load inside RunSuite_Click, which happens before that call
             // returns.
             runAt100Percent = true;
-            button1_Click(sender, e);
+            RunSuite_Click(sender, e);
             runAt100Percent = false;
             runFromSystemRun = false; //Enable error checking
 
@@ -195,7 +195,7 @@ namespace CyneVex
         /// system is selected; the system tab is read only when one is selected. It writes to disk
         /// only when autosave is "Yes", then refills the lists from the updated settings.
         /// </summary>
-        private void button2_Click(object sender, EventArgs e)
+        private void SaveSettings_Click(object sender, EventArgs e)
         {
             if (settingsManager.CurrentSettings == null)
             {
@@ -233,7 +233,7 @@ namespace CyneVex
             else
             {
                 IsGenerateOrders = true;
-                button1_Click(null, null);
+                RunSuite_Click(null, null);
             }
         }
 
@@ -249,11 +249,11 @@ namespace CyneVex
         /// runFromSystemRun, runAt100Percent and IsGenerateOrders through fields, and each of these
         /// is read at a different time.
         /// </summary>
-        private void button1_Click(object sender, EventArgs e)
+        private void RunSuite_Click(object sender, EventArgs e)
         {
             if (settingsManager.CurrentSettings == null)
             {
-                button2_Click(sender, e);
+                SaveSettings_Click(sender, e);
                 return;
             }
             // When called from a single-system run, the caller has already set RunOnlyThisSystem
@@ -268,7 +268,7 @@ namespace CyneVex
             }
 
             ErrorCheck.ResetError();
-            button2_Click(sender, e);
+            SaveSettings_Click(sender, e);
             // runAt100Percent is read here, synchronously, before the task starts. That is why
             // RunCurrentSystem100Percent_Click can clear it right after this method returns.
             // GlobalError is checked after LoadSettings, so an error from either the save step or

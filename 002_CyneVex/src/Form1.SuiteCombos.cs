@@ -85,7 +85,7 @@ private void comShowHideBenchmarkDrawDown_SelectedIndexChanged(object sender, Ev
 /// and appends it to the results list. Requires loaded settings, which LoadSettings uses as the
 /// suite's starting settings.
 /// </summary>
-private void button11_Click(object sender, EventArgs e)
+private void LoadSavedResult_Click(object sender, EventArgs e)
 {
     OpenFileDialog dlgLoadConfig = new OpenFileDialog();
     // Created before the dialog so InitialDirectory points at an existing folder.
@@ -270,7 +270,7 @@ private void button11_Click(object sender, EventArgs e)
         /// combo exists. After it closes, the left list is reloaded and the settings are saved
         /// whatever the dialog returned, regardless of the autosave option.
         /// </summary>
-        private void button1_Click_1(object sender, EventArgs e)
+        private void SortAllocateCombos_Click(object sender, EventArgs e)
         {
             if (settingsManager.CurrentSettings == null)
             {

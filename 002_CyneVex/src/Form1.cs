@@ -130,7 +130,7 @@ namespace CyneVex
             switch (e.KeyCode)
             {   //shortcuts          
                 case Keys.F10:  //build
-                    button1_Click(sender, null);
+                    RunSuite_Click(sender, null);
                     break;
                 case Keys.F5:   //run suite
                     RunCurrentSystem_Click(sender, null);
@@ -150,7 +150,7 @@ namespace CyneVex
             if (e.Control && e.KeyCode == Keys.S)
             {
                 // Save current Admin Tab 
-                button2_Click(null, null);
+                SaveSettings_Click(null, null);
             }
             // Ctrl+Shift+S also passes the Ctrl+S test above, so the admin tab is saved before the
             // suite.

@@ -625,7 +625,7 @@ namespace QXAutotrader
 
         public EmailConfiguration emailConfiguration { get; set; }
 
-        private void button1_Click(object sender, EventArgs e)
+        private void btnConfigureEmail_Click(object sender, EventArgs e)
         {
             this.emailConfiguration.ShowDialog(this);
             if (this.emailConfiguration.DialogResult == DialogResult.OK)
@@ -638,7 +638,7 @@ namespace QXAutotrader
         private void configureEmailSettingsToolStripMenuItem_Click(object sender, EventArgs e)
         {
 
-            button1_Click(sender, e);
+            btnConfigureEmail_Click(sender, e);
         }
 
         private void sendLogsToolStripMenuItem_Click(object sender, EventArgs e)

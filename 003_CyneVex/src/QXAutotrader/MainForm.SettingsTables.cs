@@ -260,7 +260,7 @@ namespace QXAutotrader {
             btnConfigureEmail.TabIndex = 170;
             btnConfigureEmail.Text = "Configure Email Settings";
             btnConfigureEmail.UseVisualStyleBackColor = true;
-            btnConfigureEmail.Click += button1_Click;
+            btnConfigureEmail.Click += btnConfigureEmail_Click;
             // 
             // chAllowQXAutotraderToRestart
             // 

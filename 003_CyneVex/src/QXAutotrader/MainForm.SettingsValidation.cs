@@ -609,7 +609,7 @@ namespace QXAutotrader
 				SettingsManager.SaveEmailsSettings(smtpSettings);
 
 				// Trigger email settings update through a button click event
-				BeginInvoke(new Action(() => button1_Click(null, null)));
+				BeginInvoke(new Action(() => btnConfigureEmail_Click(null, null)));
 			}
 
 			// This is started without being awaited, so OnLoad continues while unfinished tasks
