@@ -10,7 +10,7 @@ using Xunit;
 namespace CyneVex.Tests
 {
     /// <summary>
-    /// Settings the program keeps and reads back (issue 14): the saved e-mail settings, the suite's
+    /// Settings the program keeps and reads back: the saved e-mail settings, the suite's
     /// after-run flags, the system's stock set, the open-trade exit and the live orders mode.
     /// The suite of Form1Program up to 2020-02-03: S1 still holds AAA.
     /// </summary>

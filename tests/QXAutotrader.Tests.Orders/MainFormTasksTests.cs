@@ -76,7 +76,7 @@ namespace QXAutotrader.Tests.Orders
         /// </summary>
         private static void WithForm(Action<MainForm, TwsStandIn, string> test, int delay = 0, string cyneVex = null)
         {
-            string folder = Path.Combine(Path.GetTempPath(), "h10-cynevex-" + Guid.NewGuid().ToString("N"));
+            string folder = Path.Combine(Path.GetTempPath(), "qx-orders-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
             OrderEngineTests.WriteCyneVexOrders(Path.Combine(folder, "body.html"));
             File.WriteAllText(Path.Combine(folder, "orders.json"), JsonConvert.SerializeObject(OrderEngineTests.WriteCyneVexOrders(Path.Combine(folder, "body.html"))));
@@ -164,7 +164,7 @@ namespace QXAutotrader.Tests.Orders
         /// </summary>
         private static string CopyCyneVex()
         {
-            string folder = Path.Combine(Path.GetTempPath(), "h10e-cynevex-" + Guid.NewGuid().ToString("N"));
+            string folder = Path.Combine(Path.GetTempPath(), "qx-cynevex-" + Guid.NewGuid().ToString("N"));
             foreach (string sub in new[] { "SavedSuites", "Stock Sets", Path.Combine("Data", "US") })
                 Directory.CreateDirectory(Path.Combine(folder, sub));
             foreach (string file in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory))

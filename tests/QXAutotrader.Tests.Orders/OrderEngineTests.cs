@@ -50,7 +50,7 @@ namespace QXAutotrader.Tests.Orders
         [Fact]
         public void StockOrdersAreSentAndTheComparedReportIsMailed()
         {
-            string html = Path.Combine(Path.GetTempPath(), "h10-orders.html");
+            string html = Path.Combine(Path.GetTempPath(), "compare-orders.html");
             var orders = WriteCyneVexOrders(html);
             using (var tws = new TwsStandIn(0))
             using (var smtp = new SmtpListener())

@@ -8,14 +8,14 @@ using Xunit;
 namespace EllaRel.Tests
 {
 	/// <summary>
-	/// Reads of the "au" test database that the first commit got wrong (issue 17).
+	/// Reads of the "au" test database: dividends, the asset list, period turnover and a corrupt price block.
 	/// </summary>
-	public class DBBaseReadSlipsTests : IDisposable
+	public class DBBaseAuReadTests : IDisposable
 	{
 		readonly string dir = TestDatabase.CreateAu();
 		readonly DBBase db;
 
-		public DBBaseReadSlipsTests()
+		public DBBaseAuReadTests()
 		{
 			APIHelper.LastUpdate = 1 | (uint)APyFeature.ActiveStocks_au;
 			db = new DBBase(dir, Database.au);
