@@ -137,8 +137,7 @@ namespace CyneVex.ImportExport
 			};
 
 			var stringSerialized = JsonSerializer.Serialize(system, options);
-			var settingsCopy = JsonSerializer.Deserialize<SystemSettings>(stringSerialized);
-			return settingsCopy;
+			return JsonSerializer.Deserialize<SystemSettings>(stringSerialized);
 		}
 
 		private void BtnMoveAll_Click(object sender, EventArgs e)

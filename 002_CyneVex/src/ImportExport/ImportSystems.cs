@@ -98,8 +98,7 @@ namespace CyneVex.ImportExport
             var jsonOptions = new System.Text.Json.JsonSerializerOptions { WriteIndented = true };
             string jsonString = System.Text.Json.JsonSerializer.Serialize(system,jsonOptions);
 
-            SystemSettings settings = System.Text.Json.JsonSerializer.Deserialize<SystemSettings>(jsonString);
-            return settings;
+            return System.Text.Json.JsonSerializer.Deserialize<SystemSettings>(jsonString);
         }
 
         private void btnMoveAll_Click(object sender, EventArgs e)

@@ -85,8 +85,7 @@ namespace QXAutotrader
         }
         public string GetServerTime()
         {
-            var serverTime = OrderManager.IBClient.ClientSocket.ServerTime;
-            return serverTime;
+            return OrderManager.IBClient.ClientSocket.ServerTime;
         }
         public IntradayStockData GetIntradayStockData(int tickerID)
         {

@@ -178,8 +178,7 @@ namespace QXAutotrader
         public static MainPersistedData Clone(MainPersistedData source)
         {
             string json = JsonSerializer.Serialize(source);
-            MainPersistedData copy = JsonSerializer.Deserialize<MainPersistedData>(json);
-            return copy;
+            return JsonSerializer.Deserialize<MainPersistedData>(json);
         }
         public static void RemoveConfig(Guid id)
         {

@@ -641,7 +641,7 @@ namespace EllaRel.DataAccess
                     // Membership is inclusive at both ends of the period. A date that falls in a
                     // gap between periods gets 0.
                     if ((results[dateindex].Date >= timefirstday) && (results[dateindex].Date <= timelastday))
-                        results[dateindex].Value = (double)1;
+                        results[dateindex].Value = 1;
                     else
                         results[dateindex].Value = 0;
 

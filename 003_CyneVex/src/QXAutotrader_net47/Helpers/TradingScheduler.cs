@@ -154,7 +154,7 @@ namespace QXAutotrader_net47.Helpers
             {
                 if (maxReached)
                 {
-                    string msg = $"Scheduler moved to the next day because of 5 retries. Please check the QXAutotrader";
+                    string msg = $"Scheduler moved to the next day because of {MAX_RETRY} retries. Please check the QXAutotrader";
                     SendEmail($"Autotrader schedule moved to the next day", msg);
                     Log.Instance.AddToLog($"__{config.Name}__ {msg}");
                 }
