@@ -1427,14 +1427,7 @@ namespace CyneVex
 
             // Start returns at once and the click handler ends while the task runs.
             t1.Start();
-            t1.ContinueWith(t =>
-            {
-                string errorMessage = "Stock set generation failed: " + t.Exception.GetBaseException().Message;
-                InvokeControl(progressLabel, new MethodInvoker(() => { progressLabel.Text = errorMessage; }));
-                EnableRunButton(true);
-                EnableCancelButton(false);
-                isSerializeRunning = false;
-            }, TaskContinuationOptions.OnlyOnFaulted);
+            ObserveStockSetTaskFailure(t1);
 
         }
     }

@@ -94,7 +94,7 @@ namespace CyneVex
                     { failedSymbols.Add(symbol); }
                 });
 
-                string showMessage1 = "Finished processing Index Constituents: " + listOfSymbols.Keys.Count.ToString() + " symbols processed" + (failedSymbols.IsEmpty ? "" : ", failed: " + string.Join(", ", failedSymbols));
+                string showMessage1 = "Finished processing Index Constituents: " + listOfSymbols.Keys.Count.ToString() + " symbols processed" + FailedSymbolsText(failedSymbols);
                 MethodInvoker miMessage1 = delegate
                 {
                     progressLabel.Text = showMessage1;
@@ -117,14 +117,7 @@ namespace CyneVex
             });
 
             loadTask.Start();
-            loadTask.ContinueWith(t =>
-            {
-                string errorMessage = "Stock set generation failed: " + t.Exception.GetBaseException().Message;
-                InvokeControl(progressLabel, new MethodInvoker(() => { progressLabel.Text = errorMessage; }));
-                EnableRunButton(true);
-                EnableCancelButton(false);
-                isSerializeRunning = false;
-            }, TaskContinuationOptions.OnlyOnFaulted);
+            ObserveStockSetTaskFailure(loadTask);
         }
 
         private void generateIndexStockSetsToolStripMenuItem_Click(object sender, EventArgs e)
@@ -202,7 +195,7 @@ namespace CyneVex
                 // anything is written.
                 WriteIndexStockSets(indexStockSets, directory);
 
-                string showMessage1 = "Finished processing Index Constituents: " + listOfSymbols.Keys.Count.ToString() + " symbols processed" + (failedSymbols.IsEmpty ? "" : ", failed: " + string.Join(", ", failedSymbols));
+                string showMessage1 = "Finished processing Index Constituents: " + listOfSymbols.Keys.Count.ToString() + " symbols processed" + FailedSymbolsText(failedSymbols);
                 MethodInvoker miMessage1 = delegate
                 {
                     progressLabel.Text = showMessage1;
@@ -220,14 +213,7 @@ namespace CyneVex
             });
 
             loadTask.Start();
-            loadTask.ContinueWith(t =>
-            {
-                string errorMessage = "Stock set generation failed: " + t.Exception.GetBaseException().Message;
-                InvokeControl(progressLabel, new MethodInvoker(() => { progressLabel.Text = errorMessage; }));
-                EnableRunButton(true);
-                EnableCancelButton(false);
-                isSerializeRunning = false;
-            }, TaskContinuationOptions.OnlyOnFaulted);
+            ObserveStockSetTaskFailure(loadTask);
         }
 
         private void generateFullStockSetsToolStripMenuItem_Click(object sender, EventArgs e)
@@ -498,7 +484,7 @@ namespace CyneVex
 
                 // The total counts both the US and CA maps, including symbols on the skip list.
                 string showMessage1 = "Finished full stock sets: " +
-                    (listOfSymbols.Keys.Count + listOfSymbols_CA.Keys.Count).ToString() + " symbols processed" + (failedSymbols.IsEmpty ? "" : ", failed: " + string.Join(", ", failedSymbols));
+                    (listOfSymbols.Keys.Count + listOfSymbols_CA.Keys.Count).ToString() + " symbols processed" + FailedSymbolsText(failedSymbols);
                 MethodInvoker miMessage1 = delegate
                 {
                     progressLabel.Text = showMessage1;
@@ -516,14 +502,7 @@ namespace CyneVex
             });
 
             loadTask.Start();
-            loadTask.ContinueWith(t =>
-            {
-                string errorMessage = "Stock set generation failed: " + t.Exception.GetBaseException().Message;
-                InvokeControl(progressLabel, new MethodInvoker(() => { progressLabel.Text = errorMessage; }));
-                EnableRunButton(true);
-                EnableCancelButton(false);
-                isSerializeRunning = false;
-            }, TaskContinuationOptions.OnlyOnFaulted);
+            ObserveStockSetTaskFailure(loadTask);
         }
 
     }

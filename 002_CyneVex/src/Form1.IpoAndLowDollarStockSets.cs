@@ -243,7 +243,7 @@ namespace CyneVex
 
 
                 // The total counts every symbol iterated, including excluded and failed ones.
-                string messageTemp = "Finished full stock sets: " + (listOfSymbols.Keys.Count + listOfSymbols_CA.Keys.Count).ToString() + " symbols processed" + (failedSymbols.IsEmpty ? "" : ", failed: " + string.Join(", ", failedSymbols));
+                string messageTemp = "Finished full stock sets: " + (listOfSymbols.Keys.Count + listOfSymbols_CA.Keys.Count).ToString() + " symbols processed" + FailedSymbolsText(failedSymbols);
 
                 MethodInvoker methodInvokerDone = new MethodInvoker(() =>
                 {
@@ -265,14 +265,7 @@ namespace CyneVex
 
             });
             task.Start();
-            task.ContinueWith(t =>
-            {
-                string errorMessage = "Stock set generation failed: " + t.Exception.GetBaseException().Message;
-                InvokeControl(progressLabel, new MethodInvoker(() => { progressLabel.Text = errorMessage; }));
-                EnableRunButton(true);
-                EnableCancelButton(false);
-                isSerializeRunning = false;
-            }, TaskContinuationOptions.OnlyOnFaulted);
+            ObserveStockSetTaskFailure(task);
 
         }
 
@@ -469,7 +462,7 @@ namespace CyneVex
                     NorgateManager.WriteStockSet(indexStockSets2007_NO_HC_CA, directory + "All CA Penny stocks 2007_NO_HC_NEW.set");
                 }
 
-                string messageTemp = "Finished full stock sets: " + (listOfSymbols.Keys.Count + listOfSymbols_CA.Keys.Count).ToString() + " symbols processed" + (failedSymbols.IsEmpty ? "" : ", failed: " + string.Join(", ", failedSymbols));
+                string messageTemp = "Finished full stock sets: " + (listOfSymbols.Keys.Count + listOfSymbols_CA.Keys.Count).ToString() + " symbols processed" + FailedSymbolsText(failedSymbols);
 
                 MethodInvoker methodInvokerDone = new MethodInvoker(() =>
                 {
@@ -490,14 +483,7 @@ namespace CyneVex
 
             });
             task.Start();
-            task.ContinueWith(t =>
-            {
-                string errorMessage = "Stock set generation failed: " + t.Exception.GetBaseException().Message;
-                InvokeControl(progressLabel, new MethodInvoker(() => { progressLabel.Text = errorMessage; }));
-                EnableRunButton(true);
-                EnableCancelButton(false);
-                isSerializeRunning = false;
-            }, TaskContinuationOptions.OnlyOnFaulted);
+            ObserveStockSetTaskFailure(task);
 
         }
 
@@ -737,6 +723,30 @@ namespace CyneVex
                 list.EndUpdate();
                 list.Refresh();
             }
+        }
+
+        /// <summary>
+        /// If a stock-set task throws, its failure is shown and the run buttons and the running
+        /// flag are freed, as the end of the task would have done.
+        /// </summary>
+        private void ObserveStockSetTaskFailure(Task task)
+        {
+            task.ContinueWith(t =>
+            {
+                string errorMessage = "Stock set generation failed: " + t.Exception.GetBaseException().Message;
+                InvokeControl(progressLabel, new MethodInvoker(() => { progressLabel.Text = errorMessage; }));
+                EnableRunButton(true);
+                EnableCancelButton(false);
+                isSerializeRunning = false;
+            }, TaskContinuationOptions.OnlyOnFaulted);
+        }
+
+        /// <summary>
+        /// The symbols that failed, for the end of a stock-set message; empty when none failed.
+        /// </summary>
+        private static string FailedSymbolsText(ConcurrentBag<string> failedSymbols)
+        {
+            return failedSymbols.IsEmpty ? "" : ", failed: " + string.Join(", ", failedSymbols);
         }
     }
 }
