@@ -349,12 +349,13 @@ namespace QXAutotrader.backend
 
 						startTimeSpan = TimeSpan.FromMinutes(startMinutes);
 						var lastDt = DateTime.MinValue;
+						TimeZoneInfo easternZone = TimeZoneInfo.FindSystemTimeZoneById("Eastern Standard Time");
 						for (int i = 0; i < aggregateBarsHistorical.resultsCount; i++)
 						{
 							var data = aggregateBarsHistorical.results[i];
 							// The historical bars are converted from UTC to exchange local time,
 							// with daylight saving taken into account.
-							var dtOffset = TimeZoneInfo.ConvertTimeFromUtc(DateTimeOffset.FromUnixTimeMilliseconds((long)data.t).UtcDateTime, TimeZoneInfo.FindSystemTimeZoneById("Eastern Standard Time"));
+							var dtOffset = TimeZoneInfo.ConvertTimeFromUtc(DateTimeOffset.FromUnixTimeMilliseconds((long)data.t).UtcDateTime, easternZone);
 
 							if (lastDt < dtOffset)
 							{
