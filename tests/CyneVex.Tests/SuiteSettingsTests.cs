@@ -119,6 +119,7 @@ namespace CyneVex.Tests
             var monteCarlo = new MonteCarlo { InputEquity = curve, Iterations = 200, Years = 2 };
             monteCarlo.InputEquity = monteCarlo.NormalizeInput(curve, monteCarlo.Duration);
             Assert.Equal(new[] { 99f, 49.5f, 49f / 3 }, monteCarlo.InputEquity.ToArray(), new FloatEquality());
+            Assert.Equal(5, new MonteCarlo().NormalizeInput(curve, 50).Count);
 
             monteCarlo.InputEquity = new List<float> { 10, -20, 5, 15, -10, 8, -5, 12 };
             monteCarlo.GetIterationsRun(7, 100);
@@ -133,6 +134,15 @@ namespace CyneVex.Tests
             Assert.InRange(-originalDD, stats.MinDD, stats.MaxDD);
             Assert.Equal(0, stats.RuinedPercent);
             Assert.InRange(stats.CurrentMaxDDPercentile, 0, 100);
+            var dd = monteCarlo.IterationsStatistics.Take(200).Select(x => -x.DD).OrderBy(x => x).ToList();
+            var cagr = monteCarlo.IterationsStatistics.Take(200).Select(x => x.CAGR).OrderBy(x => x).ToList();
+            Assert.Equal((dd[99] + dd[100]) / 2, stats.MedianDD);
+            Assert.Equal((cagr[99] + cagr[100]) / 2, stats.MedianCAGR);
+
+            // A first return of -100 leaves the original curve at 0, so its CAGR is NaN
+            monteCarlo.InputEquity = new List<float> { -100, 5 };
+            monteCarlo.GetIterationsRun(7, 100);
+            Assert.Equal(0, monteCarlo.StatisticsAfterRun.CurrentCAGRPercentile);
             Assert.Equal(-25f, MonteCarlo.GetDD(new List<float> { 100, 120, 90 }));
         }
 

@@ -35,30 +35,30 @@ namespace CyneVex.util
         public MonterCarloStatistics StatisticsAfterRun => statisticsAfterRun;
 
         /// <summary>
-        /// Splits the series into blocks of Duration values and returns each block's percent change
-        /// from its first to its last value. Example with 250 values and Duration 100: blocks start
-        /// at 0, 100 and 200, and the last block ends at index 249. Block 0 ends at 99 and block 1
-        /// starts at 100, so the step between two blocks is in neither. A block whose first value
-        /// is 0 yields infinity or NaN.
+        /// Splits the series into blocks of blockDuration values and returns each block's percent
+        /// change from its first to its last value. Example with 250 values in blocks of 100:
+        /// blocks start at 0, 100 and 200, and the last block ends at index 249. Block 0 ends at 99
+        /// and block 1 starts at 100, so the step between two blocks is in neither. A block whose
+        /// first value is 0 yields infinity or NaN.
         /// </summary>
         public List<float> NormalizeInput(List<float> inputValues, int blockDuration)
         {
             List<float> normalize = new List<float>();
-            var j = inputEquity.Count / duration;
+            var j = inputValues.Count / blockDuration;
             List<int> indexNormalize = new List<int>();
             for (int i = 0; i < j; i++)
             {
-                indexNormalize.Add(i * duration);
+                indexNormalize.Add(i * blockDuration);
             }
-            if ((int)(((float)inputValues.Count / (float)duration - j) * duration) > 0)
+            if ((int)(((float)inputValues.Count / (float)blockDuration - j) * blockDuration) > 0)
             {
-                indexNormalize.Add(j * duration);
+                indexNormalize.Add(j * blockDuration);
                 j++;
             }
             foreach (var index in indexNormalize)
             {
                 var first = inputValues[index];
-                int indexLast = duration + index > inputValues.Count() ? inputValues.Count() - 1 : duration + index - 1;
+                int indexLast = blockDuration + index > inputValues.Count() ? inputValues.Count() - 1 : blockDuration + index - 1;
                 var last = inputValues[indexLast];
                 var value = 100 * (last - first) / first;
                 normalize.Add(value);
@@ -155,6 +155,14 @@ namespace CyneVex.util
             }
             return dd;
         }
+        /// <summary>
+        /// The middle of the sorted values, or the mean of the two middle ones for an even count.
+        /// </summary>
+        private static float Median(IEnumerable<float> values)
+        {
+            var sorted = values.OrderBy(x => x).ToList();
+            return (sorted[(sorted.Count - 1) / 2] + sorted[sorted.Count / 2]) / 2;
+        }
         private float GetCAGR(List<float> iterationEquity)
         {
             return StatisticsRollingCAGR.GetCurrentCAGR(iterationEquity[0], iterationEquity[iterationEquity.Count - 1], Years);
@@ -194,10 +202,10 @@ namespace CyneVex.util
             statisticsAfterRun.AverageCAGR = iterationsStatistics.Select(x => x.CAGR.ToString()=="NaN"? -100f : x.CAGR).Average();
             statisticsAfterRun.MinDD = -iterationsStatistics.Select(x => x.DD).Max();
             statisticsAfterRun.MaxDD = -iterationsStatistics.Select(x => x.DD).Min();
-            statisticsAfterRun.MedianDD = (statisticsAfterRun.MaxDD - statisticsAfterRun.MinDD) / 2;
+            statisticsAfterRun.MedianDD = Median(iterationsStatistics.Select(x => -x.DD));
             statisticsAfterRun.MaxCAGR = iterationsStatistics.Select(x => x.CAGR.ToString() == "NaN" ? -100f : x.CAGR).Max();
             statisticsAfterRun.MinCAGR = iterationsStatistics.Select(x => x.CAGR.ToString() == "NaN" ? -100f : x.CAGR).Min();
-            statisticsAfterRun.MedianCAGR = (statisticsAfterRun.MaxCAGR - statisticsAfterRun.MinCAGR) / 2;
+            statisticsAfterRun.MedianCAGR = Median(iterationsStatistics.Select(x => x.CAGR.ToString() == "NaN" ? -100f : x.CAGR));
             statisticsAfterRun.AverageMAR = statisticsAfterRun.AverageCAGR / statisticsAfterRun.AverageDD;
             statisticsAfterRun.MinMAR = statisticsAfterRun.MinCAGR / statisticsAfterRun.MaxDD;
             statisticsAfterRun.MaxMAR = statisticsAfterRun.MaxCAGR / statisticsAfterRun.MinDD;
@@ -218,9 +226,9 @@ namespace CyneVex.util
             // Rank of the original among all Iterations + 1 entries. Ties take the lowest index.
             // Example: 2000 iterations with the original at sorted index 1500 gives 100 × 1500 /
             // 2001 ≈ 75.
-            statisticsAfterRun.CurrentCAGRPercentile = (float)(100 * iterationsStatistics.OrderBy(x => x.CAGR).Select((x, index) => new { test = x.CAGR == iterationStatOriginal.CAGR, value = index }).Where(x => x.test).Select(x => x.value).First()) / (float)(iterations + 1);
-            statisticsAfterRun.CurrentMaxDDPercentile = (float)(100 * iterationsStatistics.OrderBy(x => x.DD).Select((x, index) => new { test = x.DD == iterationStatOriginal.DD, value = index }).Where(x => x.test).Select(x => x.value).First()) / (float)(iterations + 1);
-            statisticsAfterRun.CurrentMARPercentile = (float)(100 * iterationsStatistics.OrderBy(x => x.CAGR / x.DD).Select((x, index) => new { test = x.CAGR / x.DD == iterationStatOriginal.CAGR / iterationStatOriginal.DD, value = index }).Where(x => x.test).Select(x => x.value).First()) / (float)(iterations + 1);
+            statisticsAfterRun.CurrentCAGRPercentile = (float)(100 * iterationsStatistics.OrderBy(x => x.CAGR).Select((x, index) => new { test = x.CAGR.Equals(iterationStatOriginal.CAGR), value = index }).Where(x => x.test).Select(x => x.value).First()) / (float)(iterations + 1);
+            statisticsAfterRun.CurrentMaxDDPercentile = (float)(100 * iterationsStatistics.OrderBy(x => x.DD).Select((x, index) => new { test = x.DD.Equals(iterationStatOriginal.DD), value = index }).Where(x => x.test).Select(x => x.value).First()) / (float)(iterations + 1);
+            statisticsAfterRun.CurrentMARPercentile = (float)(100 * iterationsStatistics.OrderBy(x => x.CAGR / x.DD).Select((x, index) => new { test = (x.CAGR / x.DD).Equals(iterationStatOriginal.CAGR / iterationStatOriginal.DD), value = index }).Where(x => x.test).Select(x => x.value).First()) / (float)(iterations + 1);
         }
     }
 }
