@@ -53,11 +53,14 @@ namespace EllaRel.Tests
 		public void DailyBars_ComeBackInDateOrderWithTheirValues()
 		{
 			var (result, bars) = db.GetData(1, Day(10), Day(12), PaddingType.None, AdjustmentType.None);
+			var closeResult = db.GetUnadjustedCloseTimeSeries(1, out List<RecIndicator> closes, Day(10), Day(12));
 
 			Assert.True(result.IsSuccess());
 			Assert.Equal(new[] { Day(10), Day(11), Day(12) }, bars.Select(b => b.Date));
 			Assert.Equal(new double[] { 17, 18, 19 }, bars.Select(b => b.Close));
 			Assert.Equal(1000, bars[0].Volume);
+			Assert.True(closeResult.IsSuccess());
+			Assert.Equal(new double[] { 17, 18, 19 }, closes.Select(r => r.Value));
 		}
 
 		[Fact]

@@ -415,11 +415,7 @@ namespace EllaRel.DataAccess
             return (OperationResult.Success, dividendList);
         }
 
-        /// <summary>
-        /// The list parameter is passed by value, so the series read through the out argument is
-        /// not visible to the caller. Only the status is returned.
-        /// </summary>
-        internal OperationResult GetUnadjustedCloseTimeSeries(int assetId, List<RecIndicator> unadjustedCloseTimeSeries, DateTime startDate, DateTime endDate)
+        internal OperationResult GetUnadjustedCloseTimeSeries(int assetId, out List<RecIndicator> unadjustedCloseTimeSeries, DateTime startDate, DateTime endDate)
         {
             var cobraStart = new CobraDateTimeRecordstatus(startDate);
             var cobraEnd = new CobraDateTimeRecordstatus(endDate);
