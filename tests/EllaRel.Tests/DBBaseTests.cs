@@ -237,11 +237,15 @@ namespace EllaRel.Tests
 				"CREATE TABLE futuresmarket(futuresmarketid INTEGER, code TEXT, alvolixlongname TEXT, ticksize REAL, lowesteverticksize REAL, initialmargin REAL, pointvalue REAL, currency TEXT, exchid INTEGER, recordstatus INTEGER)",
 				"CREATE TABLE issuerfuturesdetail(issuerid INTEGER, futuresmarketid INTEGER, sessionid INTEGER, recordstatus INTEGER)",
 				"CREATE TABLE issuer(issuerid INTEGER, issuername TEXT, issuercode TEXT, recordstatus INTEGER)",
-				"CREATE TABLE asset(assetid INTEGER, code TEXT, issuerid INTEGER, recordstatus INTEGER, pcode INTEGER)",
+				"CREATE TABLE asset(assetid INTEGER, code TEXT, issuerid INTEGER, recordstatus INTEGER, pcode INTEGER, lastquoted INTEGER)",
+				"CREATE TABLE assetfuturesdetail(assetid INTEGER, contractyear INTEGER, contractmonth INTEGER)",
+				"CREATE TABLE futuresdelivery(futuresmarketid INTEGER, contractyear INTEGER, contractmonth INTEGER, firstnoticedate INTEGER, priordayfnd INTEGER)",
 				"INSERT INTO futuresmarket VALUES(1,'ES','E-mini S&P 500',0.25,0.25,12000,50,'USD',1,1)",
 				"INSERT INTO issuerfuturesdetail VALUES(5,1,1,1)",
 				"INSERT INTO issuer VALUES(5,'E-mini S&P 500 (Day)','ES.D',1)",
-				"INSERT INTO asset VALUES(100,'ESH24',5,1,1)");
+				"INSERT INTO asset VALUES(100,'ESH24',5,1,1,NULL)",
+				"INSERT INTO assetfuturesdetail VALUES(100,2024,3)",
+				$"INSERT INTO futuresdelivery VALUES(1,2024,3,{new DateTime(2024, 2, 29).ToOADate()},{new DateTime(2024, 2, 28).ToOADate()})");
 			var fut = new DBBase(dir, Database.future);
 			try
 			{
@@ -249,6 +253,8 @@ namespace EllaRel.Tests
 				Assert.Equal(50, fut.GetFuturesMarketPointValue("ES.D").Item2);
 				Assert.Equal(12000, fut.GetFuturesMargin(100).Item2);
 				Assert.Equal(new[] { "ES" }, fut.GetFuturesMarketSymbols().Item2);
+				Assert.Equal((OperationResult.Success, (DateTime?)new DateTime(2024, 2, 29)), fut.GetFirstNoticeDate(100));
+				Assert.Equal(new DateTime(2024, 2, 28), fut.GetPriorDayFND(100).Item2);
 			}
 			finally
 			{

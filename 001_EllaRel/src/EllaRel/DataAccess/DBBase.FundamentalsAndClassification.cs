@@ -375,7 +375,7 @@ namespace EllaRel.DataAccess
 
 			// A row means the asset is an entitled future with a delivery entry. A null first
 			// notice date gives Warning, and no row at all gives ErrorAccessingItem.
-			SQLiteCommand cmdSQLRead = new SQLiteCommand("SELECT f1.firstnoticedate,a1.lastquoted FROM asset a1,assetfuturedetail a2,issuerfuturesdetail i1,futuresdelivery f1 WHERE a1.assetid=" + assetId.ToString() + " AND a2.assetId=a1.assetId AND i1.issuerid=a1.issuerid AND i1.futuresmarketid=f1.futuresmarketid AND f1.contractyear=a2.contractyear AND f1.contractmonth=a2.contractmonth  " + string.Format(" AND (a1.pcode &{0}> 0)", APIHelper.LastUpdate), dbCoreCon);
+			SQLiteCommand cmdSQLRead = new SQLiteCommand("SELECT f1.firstnoticedate,a1.lastquoted FROM asset a1,assetfuturesdetail a2,issuerfuturesdetail i1,futuresdelivery f1 WHERE a1.assetid=" + assetId.ToString() + " AND a2.assetId=a1.assetId AND i1.issuerid=a1.issuerid AND i1.futuresmarketid=f1.futuresmarketid AND f1.contractyear=a2.contractyear AND f1.contractmonth=a2.contractmonth  " + string.Format(" AND (a1.pcode &{0}> 0)", APIHelper.LastUpdate), dbCoreCon);
 			SQLiteDataReader sqlResults = null;
 			try
 			{
