@@ -83,8 +83,9 @@ namespace EllaRel.DataAccess
 		}
 
 		/// <summary>
-		/// Decrements the one-byte reader count, never below zero. Errors are swallowed, so a
-		/// failed release leaves the count as it was.
+		/// Decrements the one-byte reader count, never below zero, under the same one-byte lock
+		/// at offset 8 that getASharedLock takes. Errors are swallowed, so a failed release leaves
+		/// the count as it was.
 		/// </summary>
 		internal void releaseLock()
 		{
@@ -98,12 +99,18 @@ namespace EllaRel.DataAccess
 					.Replace("core_", "");
 				fs = File.Open(NgdbPath + lockfile + ".lock", FileMode.OpenOrCreate,
 					FileAccess.ReadWrite, FileShare.ReadWrite);
+				while (true)
+				{
+					try { fs.Lock(8, 1); break; }
+					catch (IOException) { WaitMilliseconds(50); }
+				}
 				var readerLocks = fs.ReadByte();
 				if (readerLocks > 0) readerLocks--;
 
 				fs.Position = 0;
 				fs.WriteByte((byte)readerLocks);
 				fs.Flush();
+				fs.Unlock(8, 1);
 			}
 			catch
 			{
@@ -282,6 +289,16 @@ namespace EllaRel.DataAccess
 					// zero; any nonzero value in either keeps this reader waiting.
 					if (testByte <= 0 && testByte022 <= 0)
 					{
+						// Readers serialize the count update with a one-byte lock just past the
+						// 8-byte layout, leaving bytes 0-7 free for the writer; a held lock counts
+						// as a busy attempt.
+						try { fs.Lock(8, 1); }
+						catch (IOException)
+						{
+							readerLockCounter++;
+							WaitMilliseconds(50);
+							continue;
+						}
 						fs.Position = 0;
 						var readerLocks = fs.ReadByte();
 						readerLocks++;
@@ -306,6 +323,7 @@ namespace EllaRel.DataAccess
 						// cast truncates.
 						fs.WriteByte((byte)readerLocks);
 						fs.Flush();
+						fs.Unlock(8, 1);
 						hasLock = true;
 						break;
 					}
