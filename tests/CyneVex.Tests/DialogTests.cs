@@ -204,6 +204,31 @@ namespace CyneVex.Tests
             Assert.False(File.Exists(Path.Combine(folder, "B.set")));
             Assert.Equal(("B.set", "A.set"), renames.Last());
             Assert.Equal(setA, dialog.StockSettFilePath);
+            Assert.DoesNotContain("B.set", Drive.Get<ComboBox>(dialog, "cbSystemsStockSetList").Items.Cast<string>());
+        }
+
+        [Fact]
+        public void AStockSetThatCannotBeSavedKeepsItsEditsAndSaysSo()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"), "Stock Sets");
+            Directory.CreateDirectory(folder);
+            string setA = Path.Combine(folder, "A.set");
+            File.WriteAllLines(setA, new[] { "AAPL" });
+            File.WriteAllLines(Path.Combine(folder, "B.set"), new[] { "MSFT" });
+            DialogStockSelector dialog = OpenStockSets(setA, new List<(string, string)>());
+            Drive.Get<TextBox>(dialog, "txtStockName").Text = "TSLA";
+            Drive.Click(dialog, "btnAddStock_Click");
+            File.Delete(setA);
+            Directory.CreateDirectory(setA); // the set can no longer be written
+
+            using (var answer = new ModalAnswer("Yes", "OK", "Yes", "OK"))
+            {
+                Drive.Get<ComboBox>(dialog, "cbSystemsStockSetList").SelectedItem = "B.set";
+                Assert.Equal(setA, dialog.StockSettFilePath);
+                Assert.Equal(new[] { "AAPL", "TSLA" }, Rows(dialog));
+                Drive.Modal(dialog, () => dialog.Close());
+                Assert.Equal(new[] { "Confirm", "Error", "Confirm", "Error" }, answer.Captions);
+            }
         }
 
         [Fact]

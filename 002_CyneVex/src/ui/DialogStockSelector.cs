@@ -184,8 +184,11 @@ namespace CyneVex.ui
             switch (result)
             {
                 case DialogResult.Yes:
-                    SaveStockSet(StockSettFilePath, _stocksList);
-                    break;
+                    if (SaveStockSet(StockSettFilePath, _stocksList))
+                        break;
+                    // A failed save keeps the dialog open with the edits.
+                    MessageBox.Show($"There was an error, when try save Stock set", "Error");
+                    goto default;
 
                 case DialogResult.No:
                     // No writes the loaded snapshot back to the file, so the file matches what was
@@ -252,8 +255,10 @@ namespace CyneVex.ui
             if (sets == null) 
                 sets = _setsList;
 
-            // Only missing names are added, so repeated calls after Initialize do not duplicate
-            // entries.
+            // Names no longer in the list (a deleted or renamed set) are removed, and only missing
+            // names are added, so repeated calls after Initialize do not duplicate entries.
+            foreach (var stale in cbSystemsStockSetList.Items.Cast<string>().Except(sets).ToList())
+                cbSystemsStockSetList.Items.Remove(stale);
             foreach (var set in sets)
                 if (!cbSystemsStockSetList.Items.Contains(set))
                     cbSystemsStockSetList.Items.Add(set);
@@ -451,8 +456,11 @@ namespace CyneVex.ui
                     case DialogResult.No:
                         break;
                     case DialogResult.Yes:
-                        SaveStockSet(StockSettFilePath, _stocksList);
-                        break;
+                        if (SaveStockSet(StockSettFilePath, _stocksList))
+                            break;
+                        // A failed save keeps the edited set selected, as Cancel does.
+                        MessageBox.Show($"There was an error, when try save Stock set", "Error");
+                        goto default;
                     default:
                         // The handler is detached while the old selection is restored, so
                         // reverting does not re-enter here and prompt again.
