@@ -38,6 +38,8 @@ namespace CyneVex.Tests
             var position = new Position { PriorSplit = 1, Shares = 100, LongShortDirection = true, EntryPrice = 50, EntryStopPrice = 45 };
             Assert.Equal(500, position.RiskPerStopValue, 3);   // (50-45)*100
             Assert.Equal(200, position.SharesPerRisk(1000));   // 1000/5
+            Assert.Equal(0, new Position { PriorSplit = 1, LongShortDirection = true, CurrentPrice = 45, EntryStopPrice = 45 }.SharesPerRisk(1000));
+            Assert.Equal(0, new Position { LongShortDirection = true, CurrentPrice = 50 }.SharesPerEquity(10000)); // split factor still 0
             Assert.False(position.IsStopTriggered);
 
             position.CurrentPrice = 44;

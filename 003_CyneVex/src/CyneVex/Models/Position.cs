@@ -442,12 +442,13 @@ namespace CyneVex.Models
         {
             if (longshortDirection)
             {
-                // Example: risk 1000, current 50, stop 45, split 1 gives 1000 / 5 = 200 shares.
-                return (int)Math.Abs(riskFactor / ((currentPrice - entryStopPrice)*priorSplit));
+                // Example: risk 1000, current 50, stop 45, split 1 gives 1000 / 5 = 200 shares. A
+                // price at the stop, or a split factor still 0, gives 0 shares.
+                return (currentPrice - entryStopPrice) * priorSplit == 0 ? 0 : (int)Math.Abs(riskFactor / ((currentPrice - entryStopPrice)*priorSplit));
             }
             else
             {
-                return (int)Math.Abs(riskFactor/((entryStopPrice - currentPrice)*priorSplit));
+                return (entryStopPrice - currentPrice) * priorSplit == 0 ? 0 : (int)Math.Abs(riskFactor/((entryStopPrice - currentPrice)*priorSplit));
             }
         }
 
@@ -456,12 +457,13 @@ namespace CyneVex.Models
             if (longshortDirection)
             {
                 // Example: equity 10000, current 50, no back adjustment, split 1 gives 200 shares.
-                // A short uses the mirrored price 2*entry - current.
-                return (int)Math.Abs(equity / ((currentPrice + (double)backAdjustmentsFutures) * priorSplit));
+                // A short uses the mirrored price 2*entry - current. A split factor still 0 gives 0
+                // shares.
+                return (currentPrice + (double)backAdjustmentsFutures) * priorSplit == 0 ? 0 : (int)Math.Abs(equity / ((currentPrice + (double)backAdjustmentsFutures) * priorSplit));
             }
             else
             {
-                return (int)Math.Abs(equity / ((entryPrice + entryPrice - currentPrice + (double)backAdjustmentsFutures) * priorSplit));
+                return (entryPrice + entryPrice - currentPrice + (double)backAdjustmentsFutures) * priorSplit == 0 ? 0 : (int)Math.Abs(equity / ((entryPrice + entryPrice - currentPrice + (double)backAdjustmentsFutures) * priorSplit));
             }
         }
 
