@@ -48,12 +48,14 @@ namespace QXAutotrader
                 OrderManager.IBClient.HistoricalData += HistoricalDataORB;
                 OrderManager.IBClient.HistoricalDataUpdate += HistoricalDataUpdateORB;
                 OrderManager.IBClient.HistoricalDataEnd += HistoricalDataEndORB;
+                OrderManager.IBClient.Error += ErrorORB;
             }
             else
             {
                 OrderManager.IBClient.HistoricalData -= HistoricalDataORB;
                 OrderManager.IBClient.HistoricalDataUpdate -= HistoricalDataUpdateORB;
                 OrderManager.IBClient.HistoricalDataEnd -= HistoricalDataEndORB;
+                OrderManager.IBClient.Error -= ErrorORB;
             }
         }
         public int AddSymbolORB(String symbol)
@@ -170,7 +172,8 @@ namespace QXAutotrader
                             // sends no request, so the wait below would never end.
                             throw new NotSupportedException();
                     }
-                    // Wait for data to be received (use the flag that is set when we receive EOS)
+                    // Wait for data to be received (use the flag that is set when we receive EOS,
+                    // or an error for this request)
                     while (DictSymbolIDtoIntradayDataORB[intradayORB.TickerID].FinishedCollectingData == false)
                     {
                         Thread.Sleep(10);
@@ -368,9 +371,21 @@ namespace QXAutotrader
             if (DictSymbolIDtoIntradayDataORB.ContainsKey(message.RequestId))
             {
                 IntradayStockData stockData = DictSymbolIDtoIntradayDataORB[message.RequestId];
-                // This flag is what ends the polling loop in AddRequestForORB.
+                // This flag, also set by ErrorORB, is what ends the polling loop in AddRequestForORB.
                 stockData.FinishedCollectingData = true;
 
+            }
+        }
+        /// <summary>
+        /// TWS answers a failed historical request with an error for its id instead of
+        /// HistoricalDataEnd, so the error also ends the wait.
+        /// </summary>
+        public void ErrorORB(int id, int errorCode, string errorMsg, Exception ex)
+        {
+            if (DictSymbolIDtoIntradayDataORB.ContainsKey(id))
+            {
+                IntradayStockData stockData = DictSymbolIDtoIntradayDataORB[id];
+                stockData.FinishedCollectingData = true;
             }
         }
     }
