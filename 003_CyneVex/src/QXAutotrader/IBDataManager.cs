@@ -157,7 +157,8 @@ namespace QXAutotrader
 
                             // The end time is sent in the dash-separated form after conversion
                             // to UTC, with a duration equal to the opening-range length
-                            // so a single bar covers the range.
+                            // so the bars returned cover the range: a single bar, or three for
+                            // 45 and 90 minutes.
                             string queryTime = time.ToString("yyyyMMdd-HH:mm:ss");
                             string duration = GetDuration(intradayORB);
                             string barSize = GetBarSize(intradayORB);
@@ -200,8 +201,8 @@ namespace QXAutotrader
             {
                 case CyneVex.backend.ORBType.ORB_1M:
                     // Bar sizes are written in the exact text form that TWS accepts, such as "1
-                    // mins" and "1 hour".
-                    result = "1 mins";
+                    // min" and "1 hour".
+                    result = "1 min";
                     break;
                 case CyneVex.backend.ORBType.ORB_5M:
                     result = "5 mins";
@@ -219,13 +220,15 @@ namespace QXAutotrader
                     result = "30 mins";
                     break;
                 case CyneVex.backend.ORBType.ORB_45M:
-                    result = "45 mins";
+                    // TWS has no 45 or 90 minute bar: three 15 or 30 minute bars are folded
+                    // into the range by HistoricalDataORB.
+                    result = "15 mins";
                     break;
                 case CyneVex.backend.ORBType.ORB_60M:
                     result = "1 hour";
                     break;
                 case CyneVex.backend.ORBType.ORB_90M:
-                    result = "90 mins";
+                    result = "30 mins";
                     break;
                 case CyneVex.backend.ORBType.ORB_2H:
                     result = "2 hours";
@@ -322,20 +325,23 @@ namespace QXAutotrader
             return result;
         }
         /// <summary>
-        /// Each bar overwrites the previous values, so after several bars only the last one is
-        /// kept.
+        /// The bars of one request are folded into the range: the open is the first bar's, the
+        /// high and low are the extremes, the close, VWAP and date are the last bar's and the
+        /// volumes are summed. A stored high of 0 marks the first bar.
         /// </summary>
         public void HistoricalDataORB(HistoricalDataMessage message)
         {
             if (DictSymbolIDtoIntradayDataORB.ContainsKey(message.RequestId))
             {
                 IntradayStockData stockData = DictSymbolIDtoIntradayDataORB[message.RequestId];                
+                bool isFirstBar = stockData.CurrentHighPrice == 0;
                 stockData.CurrentClosePrice = message.Close;
-                stockData.CurrentLowPrice = message.Low;
-                stockData.CurrentHighPrice = message.High;
-                stockData.CurrentOpenPrice = message.Open;
+                stockData.CurrentLowPrice = isFirstBar ? message.Low : Math.Min(stockData.CurrentLowPrice, message.Low);
+                stockData.CurrentHighPrice = Math.Max(stockData.CurrentHighPrice, message.High);
+                if (isFirstBar)
+                    stockData.CurrentOpenPrice = message.Open;
                 stockData.CurrentVWAP = message.Wap;
-                stockData.CurrentVolume = message.Volume;
+                stockData.CurrentVolume += message.Volume;
                 // DateTime.Now is only a starting value; TryParseExact replaces it even on
                 // failure, and the date is stored only when the text matches the full date-time
                 // pattern, so date-only bar text leaves the old date in place.
@@ -346,8 +352,7 @@ namespace QXAutotrader
             }
         }
         /// <summary>
-        /// Live update bars are handled the same way as historical bars, overwriting the last
-        /// stored values.
+        /// Live update bars overwrite the last stored values.
         /// </summary>
         public void HistoricalDataUpdateORB(HistoricalDataMessage message)
         {
