@@ -72,8 +72,8 @@ namespace QXAutotrader.backend
 
 		/// <summary>
 		/// Starts from the day before the given date and steps back one day at a time until the
-		/// service returns at least one bar. actualTestDate reports the day used. The loop has no
-		/// limit, so persistent failures, such as a bad key or no network, keep it running forever.
+		/// service returns at least one bar. actualTestDate reports the day used. A request that
+		/// fails, such as with a bad key or no network, ends the search and null is returned.
 		/// This request is unadjusted, unlike the current-date reads.
 		/// </summary>
 		public AggregateBarsCollection ReadClosePriceForPreviousDate(String symbol, DateTime date, BarType barType, int multiplier, WebClient webClient, out DateTime actualTestDate)
@@ -108,6 +108,7 @@ namespace QXAutotrader.backend
 				catch (Exception e)
 				{
 					var message = e.Message;
+					return null;
 				}
 
 				if (jsonResults != null && jsonResults.resultsCount > 0)
