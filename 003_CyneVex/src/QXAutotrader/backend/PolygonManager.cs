@@ -474,7 +474,8 @@ namespace QXAutotrader.backend
 
 		/// <summary>
 		/// Folds a bar into the running high, low and volume once it is at or after the range
-		/// start. The first such bar is stored by reference and then extended. It returns true only
+		/// start. The first such bar is copied into a new bar that is then extended, so the given
+		/// bars are left unchanged and each volume is counted once. It returns true only
 		/// on the bar whose time exactly equals the range end, so a missing end-minute bar means
 		/// the range is never completed.
 		/// </summary>
@@ -486,7 +487,7 @@ namespace QXAutotrader.backend
 				if (res.isOpenFound == false)
 				{
 					//this should be counted only once
-					res.res = data;
+					res.res = new PolygonStockData { t = data.t, c = data.c, vw = data.vw };
 					res.isOpenFound = true;
 					res.res.o = data.o;
 					res.res.h = data.h;
