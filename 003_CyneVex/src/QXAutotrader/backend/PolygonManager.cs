@@ -350,6 +350,7 @@ namespace QXAutotrader.backend
 
 						startTimeSpan = TimeSpan.FromMinutes(startMinutes);
 						var lastDt = DateTime.MinValue;
+						var lastBarDay = DateTime.MinValue;
 						TimeZoneInfo easternZone = TimeZoneInfo.FindSystemTimeZoneById("Eastern Standard Time");
 						for (int i = 0; i < aggregateBarsHistorical.resultsCount; i++)
 						{
@@ -357,6 +358,11 @@ namespace QXAutotrader.backend
 							// The historical bars are converted from UTC to exchange local time,
 							// with daylight saving taken into account.
 							var dtOffset = TimeZoneInfo.ConvertTimeFromUtc(DateTimeOffset.FromUnixTimeMilliseconds((long)data.t).UtcDateTime, easternZone);
+							// Each day starts a new range, so a day without its range-end bar is
+							// dropped instead of merging into the next day's range.
+							if (dtOffset.Date != lastBarDay)
+								psdi = new PolygonStockDataInternal();
+							lastBarDay = dtOffset.Date;
 
 							if (lastDt < dtOffset)
 							{
