@@ -103,7 +103,7 @@ namespace QXAutotrader.Tests
         }
 
         [Fact]
-        public void APreviousDateReadEndsWithNullWhenTheRequestFails()
+        public async Task APreviousDateReadEndsWithNullWhenTheRequestFails()
         {
             var client = new FailingWebClient();
             object polygon = NewPolygonManager();
@@ -111,13 +111,13 @@ namespace QXAutotrader.Tests
 
             Task<object> reading = Task.Run(() => Call(polygon, "ReadClosePriceForPreviousDate", args));
 
-            Assert.True(reading.Wait(5000), "the read did not end");
-            Assert.Null(reading.Result);
+            Assert.True(await Task.WhenAny(reading, Task.Delay(5000)) == reading, "the read did not end");
+            Assert.Null(await reading);
             Assert.Equal(1, client.Requests);
         }
 
         [Fact]
-        public void AHistoricalRequestAnsweredWithAnErrorEnds()
+        public async Task AHistoricalRequestAnsweredWithAnErrorEnds()
         {
             var client = new IBClient(new EReaderMonitorSignal());
             object manager = NewDataManager(client);
@@ -127,12 +127,14 @@ namespace QXAutotrader.Tests
             // TWS's answer to the request, as its error 162 for no market data permission; sent until the
             // request is waiting
             MethodInfo error = typeof(IBClient).GetMethod("error", Any);
-            DateTime deadline = DateTime.Now.AddSeconds(5);
-            while (!request.Wait(50) && DateTime.Now < deadline)
+            for (int i = 0; i < 100 && !request.IsCompleted; i++)
+            {
                 error.Invoke(client, new object[] { id, 162, "Historical Market Data Service error message:No market data permissions", null });
+                await Task.WhenAny(request, Task.Delay(50));
+            }
 
             Assert.True(request.IsCompleted, "the request did not end");
-            Assert.Equal(id, (int)request.Result);
+            Assert.Equal(id, (int)await request);
         }
 
         [Fact]
