@@ -57,7 +57,7 @@ namespace CyneVex
                 var updatePath = settingsManager.CurrentSettings.GlobalSettings.UpgradeServerPath;
                 if (string.IsNullOrWhiteSpace(updatePath))
                     updatePath = settingsManager.CurrentSettings.GlobalSettings.UpgradeServerPath = "203.0.113.10";
-                var xmlUrl = "http://" + updatePath + "/CyneVexUpdater.xml";
+                var xmlUrl = "https://" + updatePath + "/CyneVexUpdater.xml";
                 using (var response = await autoCheckHttpClient.GetAsync(xmlUrl))
                 {
                     if (response.IsSuccessStatusCode)

@@ -240,7 +240,7 @@ namespace CyneVex
             {
                 settingsManager.CurrentSettings.GlobalSettings.UpgradeServerPath = "203.0.113.10";
             }
-            AutoUpdater.Start("http://" + settingsManager.CurrentSettings.GlobalSettings.UpgradeServerPath + "/CyneVexUpdater.xml");
+            AutoUpdater.Start("https://" + settingsManager.CurrentSettings.GlobalSettings.UpgradeServerPath + "/CyneVexUpdater.xml");
         }
         private void AutoUpdaterOnCheckForUpdateEvent(UpdateInfoEventArgs args)
         {

@@ -87,20 +87,10 @@ namespace CyneVex.Tests
         [Fact]
         public void UpdateCheckAsksTheServerOfTheSuite()
         {
-            int port = new Random().Next(20000, 40000);
-            using (var server = new HttpListener())
+            using (var server = new TlsUpdateServer(port => "<item><version>99.0.0.0</version><url>https://127.0.0.1:" + port + "/setup.exe</url><mandatory>false</mandatory></item>"))
             using (var program = Form1Harness.WithSuite("Alpha"))
             {
-                server.Prefixes.Add("http://127.0.0.1:" + port + "/");
-                server.Start();
-                server.BeginGetContext(r =>
-                {
-                    HttpListenerContext context = server.EndGetContext(r);
-                    byte[] xml = Encoding.UTF8.GetBytes("<item><version>99.0.0.0</version><url>http://127.0.0.1:" + port + "/setup.exe</url><mandatory>false</mandatory></item>");
-                    context.Response.OutputStream.Write(xml, 0, xml.Length);
-                    context.Response.Close();
-                }, null);
-
+                int port = server.Port;
                 program.Get<TextBox>("textUpgradeServerPath").Text = "127.0.0.1:" + port;
                 program.Key(Keys.Control | Keys.S);
                 using (var boxes = new ModalAnswer("No", "No", "No"))

@@ -147,18 +147,9 @@ namespace CyneVex.Tests
         public void StartChecksTheUpdateServerOfTheSuiteAndShowsANewerVersion()
         {
             var settings = new SettingsManager().ReadSettings(suitePath);
-            using (var server = new System.Net.HttpListener())
+            using (var server = new TlsUpdateServer(port => "<item><version>99.0.0.0</version><url>https://127.0.0.1/CyneVex.zip</url></item>"))
             {
-                int port = 8000 + new Random().Next(1000);
-                server.Prefixes.Add("http://127.0.0.1:" + port + "/");
-                server.Start();
-                server.BeginGetContext(result =>
-                {
-                    var context = server.EndGetContext(result);
-                    var xml = System.Text.Encoding.UTF8.GetBytes("<item><version>99.0.0.0</version><url>http://127.0.0.1/CyneVex.zip</url></item>");
-                    context.Response.OutputStream.Write(xml, 0, xml.Length);
-                    context.Response.Close();
-                }, null);
+                int port = server.Port;
                 settings.GlobalSettings.UpgradeServerPath = "127.0.0.1:" + port;
                 new SettingsManager().SaveSettings(suitePath, settings);
 
