@@ -11,44 +11,45 @@ namespace CyneVex.Tests
 {
     /// <summary>
     /// An HTTPS update server on 127.0.0.1 that answers one request with the XML made for its
-    /// port. Its certificate (for IP 127.0.0.1, password "x") is trusted while it runs by a copy
-    /// in Mono's user trust folder under its subject hash, removed again at Dispose.
+    /// port. Its certificate (for IP 127.0.0.1 only, not a CA, password "x") is trusted while it
+    /// runs by a copy in Mono's user trust folder under its subject hash, removed at Dispose.
     /// </summary>
     internal sealed class TlsUpdateServer : IDisposable
     {
         private const string Pfx =
-            "MIIJWQIBAzCCCR8GCSqGSIb3DQEHAaCCCRAEggkMMIIJCDCCA78GCSqGSIb3DQEHBqCCA7AwggOsAgEAMIIDpQYJKoZIhvcNAQcB" +
-            "MBwGCiqGSIb3DQEMAQMwDgQIFkad7XEx4x0CAggAgIIDePAdcVRm6AZhRHjqKikfz3yZwoYpif8X2+tVMn7EABzmZFO5/pO2Vfv1" +
-            "j/CZQF3ff4fRRYn0suP1TvH3yunrQ3JHiWLWHHVsDJ4kn0Lf76f2dXqFFPmwxetjZke07k1kcGiRU4LdWOGVMI3OxYqkRXs4a2jT" +
-            "W3VEYDI5YqoAhuQYcv0mzgjs7v5lPz2ut41mq0jc7B9ZSUd53d282HaAwFmWF9yzjBPDHzu3eCispLUfxFlHXNiAzZ9pu0BmNMbH" +
-            "tjclA6npj8D2sBCr+1zACPwwu9pJcM173y6mkf64DZjC3otWohUCg7cHQ7iQkB3mcQGPAUlEmORk3qiGFSjj4BD7AuEGlbICuc10" +
-            "0Vj2yYdT4BF1CSbFflAJXwJQA8chigkOrMO+sHdL1s/cKIThaqz/IxhuSvAyqiwoU4y1TTY6d94Dy7/bre6lhWvs15eRrzQx9CjL" +
-            "dQfR6mxGK+ak55Tf6CfE8pBBiYRK5NMTRKEFVgUXNJsGwW+DXRixaVGQxDEWxE77zpXvKbQCtNDDDCC+H/W1iHkQ1wVaPSCP9F7o" +
-            "nyW5JDSKN5WXc6lPAVhjzqEc4RE8LiVwo7rP4WwGC8/ml1oTB/jMixsTYp4HYdgi8OPj2NNvSTf91FMSkjKnXFMW6JEKoIiFOp1l" +
-            "vuN95b4ZpxPsCMlKcPM/ZGKd2uPZuunW3zV41Ajt+powZdind2+RBCjSqRK5vC3k0zniiyioV4E+hUmq3DeF5A3/xmktZN3x5Uyh" +
-            "4EbGUKSTJmVrnb6xySfQx+UKIYVczHXIigxapJhPtdnn0eDtgx8Oa312Ssd0F4wpkuGurabczMPECv3ecIhwbieKisJ2c0r5zSv3" +
-            "+LAZEb7RoJqUqfJLAydui1Q+IkxM0mNam4I7hPLpnCNSrXJnTzj4EtCJTjpls2dwHI1muthhpTI2iWVRMQT227ZLTqZC+GbE1K16" +
-            "ZvAhrk67KX7Zr1vBQWky70uzIlpeH3m3WYhFvnjTL3PV+hY0Xoi98jSGxxHJeKNZUfWp/EygfQ2AqC2gcJjbm30p3Trqg7wyb6+f" +
-            "9ag+Yzc9DZcwCJ6NHbM+ajbxOqCoBt5IJU6kj1QdGxhU6JPpyQJVNtZn/+y0K6usR3qFZHObaqH/ry+imL1zuUuPuXsV2dpHnQSe" +
-            "lULykEtwYolsxO5y/q/XDTV5Yr0UkTCCBUEGCSqGSIb3DQEHAaCCBTIEggUuMIIFKjCCBSYGCyqGSIb3DQEMCgECoIIE7jCCBOow" +
-            "HAYKKoZIhvcNAQwBAzAOBAgqG4G1ofGb6QICCAAEggTIY93sIEKLvi7/8kB1yayapFGM1TrQA3cGKvgpmv+46J8FR3vwS3CimZvE" +
-            "JxjtJpNKdsdVeEy26IpmHSCBsPkM2LWa53p4GaVZOp6/7LmHtRxATdK2+fTrg26M9ikitU+q/UrNWo8e5l5YvOXw4arqlPmLhBOw" +
-            "sEIiJAwUCqbqJ7Fyfm0VvrKbNPC/5gcgTalbgxXtm5XSAhGtdgnnM6Mm0iA8P7ypS3qvqkYgnJtCtnxKHXAu+Tj19DDabxuYpbVT" +
-            "OaIZ8WLBPOM3GUA1I6gLrczsahvBXKQdRE45/6hekEcjAtqNpUmUY8LBN68VNIqRP7QPTMXPh5KBn39owVCQ0DNuWij5uqndM7oJ" +
-            "4m0dfzi3EtwJSUQ9D4i3PQN2fQiJRPUfUyfZK+IKl+tAYvmxJbQPLK3ICCTf2nh3QKSavafWplKn8r/r3EhC7DZPaSWsBUrNHZrr" +
-            "IEDEAeV/JCxHvD9QItPbqhXrnBbhVG4Ch2cSUXPawpeUdlMh9jOOLbRTf1jIQsQ3/SBDM8YApG/nEX+3JIDc+jea1QhRZIMn9Kng" +
-            "M8l+36EvlYCQkNKu9JlSGgXe6Nlg0w+At5j5jHXBDCOvXRvVg696BA6tJw86/9Ei0n41ySPq+OegyqAYz1oLpIoaW5Q5t1NOQw0o" +
-            "J78mZZyORhNNgdkaH6nQsu3NSIqqnCeYB9iTcZ3x5tLKW+p2BU+znohldF3Y3YpOJ8DdDYDV/P3RFe5iQj5NnZTdtmLfzqFN0/S9" +
-            "nuEZKFrS4g9qaY3viusi9Uwd214IAvFqdnJosAMJlil1PKmogawxtJEnBQTRC4qP3ZeaVmYpy0jfOl6IaAe9uOEh9dpF719TE5TP" +
-            "qCQSuy/3lubp8gUHKQ2LFZSRO8lITEVQqQxH+2xh3wR9TVaH99AfQOSxs+Txpl/xZ8J8hh6aYkIiRRHY2XT2CYvQ21vpCDKlc6PR" +
-            "d/UEMV8WlWIZ9HFu9nHajt8VjpTiNAScb9SCjJzfi3hbvbuf5Z//xRvjHVPFKt7ziwjZxdl2K+1t8EIqXJmHMRBF6NGN3mkyQiNp" +
-            "mYQ2ibYQ/7+g7EbOsKbzKg271OVR3ddasTgaMG0DQvQAbdPm0A4MAry0RwNTplYz6sAmuquNIOJgcT0GLKTdr61xGB7DPmfn1fJU" +
-            "nXVnNamr1zG9A/kZMcgRLO3kF/dgpY8azoo0lxD9ta52trtHdhkbA63pPdV0OIjO16EtPgcrL6nA8srHInSCD9kkdzbMQaroVOqT" +
-            "AYYfiD/aPjhlD/Vas0KJ/7IlY9SE0ZoZWU/6j3OaG/79bO8cvk0rcrdAuBv8lnk2T3RDh4QlnFE5PsmrLDWA4mrEqcIfCZiHq5pY" +
-            "rZjiS0YAXw9YnYme/Ac4G1lj4abUcUIibipMjx3wjScnO/wUwWhhLIvECAl0+7hZxW2KIqYcDzlRZmvqlfq6vWLlPSnsmH+jnzPX" +
-            "8iW5A3PVkOO+uCssXaYE63/r6oodmBPR6NafcOg1x2nJbTx+Y7LDb2f4YXIByt9KWOiwwLMBeWe/tE/GdFQ3adC52Q4wupIl31ri" +
-            "eEdr8fJrS8OjUn1gBNdo0EMgagolwiN9tI+zqUFo9viKOXOT+aagI1MOVBSIW3psVrjiTN45WVjMMSUwIwYJKoZIhvcNAQkVMRYE" +
-            "FBM0twiZDAkV6W0BEgdULQoeez0FMDEwITAJBgUrDgMCGgUABBSXIAR4nRYw8P76caMARxTt3oJs8wQIO8BGmryVEB4CAggA";
+            "MIIJcQIBAzCCCTcGCSqGSIb3DQEHAaCCCSgEggkkMIIJIDCCA9cGCSqGSIb3DQEHBqCCA8gwggPEAgEAMIIDvQYJKoZIhvcNAQcB" +
+            "MBwGCiqGSIb3DQEMAQMwDgQIiUAoAiN+DvgCAggAgIIDkLgD6EVOV5m44JWAjHVTusnrRN1wCiZoiWf85qYECWBd2yaQbRkbwyWG" +
+            "C22Z4iDArcne2JLjLTJGVYXeqBiYKEjDAcrkr0o0I22wBZsDxlgoyrRU7rh4lrMXJnY/mt+5cZQ0CHv5Zfa5BV5vTtlDgpqfd+l1" +
+            "nCDm1wGazMXumy4iOo+po385C3C/qbk1bC3p+4On/bBnDblCcuDui+dMBQ90WdumrNBRIqLms4cDFdF//M8vO5Z/ATFvVsDFQwgU" +
+            "bFgKzkpYtnpkO6T4Hk6RIfdEP9jVOEKvHENNVG74tqRBCzSpBV1FQuOlB7fj0aD/guBmjiBnSHd9AtQwBv2JEP4nyxoUieLAhwin" +
+            "lZEWaTOr6aUebGuQctkZaKyzIT3nJAYXzYT4ycdWC/lYYk3Rl2+mP5Oo3jmDhRkCaETaBqkkkcVtugtRVQetVF/+LbbmGQjNT+Lr" +
+            "2EWYGy+3HbrFPeiQZnF3ZgPe2poVGW5GTvvwhB3T9ToerptS0VgiS/K8aXfNPW77+3p1MWz6UltuWPbbc6RWXH484O62PtvP/4Pl" +
+            "186wMfy44KdjKKE9e5+AMRlDpCDwyILCeecVbISlqs7i2dk6pTPUK5KEcdu5Ex9jfsGIgJC3W5/ffpRSrMZ52gDQEqn/s1i6g6+m" +
+            "7G86rnocEcDaTjtpVn1TS7vk9WmUbYbLag0JCurjgOBjwSPQjwa7VUAv2NF49nY3afVg2zZylJZ+zxs5L/DI8XX0xSPok4SWE+PA" +
+            "RbultGQA5ALcy0yS4EGydSRNoTgJ8YNsy6VJIh9Tt8KLLMuHRzG+DPTgJ2heDcahl+YZHt0thVyE6yFhsbTjfUa9+h4IfZJ7bWva" +
+            "x7pU485wfksUadB/GIIMdmt2oTFlBFewpLqptQy0QxkiSYXCFbZTDsN3QkLzLrDcXYsKV1Dj5MVpGpJU8vDF/wYaFRwb6E+l/4vR" +
+            "8yMWBi5fbHRX6MAUh5y0WZwbkIfPRLNsDK/KzPxuIiDW61lA6cuLncjnt3Pm4Tq54vLutL5winGigy8Zgc0Ls5qKCi+30QjahJcQ" +
+            "1jMBFWFOpq4AdOm8lqdrVnFpaH/TcGJYiXPdoYQdAkDpP89JBJBE9M0CtScWWqYX6H81cPRrts7ZLGNsWOwyy85TUra9IE/33mwU" +
+            "ePYivbgwW+XYZMsx0GgXe6GstaL4AODeJM+pnGfx9nxgucnW8Say1VieUd6KUTCCBUEGCSqGSIb3DQEHAaCCBTIEggUuMIIFKjCC" +
+            "BSYGCyqGSIb3DQEMCgECoIIE7jCCBOowHAYKKoZIhvcNAQwBAzAOBAiVdiBcKl31IQICCAAEggTIX5DlV7BSIzNBZppDi/OrbLcf" +
+            "CiCe4cRkCgJdWrb0E7JWA7BmYhHCkWfZRsIpm7FbF73Pb8XQBFLaPGVP7hC9d8kyZcL8bXdxm0KzuKE5ZGALhdx3vuZzd+pMl1D4" +
+            "2AKuZ4kxpE/lVDrinOKKWGCRnQYw7cEhzl+XFLo6XYzY9ArJtbRfHIptU0H3Cs0nCjt8B7TzC60Ueg9HjZyZU6zEiyBLkfN6wkbK" +
+            "4M2GotqjQ0qIA8McoBxeto4XYRIpQRXGWcOG+WQBXkgaCfNlN0wPrHvlw4D/HTWp1l2zvYydh3KCkEOSuNcI3FQjTn8phw+dAezy" +
+            "RbeieBZtcNgFt5+vuZruZYH6ZQTotNtikdOAcpBuJ6AWW7DoJ0JrJfzqDSpaftW+gcF0vgU1XhGpGCZF91oxdXnw6565eiVH0GWw" +
+            "h93HTf1FGUEhw3kMgkv23AXDqfTPLJ/GYRztUDFthGJCj7p2H9/WeLhTfAJX+E3xq3MLgVPiJRdrALObYZe5B52dVea0jD19ueTL" +
+            "8pjUbkdd1QHQkWrzQRRsach93Cn+2IRlZJAC2Fctlq93+DlKev/8YTLMWe05vIi+2mn8kfYmpItF5yrF6YAxhcRn/L5Dov07hwti" +
+            "7zQyotr/3tWLkf/kuftmBnKYsqGGQ8xauchYXqNTXJiMU5nt1YtIRsXBzgFgA0zq8jf+WcWJQiXmqQOTTkrBtwxLYqm0sIGv/vve" +
+            "BiSVk2uLeN+b+DCZ81pTu7UNPOqw+DA5OCMbbrhghSwkLJ8J5walEieLboLxUgde02Nd6Ie1WlIAyxgGr/QB3Eo9JlW99DOUm4N6" +
+            "6YaU9jN5ejvl4I1AU1yi84Kmwd1cYs3sTCal0WJe+4cUXoFN17XpHXL47bQDu5eZwLK1yfMZMlg8cN6rYxUF9jVSP0K5MG4Z6Sia" +
+            "BKIlAl5moUFUDECJYGy3NxHzyYmwI7I6ey2llIQM17X11QCu/YoOSQXlbSy+WYLFTEgP35x63AX9oN7CBAyOxv6ghy7A60//SIX8" +
+            "pPwIoKbneJVbkgAukytoRTIohLxktseqXoaPhk5rDuEpxbM3vDS5bPqZHH936RlwC66mOny3goUs3TO7yICi0eN3qaTxjOgxAIVz" +
+            "Fu5lAnUnMUOvUO18yRHBW1Qu2a6dKXuZelpxt6DogHvF1Ytt1nsZGBL78is2vd5xH6FSOOKqHkwAvT8THpOhqVDv5JTw2D8sYTKO" +
+            "lXSNxjUkIraIkUkI7dd5YA9ASBWSvd387VWjzsg7iprFglVm539ufRUJbCdSK4P8gXDQqyQIpdjm03foN564BbsDb+OaqPBc9NuP" +
+            "Y4FWpFUwjiG5whWVovXwHBqGABVYigFur08LtlopVABb5k/e8l0FpyneybYK/nTjwtiPGxDPehw4gcZkdJarK3AqhJoo8cJ3zNDN" +
+            "BlakJsVhQtDOmnqaxvRVe+bm7s0mlpRNVmsmTRCXfwifLMHyfoE06TEkYC4bjxO7JM0b1xFG6y32NhesQ+NBF0Kc+yNn420t+ZCE" +
+            "c/ck7hayEJC8owPi5TSaODnnxaYWp0G7l+RZ3fOL5VyJEUxMnKCeutlTCVK6bSuFIPOOsKS56tVjTlSGu6TxH/9SXbUnsAhcWjsJ" +
+            "u4ujqIsnMSUwIwYJKoZIhvcNAQkVMRYEFMMOrIyvo4hWOgEObEU0eEEn4Y7sMDEwITAJBgUrDgMCGgUABBRbuyFiy0lOH2/PAu9G" +
+            "fZtXOsFh0gQIpU7rz87m1c4CAggA";
 
         private readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
         private readonly string trusted = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), ".mono", "new-certs", "Trust", "88d0bdcb.0");
