@@ -444,11 +444,13 @@ namespace CyneVex.Models
             {
                 // Example: risk 1000, current 50, stop 45, split 1 gives 1000 / 5 = 200 shares. A
                 // price at the stop, or a split factor still 0, gives 0 shares.
-                return (currentPrice - entryStopPrice) * priorSplit == 0 ? 0 : (int)Math.Abs(riskFactor / ((currentPrice - entryStopPrice)*priorSplit));
+                var riskPerShare = (currentPrice - entryStopPrice) * priorSplit;
+                return riskPerShare == 0 ? 0 : (int)Math.Abs(riskFactor / riskPerShare);
             }
             else
             {
-                return (entryStopPrice - currentPrice) * priorSplit == 0 ? 0 : (int)Math.Abs(riskFactor/((entryStopPrice - currentPrice)*priorSplit));
+                var riskPerShare = (entryStopPrice - currentPrice) * priorSplit;
+                return riskPerShare == 0 ? 0 : (int)Math.Abs(riskFactor / riskPerShare);
             }
         }
 
@@ -459,11 +461,13 @@ namespace CyneVex.Models
                 // Example: equity 10000, current 50, no back adjustment, split 1 gives 200 shares.
                 // A short uses the mirrored price 2*entry - current. A split factor still 0 gives 0
                 // shares.
-                return (currentPrice + (double)backAdjustmentsFutures) * priorSplit == 0 ? 0 : (int)Math.Abs(equity / ((currentPrice + (double)backAdjustmentsFutures) * priorSplit));
+                var valuePerShare = (currentPrice + (double)backAdjustmentsFutures) * priorSplit;
+                return valuePerShare == 0 ? 0 : (int)Math.Abs(equity / valuePerShare);
             }
             else
             {
-                return (entryPrice + entryPrice - currentPrice + (double)backAdjustmentsFutures) * priorSplit == 0 ? 0 : (int)Math.Abs(equity / ((entryPrice + entryPrice - currentPrice + (double)backAdjustmentsFutures) * priorSplit));
+                var valuePerShare = (entryPrice + entryPrice - currentPrice + (double)backAdjustmentsFutures) * priorSplit;
+                return valuePerShare == 0 ? 0 : (int)Math.Abs(equity / valuePerShare);
             }
         }
 
